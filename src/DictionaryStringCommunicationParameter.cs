@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class DictionaryStringCommunicationParameter : SerializableDictionary<string, CommunicationParameter>
+{
+    public DictionaryStringCommunicationParameter() :
+        base()
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace I2.Loc
+{
+    public interface ILanguageSource
+    {
+        LanguageSourceData SourceData { get; set; }
+    }
+}

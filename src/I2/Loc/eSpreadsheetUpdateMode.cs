@@ -1,0 +1,10 @@
+namespace I2.Loc
+{
+	public enum eSpreadsheetUpdateMode
+	{
+		None,
+		Replace,
+		Merge,
+		AddNewTerms
+	}
+}

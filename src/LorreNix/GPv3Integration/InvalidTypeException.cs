@@ -1,0 +1,11 @@
+using System;
+
+namespace LorreNix.GPv3Integration
+{
+    public class InvalidTypeException : Exception
+    {
+        public InvalidTypeException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+namespace LorreNix.PlatformPackage
+{
+	public class DevicesActivation : MonoBehaviour
+	{
+		// Controllable attributes
+		public bool 		activateStaticVROnStart 			= true;
+		public bool 		activateMotionVROnStart 			= true;
+		public bool 		activateMotionVRPlusOnStart 		= true;
+		public SurgeData 	intialSurgeData 					= new SurgeData (0, .1f);
+
+
+		///
+		/// UNITY FUNCTIONS
+		///
+
+		void Start()
+		{
+			if(activateStaticVROnStart & PersistentSingleton<StaticVR_Manager>.Instance) 
+			{
+				// Static VR
+				StaticVR_Manager.Activate();
+			}
+
+			if(activateMotionVROnStart & PersistentSingleton<MotionVR_Manager>.Instance)
+			{
+				// Motion VR
+				MotionVR_Manager.Activate();
+			}
+
+			if(activateMotionVRPlusOnStart & PersistentSingleton<MotionVRPlus_Manager>.Instance) 
+			{
+				// Motion VR Plus
+				MotionVRPlus_Manager.Activate(intialSurgeData);
+			}
+		}
+	}
+}

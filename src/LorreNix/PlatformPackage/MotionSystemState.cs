@@ -1,0 +1,153 @@
+namespace LorreNix.PlatformPackage
+{
+    public abstract class MotionSystemState : StateMachine.State
+    {
+        public virtual DynamicPlatformDevice_Base.State GetState()
+        {
+            return (DynamicPlatformDevice_Base.State)GetStateID();
+        }
+    }
+
+    public class MotionSystemState_Research : MotionSystemState
+    {
+        private float duration = 15f;//s
+
+        private System.Diagnostics.Stopwatch timer;
+
+        /* ENTER / EXIT STATE --------------------------------------------------------------------------------------*/
+        #region enter & exit
+
+        public override void Enter()
+        {
+            Console.Log("[MotionSystem] Enter State_Research", "", MotionVR_Manager.Verbose);
+            timer = new System.Diagnostics.Stopwatch();
+            timer.Start();
+            ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Open();
+            base.Enter();
+        }
+
+        public override StateMachine.State Process()
+        {
+            if (PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Optionnal)
+            {
+                if (timer.Elapsed.TotalSeconds > duration)
+                {
+                    Console.LogWarning("[MotionSystem] Timeout", "Can't open the communication with ForceSeatPM.", MotionVR_Manager.Verbose);
+                    return new StateMachine.Stop();
+                }
+            }
+            if (((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).IsReady())
+                return new MotionSystemState_Running();
+            else
+            {
+                ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Open();
+                return base.Process();
+            }
+        }
+
+        public override void Exit()
+        {
+            Console.Log("[MotionSystem] Exit State_Research", "", MotionVR_Manager.Verbose);
+            base.Exit();
+        }
+        #endregion
+
+        /* GETTERS/SETTERS ------------------------------------------------------------------------------------------ */
+        #region Getters & Setters
+        public override int GetStateID()
+        {
+            return (int)DynamicPlatformDevice_Base.State.Research;
+        }
+        #endregion
+    }
+
+    public class MotionSystemState_Running : MotionSystemState
+    {
+        /* ENTER / EXIT STATE --------------------------------------------------------------------------------------*/
+        #region enter & exit
+        public override void Enter()
+        {
+            Console.Log("[MotionSystem] Enter State_Running", "", MotionVR_Manager.Verbose);
+            LorreNix.GPv3Integration.Settings.DeviceSettings.MotionSystemDetected();
+            base.Enter();
+        }
+
+        public override StateMachine.State Process()
+        {
+            if (MotionVR_Manager.IsEmergencyStop()) return new MotionSystemState_EmergencyStop();
+            else if (MotionVR_Manager.IsShutdownInProgress()) return new MotionSystemState_Closure();
+            else
+            {
+                ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice)
+                            .SendCurrentDataToMotionSystem();
+            }
+            return base.Process();
+        }
+
+        public override void Exit()
+        {
+            Console.Log("[MotionSystem] Exit State_Running", "", MotionVR_Manager.Verbose);
+            base.Exit();
+        }
+        #endregion
+
+        /* GETTERS/SETTERS ------------------------------------------------------------------------------------------ */
+        #region Getters & Setters
+        public override int GetStateID()
+        {
+            return (int)DynamicPlatformDevice_Base.State.Running;
+        }
+        #endregion
+    }
+
+    public class MotionSystemState_Closure : MotionSystemState
+    {
+        /* ENTER / EXIT STATE --------------------------------------------------------------------------------------*/
+        #region enter & exit
+        public override void Enter()
+        {
+            Console.Log("[MotionSystem] Enter State_Closure", "", MotionVR_Manager.Verbose);
+            ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Close();
+            base.Enter();
+        }
+
+        public override StateMachine.State Process()
+        {
+            return new StateMachine.Quit();
+        }
+
+        public override void Exit()
+        {
+            Console.Log("[MotionSystem] Exit State_Closure", "", MotionVR_Manager.Verbose);
+            base.Exit();
+        }
+        #endregion
+
+        /* GETTERS/SETTERS ------------------------------------------------------------------------------------------ */
+        #region Getters & Setters
+        public override int GetStateID()
+        {
+            return (int)DynamicPlatformDevice_Base.State.Closure;
+        }
+        #endregion
+    }
+
+    public class MotionSystemState_EmergencyStop : MotionSystemState
+    {
+        /* ENTER / EXIT STATE --------------------------------------------------------------------------------------*/
+        #region enter & exit
+        public override StateMachine.State Process()
+        {
+            return base.Process();
+        }
+        #endregion
+
+        /* GETTERS/SETTERS ------------------------------------------------------------------------------------------ */
+        #region Getters & Setters
+        public override int GetStateID()
+        {
+            return (int)DynamicPlatformDevice_Base.State.EmergencyStop;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace MotionSystems
+{
+	public enum FSMI_ParkMode
+	{
+		ToCenter,
+		Normal,
+		ForTransport
+	}
+}

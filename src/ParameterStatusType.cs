@@ -1,0 +1,5 @@
+public enum ParameterStatusType
+{
+    UI_COMPONENT,
+    MONOBEHAVIOUR,
+}

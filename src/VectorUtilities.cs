@@ -1,0 +1,12 @@
+/*
+ * Applies one float function to each component and returns a new vector, e.g. Mathf.Abs turns (-1,
+ * 2) into (1, 2).
+ */
+using System;
+using UnityEngine;
+
+public static class VectorUtilities
+{
+    public static Vector2 MapComponents(this Vector2 that, Func<float, float> mapFunc) { return new Vector2(mapFunc(that.x), mapFunc(that.y)); }
+    public static Vector3 MapComponents(this Vector3 that, Func<float, float> mapFunc) { return new Vector3(mapFunc(that.x), mapFunc(that.y), mapFunc(that.z)); }
+}
