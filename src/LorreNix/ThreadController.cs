@@ -1,0 +1,67 @@
+using System;
+using System.Threading;
+using UnityEngine;
+
+namespace LorreNix
+{
+    /// <summary>
+    /// Runs one piece of work on its own thread, held by a child GameObject of the object that needs
+    /// it. An exception of the work is logged instead of ending the process; destroying the
+    /// controller stops its thread.
+    /// </summary>
+    public class ThreadController : MonoBehaviour
+    {
+        Thread _thread;
+
+        /// <summary>
+        /// Creates a GameObject <paramref name="name"/> under <paramref name="parent"/> holding a controller.
+        /// </summary>
+        public static ThreadController Instantiate(Transform parent, string name)
+        {
+            GameObject holder = new GameObject(name);
+            holder.transform.SetParent(parent, false);
+            return holder.AddComponent<ThreadController>();
+        }
+
+        /// <summary>
+        /// Starts <paramref name="work"/> on a new thread; <paramref name="onEnded"/> runs on that thread
+        /// once the work is over. A foreground thread (<paramref name="isBackground"/> false) keeps the
+        /// process alive until it ends.
+        /// </summary>
+        public void StartThread(Action work, Action onEnded = null, bool isBackground = true)
+        {
+            string threadName = name;
+            _thread = new Thread(() =>
+            {
+                try
+                {
+                    work();
+                }
+                catch (ThreadAbortException)
+                {
+                }
+                catch (Exception e)
+                {
+                    Console.LogException("[ThreadController] " + threadName, e);
+                }
+                finally
+                {
+                    onEnded?.Invoke();
+                }
+            });
+            _thread.Name = threadName;
+            _thread.IsBackground = isBackground;
+            _thread.Start();
+        }
+
+        public bool IsRunning() => _thread != null && _thread.IsAlive;
+
+        public void StopThread()
+        {
+            if (IsRunning() && _thread != Thread.CurrentThread)
+                _thread.Abort();
+        }
+
+        void OnDestroy() => StopThread();
+    }
+}
