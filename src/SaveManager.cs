@@ -164,9 +164,9 @@ public class SaveManager : Singleton<SaveManager>
         text.text = result;
 
         DictionaryStringString availableValues = new DictionaryStringString();
-        int modeSortie = (int) LorreNix.Parameters.ParameterStatusType.Invisible;
+        int modeSortie = (int) ParameterStatusType.UI_COMPONENT;
 
-        int newParameterUIElementType = (int) LorreNix.Parameters.ParameterUIComponentType.Label;
+        int newParameterUIElementType = (int) ParameterUIComponentType.TEXT;
 
         string componentName = "none";
 
@@ -184,8 +184,8 @@ public class SaveManager : Singleton<SaveManager>
             };
 
 
-        LorreNix.Parameters.CommunicationParameter communication = new LorreNix.Parameters.CommunicationParameter(availableValues, (LorreNix.Parameters.ParameterStatusType)modeSortie,
-            (LorreNix.Parameters.ParameterUIComponentType)newParameterUIElementType,
+        CommunicationParameter communication = new CommunicationParameter(availableValues, (ParameterStatusType)modeSortie,
+            (ParameterUIComponentType)newParameterUIElementType,
             componentName, null, unit, defaultValue, liste_de_listes_types_UIElementAvecDesDefitions, null, visible,
             AParameter.Type.RESULTPARAMETER, "", suffix, false, 100
         );

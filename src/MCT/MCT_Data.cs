@@ -177,7 +177,7 @@ namespace MCT
         public float PatientHeight = 170; // cm
         public bool Autovalidation = false; // Debug, set to "true" to auto-validate every action required from the patient (not necessarily the right data)
 
-        public AgeRange AgeRange = AgeRange.VeryOld; // Default
+        public AgeRange AgeRange = AgeRange.From70To79; // Default
 
         public float Symmetry = 0; // Global symmetry, has to be ajusted to initial weight dispatch
 
@@ -186,7 +186,7 @@ namespace MCT
             _norms = new Dictionary<AgeRange, Dictionary<ResultSection, float[]>>()
             {
                 {
-                    AgeRange.VeryOld //50y+
+                    AgeRange.From70To79
                     , new Dictionary<ResultSection, float[]>()
                     {
                         {
@@ -229,7 +229,7 @@ namespace MCT
                     }
                 }
                 , {
-                    AgeRange.Old //35-50y
+                    AgeRange.From60To69
                     , new Dictionary<ResultSection, float[]>()
                     {
                         {
@@ -273,7 +273,7 @@ namespace MCT
                     }
                 }
                 , {
-                    AgeRange.Young //18-35y
+                    AgeRange.From20To59
                     , new Dictionary<ResultSection, float[]>()
                     {
                         {

@@ -1,4 +1,3 @@
-using AForge.Math;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -140,8 +139,8 @@ namespace LorreNix.PlatformPackage
                 complexArray[i] = new Complex(i / frequency, i < recordedData.Count ? recordedData[i].staticVRRealCoG.magnitude : 0f);
             }
 
-            // Make the Fast-Fourier transformation in place
-            AForge.Math.FourierTransform.FFT(complexArray, AForge.Math.FourierTransform.Direction.Forward);
+            // Make the Fast-Fourier transformation
+            complexArray = FourierTransform.FFT(complexArray);
 
             Console.Log("[Analysis] FFT computation done", "Performed in " + evaluateComputeTime.Elapsed.TotalSeconds.ToString("F3") + "s", Analysis_Manager.Verbose);
 
@@ -154,7 +153,7 @@ namespace LorreNix.PlatformPackage
             float frequenciesStep = frequency / complexArray.Length;
             for (int i = 0; i < complexArray.Length; i++)
             {
-                fourrierResults.Add(new FourrierResult(i * frequenciesStep, (float)complexArray[i].Magnitude));
+                fourrierResults.Add(new FourrierResult(i * frequenciesStep, (float)complexArray[i].Magnitude()));
             }
 
             // Create results

@@ -127,7 +127,7 @@ namespace LorreNix.PlatformPackage
         /// <returns> No return </returns>
         public virtual void Initialize()
         {
-            _threadStateMachine = new StateMachine();
+            _threadStateMachine = new StateMachine(null);
         }
 
         public virtual void Activate()
@@ -156,7 +156,7 @@ namespace LorreNix.PlatformPackage
 
         public LogicalModifiers ApplyFactors (LogicalModifiers modifiers)
         {
-            if (modifiers == null) return new LogicalModifiers();
+            if (modifiers == null) return new LogicalModifiers(0, 0, 0);
             
             return new LogicalModifiers(ApplyFactor(modifiers.Pitch, FactorRear , FactorFront), ApplyFactor(modifiers.Roll, FactorLeft, FactorRight), ApplyFactor(modifiers.Heave, FactorBottom, FactorTop));
         }

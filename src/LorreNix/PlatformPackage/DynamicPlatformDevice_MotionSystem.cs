@@ -57,7 +57,7 @@ namespace LorreNix.PlatformPackage
         #region Thread methods
         private void Thread()
         {
-            if (PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.None) return;
+            if (PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Disabled) return;
             Console.Log("[MotionSystem] Thread started !", "", MotionVR_Manager.Verbose);
             _threadStateMachine = new StateMachine(new MotionSystemState_Research());
             Stopwatch watch = new Stopwatch();

@@ -43,7 +43,7 @@ namespace LorreNix.PlatformPackage
         #region Thread methods
         protected virtual void Thread()
         {
-            if(PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.None)
+            if(PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Disabled)
             {
                 return;
             }

@@ -36,7 +36,7 @@ namespace LorreNix.PlatformPackage
         /// </summary>
         protected virtual void Thread()
         {
-            if (PersistentSingleton<MotionVRPlus_Manager>.Instance.usage == Usage.None)
+            if (PersistentSingleton<MotionVRPlus_Manager>.Instance.usage == Usage.Disabled)
                 return;
             Solvira.Console.Log("[MotionVR+] Thread started !", "", MotionVRPlus_Manager.Verbose);
 

@@ -435,7 +435,7 @@ namespace LorreNix.PlatformPackage
 
 			public override TickInformation GetSmoothedTickInformation(DateTime date)
 			{
-				return new TickInformation(date, 0) 
+				return new TickInformation(date, 0, 0, 0, 0, 0)
 				{
 					frontLeft = GetValueFromKalman(frontLeft_kalmanFilter, date),
 					frontRight = GetValueFromKalman(frontRight_kalmanFilter, date),

@@ -2,9 +2,9 @@ namespace LorreNix.PlatformPackage
 {
     public abstract class MotionSystemState : StateMachine.State
     {
-        public virtual DynamicPlatformDevice_Base.State GetState()
+        public virtual State GetState()
         {
-            return (DynamicPlatformDevice_Base.State)GetStateID();
+            return (State)GetStateID();
         }
     }
 
@@ -33,7 +33,7 @@ namespace LorreNix.PlatformPackage
                 if (timer.Elapsed.TotalSeconds > duration)
                 {
                     Console.LogWarning("[MotionSystem] Timeout", "Can't open the communication with ForceSeatPM.", MotionVR_Manager.Verbose);
-                    return new StateMachine.Stop();
+                    return new StateMachine.Stop((int)State.Disconnected);
                 }
             }
             if (((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).IsReady())
@@ -56,7 +56,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            return (int)DynamicPlatformDevice_Base.State.Research;
+            return (int)State.Searching;
         }
         #endregion
     }
@@ -95,7 +95,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            return (int)DynamicPlatformDevice_Base.State.Running;
+            return (int)State.Running;
         }
         #endregion
     }
@@ -113,7 +113,7 @@ namespace LorreNix.PlatformPackage
 
         public override StateMachine.State Process()
         {
-            return new StateMachine.Quit();
+            return new StateMachine.Quit((int)State.Closed);
         }
 
         public override void Exit()
@@ -127,7 +127,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            return (int)DynamicPlatformDevice_Base.State.Closure;
+            return (int)State.Closing;
         }
         #endregion
     }
@@ -146,7 +146,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            return (int)DynamicPlatformDevice_Base.State.EmergencyStop;
+            return (int)State.EmergencyStop;
         }
         #endregion
     }

@@ -73,7 +73,7 @@ namespace LorreNix.PlatformPackage
 
         public override int GetStateID()
         {
-            return (int)State.Research;
+            return (int)State.Searching;
         }
     }
 
@@ -252,7 +252,7 @@ namespace LorreNix.PlatformPackage
 
         public override int GetStateID()
         {
-            return (int)State.WaitingForReconnection;
+            return (int)State.ConnectionLost;
         }
     }
 
@@ -289,7 +289,7 @@ namespace LorreNix.PlatformPackage
 
         public override int GetStateID()
         {
-            return (int)State.Off;
+            return (int)State.Closing;
         }
     }
 

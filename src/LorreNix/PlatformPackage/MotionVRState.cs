@@ -8,9 +8,9 @@ namespace LorreNix.PlatformPackage
 {
     public abstract class MotionVRState : StateMachine.State
     {
-        public virtual DynamicPlatformDevice_Base.State GetState()
+        public virtual State GetState()
         {
-            return (DynamicPlatformDevice_Base.State)GetStateID();
+            return (State)GetStateID();
         }
     }
 
@@ -42,7 +42,7 @@ namespace LorreNix.PlatformPackage
                 if (timer.Elapsed.TotalSeconds > duration)
                 {
                     Console.LogWarning("[MotionVR] Timeout", "Can't open the serial port COM8.", MotionVR_Manager.Verbose);
-                    return new StateMachine.Stop();
+                    return new StateMachine.Stop((int)State.Disconnected);
                 }
             }
             ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).OpenSerialPort(8);
@@ -63,7 +63,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            return (int)DynamicPlatformDevice_Base.State.Research;
+            return (int)State.Searching;
         }
         #endregion
     }
@@ -113,7 +113,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            return (int)DynamicPlatformDevice_Base.State.Initialization;
+            return (int)State.Initialization;
         }
         #endregion
     }
@@ -160,8 +160,8 @@ namespace LorreNix.PlatformPackage
         public override int GetStateID()
         {
             if(!((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady())
-                return (int)DynamicPlatformDevice_Base.State.ConnectionLost;
-            return (int)DynamicPlatformDevice_Base.State.Running;
+                return (int)State.ConnectionLost;
+            return (int)State.Running;
         }
         #endregion
     }
@@ -196,7 +196,7 @@ namespace LorreNix.PlatformPackage
 
         public override StateMachine.State Process()
         {
-            if(timer.Elapsed.TotalSeconds > duration || !((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady()) return new StateMachine.Quit();
+            if(timer.Elapsed.TotalSeconds > duration || !((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady()) return new StateMachine.Quit((int)State.Closed);
             ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendRawDataToMotionVR(new int[4] { 0, 0, 0, 0 });
             return base.Process();
         }
@@ -215,7 +215,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            return (int)DynamicPlatformDevice_Base.State.Closure;
+            return (int)State.Closing;
         }
         #endregion
     }
@@ -254,7 +254,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            return (int)DynamicPlatformDevice_Base.State.EmergencyStop;
+            return (int)State.EmergencyStop;
         }
         #endregion
     }

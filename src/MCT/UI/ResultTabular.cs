@@ -24,12 +24,12 @@ namespace MCT.UI
 
             var row = GetRowFor(conditionIndex);
 
-            row[(int)ResultSection.ReactionTimeLeft].text = $"{result.FootResults.Left.ReactionTime:F2}";
-            row[(int)ResultSection.ReactionTimeRight].text = $"{result.FootResults.Right.ReactionTime:F2}";
-            row[(int)ResultSection.VelocityTop].text = $"{result.VelocityTop:F2}";
-            row[(int)ResultSection.VelocityBottom].text = $"{result.VelocityBottom:F2}";
-            row[(int)ResultSection.RepartitionLeft].text = $"{repartitionLeft}";
-            row[(int)ResultSection.RepartitionRight].text = $"{repartitionRight}";
+            row[(int)ResultSection.ReactionTime_Left].text = $"{result.FootResults.Left.ReactionTime:F2}";
+            row[(int)ResultSection.ReactionTime_Right].text = $"{result.FootResults.Right.ReactionTime:F2}";
+            row[(int)ResultSection.MeanVelocity_Top].text = $"{result.VelocityTop:F2}";
+            row[(int)ResultSection.MeanVelocity_Bottom].text = $"{result.VelocityBottom:F2}";
+            row[(int)ResultSection.WeightSymmetry_Left].text = $"{repartitionLeft}";
+            row[(int)ResultSection.WeightSymmetry_Right].text = $"{repartitionRight}";
         }
 
         #endregion
