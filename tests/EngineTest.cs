@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using LorreNix.GPv3Integration.Settings;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +10,7 @@ namespace Tests
 {
     /// <summary>
     /// Base of the tests that run the engine stand-in: each test starts from an empty engine whose
-    /// player folder and settings folders are a fresh temporary folder.
+    /// player folder and home (settings folders) are a fresh temporary folder, with no settings read.
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
@@ -23,7 +24,42 @@ namespace Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder + "/.config");
             Engine.Reset();
             Engine.DataPath = Folder + "/Data";
+            LocalSettings.Singleton = null;
+            CommonSettings.Singleton = null;
+            DeviceSettings.Singleton = null;
+            I2.Loc.LocalizationManager.CurrentLanguage = "English";
         }
+
+        /// <summary>The folder of the settings files (devices.settings, local.settings).</summary>
+        protected string LocalFolder => Folder + "/.config/Solvira/SolviraGPv3";
+
+        /// <summary>Loads a scene of the player as it starts it, and runs its first frame.</summary>
+        protected void Load(int scene)
+        {
+            Player.Scenes.Register();
+            Engine.LoadScene(scene);
+            Engine.Step();
+        }
+
+        /// <summary>Runs frames (about 60 a second) until the condition holds or the time runs out.</summary>
+        protected bool RunUntil(Func<bool> condition, float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds) return false;
+                Engine.Step();
+                System.Threading.Thread.Sleep(15);
+            }
+            return true;
+        }
+
+        protected void Frames(int count)
+        {
+            for (int i = 0; i < count; i++) Engine.Step();
+        }
+
+        protected static T Find<T>(string path) where T : Component => Player.Commands.Find(path).GetComponent<T>();
 
         public virtual void Dispose()
         {

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// The person's input and screen: one command per line (click, type, toggle, key, wait, show,
+    /// quit), one per frame. A path is GameObject names joined by '/'. The end of the input
+    /// quits the application.
+    /// </summary>
+    public sealed class Commands
+    {
+        readonly BlockingCollection<string> _lines = new BlockingCollection<string>();
+        readonly TextWriter _screen;
+        float _waitUntil;
+        bool _quitAsked;
+
+        public Commands(TextReader input, TextWriter screen)
+        {
+            _screen = screen;
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = input.ReadLine()) != null) _lines.Add(line);
+                _lines.CompleteAdding();
+            }) { IsBackground = true, Name = "Input" };
+            reader.Start();
+        }
+
+        /// <summary>A modal dialog: shows its prompt and blocks until the next line.</summary>
+        public string Ask(string prompt)
+        {
+            _screen.WriteLine(prompt);
+            _screen.Flush();
+            string line;
+            return _lines.TryTake(out line, Timeout.Infinite) ? line : "";
+        }
+
+        public void RunPending()
+        {
+            string line;
+            if (Time.realtimeSinceStartup >= _waitUntil && _lines.TryTake(out line))
+                Run(line);
+            if (_lines.IsCompleted && !_quitAsked && Time.realtimeSinceStartup >= _waitUntil)
+            {
+                _quitAsked = true;
+                Application.Quit();
+            }
+        }
+
+        public void Run(string line)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+            string argument = parts.Length > 1 ? parts[1].Trim() : "";
+            try
+            {
+                switch (parts[0])
+                {
+                    case "": case "#": break;
+                    case "click": Click(Find(argument)); break;
+                    case "type": Type(argument); break;
+                    case "toggle": Toggle(argument); break;
+                    case "key": Key(argument); break;
+                    case "wait": _waitUntil = Time.realtimeSinceStartup + float.Parse(argument, CultureInfo.InvariantCulture); break;
+                    case "show": Show(argument); break;
+                    case "quit": Application.Quit(); break;
+                    default: _screen.WriteLine("Unknown command: " + parts[0]); break;
+                }
+            }
+            catch (Exception e)
+            {
+                _screen.WriteLine("Command failed: " + line + ": " + e.Message);
+            }
+            _screen.Flush();
+        }
+
+        static GameObject[] Roots() =>
+            UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && !t.name.StartsWith("["))
+                .OrderBy(t => t.GetSiblingIndex()).Select(t => t.gameObject).ToArray();
+
+        /// <summary>The active GameObject at a path of names.</summary>
+        public static GameObject Find(string path)
+        {
+            string[] names = path.Split(new[] { '/' }, 2);
+            GameObject root = Roots().FirstOrDefault(go => go.name == names[0]);
+            Transform found = root == null ? null : names.Length == 1 ? root.transform : root.transform.Find(names[1]);
+            if (found == null || !found.gameObject.activeInHierarchy)
+                throw new ArgumentException("no active object at " + path);
+            return found.gameObject;
+        }
+
+        /// <summary>A click as the event system delivers it: pointer down, up, then click, each to the nearest handler up the hierarchy.</summary>
+        public static void Click(GameObject target)
+        {
+            var data = new PointerEventData();
+            Handler<IPointerDownHandler>(target)?.OnPointerDown(data);
+            Handler<IPointerUpHandler>(target)?.OnPointerUp(data);
+            Handler<IPointerClickHandler>(target)?.OnPointerClick(data);
+        }
+
+        static T Handler<T>(GameObject target) where T : class
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                T handler = t.GetComponents<T>().FirstOrDefault();
+                if (handler != null) return handler;
+            }
+            return null;
+        }
+
+        static void Type(string argument)
+        {
+            string[] parts = argument.Split(new[] { ' ' }, 2);
+            InputField field = Find(parts[0]).GetComponent<InputField>();
+            if (!field.IsActive() || !field.IsInteractable()) return;
+            string text = parts.Length > 1 ? parts[1] : "";
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+        }
+
+        static void Toggle(string argument)
+        {
+            string[] parts = argument.Split(' ');
+            UnityEngine.UI.Toggle toggle = Find(parts[0]).GetComponent<UnityEngine.UI.Toggle>();
+            if (toggle.IsActive() && toggle.IsInteractable()) toggle.isOn = parts[1] == "on";
+        }
+
+        static void Key(string argument)
+        {
+            string[] parts = argument.Split(' ');
+            KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[0], true);
+            Engine.PressKey(key, parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
+        }
+
+        void Show(string path)
+        {
+            var screen = new StringBuilder();
+            foreach (GameObject go in path.Length == 0 ? Roots() : new[] { Find(path) })
+                Describe(go, 0, screen);
+            _screen.Write(screen.ToString());
+        }
+
+        static void Describe(GameObject go, int depth, StringBuilder screen)
+        {
+            if (!go.activeInHierarchy) return;
+            screen.Append(new string(' ', depth * 2)).Append(go.name);
+            Text text = go.GetComponent<Text>();
+            if (text != null && text.text.Length > 0) screen.Append(": \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+            InputField input = go.GetComponent<InputField>();
+            if (input != null) screen.Append(" [input \"").Append(input.text).Append("\"]");
+            UnityEngine.UI.Toggle toggle = go.GetComponent<UnityEngine.UI.Toggle>();
+            if (toggle != null) screen.Append(toggle.isOn ? " [on]" : " [off]");
+            Slider slider = go.GetComponent<Slider>();
+            if (slider != null) screen.Append(" [slider ").Append(slider.value.ToString("0.###", CultureInfo.InvariantCulture)).Append(']');
+            Selectable selectable = go.GetComponent<Selectable>();
+            if (selectable != null && !selectable.interactable) screen.Append(" (disabled)");
+            screen.Append('\n');
+            foreach (Transform child in go.transform)
+                Describe(child.gameObject, depth + 1, screen);
+        }
+    }
+}
