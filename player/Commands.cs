@@ -144,27 +144,33 @@ namespace Player
         {
             var screen = new StringBuilder();
             foreach (GameObject go in path.Length == 0 ? Roots() : new[] { Find(path) })
-                Describe(go, 0, screen);
+                screen.Append(Describe(go, 0));
             _screen.Write(screen.ToString());
         }
 
-        static void Describe(GameObject go, int depth, StringBuilder screen)
+        /// <summary>The lines of an active object and its children; an object with nothing to show and no child to show is left out.</summary>
+        static string Describe(GameObject go, int depth)
         {
-            if (!go.activeInHierarchy) return;
-            screen.Append(new string(' ', depth * 2)).Append(go.name);
-            Text text = go.GetComponent<Text>();
-            if (text != null && text.text.Length > 0) screen.Append(": \"").Append(text.text.Replace("\n", "\\n")).Append('"');
-            InputField input = go.GetComponent<InputField>();
-            if (input != null) screen.Append(" [input \"").Append(input.text).Append("\"]");
-            UnityEngine.UI.Toggle toggle = go.GetComponent<UnityEngine.UI.Toggle>();
-            if (toggle != null) screen.Append(toggle.isOn ? " [on]" : " [off]");
-            Slider slider = go.GetComponent<Slider>();
-            if (slider != null) screen.Append(" [slider ").Append(slider.value.ToString("0.###", CultureInfo.InvariantCulture)).Append(']');
-            Selectable selectable = go.GetComponent<Selectable>();
-            if (selectable != null && !selectable.interactable) screen.Append(" (disabled)");
-            screen.Append('\n');
+            if (!go.activeInHierarchy) return "";
+            var children = new StringBuilder();
             foreach (Transform child in go.transform)
-                Describe(child.gameObject, depth + 1, screen);
+                children.Append(Describe(child.gameObject, depth + 1));
+            var line = new StringBuilder();
+            Text text = go.GetComponent<Text>();
+            if (text != null && text.text.Length > 0) line.Append(": \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+            InputField input = go.GetComponent<InputField>();
+            if (input != null) line.Append(" [input \"").Append(input.text).Append("\"]");
+            UnityEngine.UI.Toggle toggle = go.GetComponent<UnityEngine.UI.Toggle>();
+            if (toggle != null) line.Append(toggle.isOn ? " [on]" : " [off]");
+            Slider slider = go.GetComponent<Slider>();
+            if (slider != null) line.Append(" [slider ").Append(slider.value.ToString("0.###", CultureInfo.InvariantCulture)).Append(']');
+            RectTransform rect = go.transform as RectTransform;
+            if (rect != null && rect.anchorMin == rect.anchorMax)
+                line.Append(" @").Append(rect.anchorMin.ToString("0.00"));
+            Selectable selectable = go.GetComponent<Selectable>();
+            if (selectable != null && !selectable.interactable) line.Append(" (disabled)");
+            if (line.Length == 0 && children.Length == 0) return "";
+            return new string(' ', depth * 2) + go.name + line + "\n" + children;
         }
     }
 }

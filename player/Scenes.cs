@@ -84,20 +84,12 @@ namespace Player
             menu.AddNewShortcuts("Shortcuts");
             BuildPatientForm(panels.transform.Find("Panel_MCT"), menu);
             Transform pages = panels.transform.Find("Panel_Shortcuts/Pages");
-            Shortcut(pages, "Page1", "Escape: leave the exercise\nF: show or hide the frame rate",
+            Ui.Translated("Page1", pages, "Escape: leave the exercise\nF: show or hide the frame rate",
                 "Échap : quitter l'exercice\nF : afficher ou cacher la fréquence d'images");
-            Shortcut(pages, "Page2", "Keypad + / -: platform up / down (manual control)\nKeypad /: surge forward",
+            Ui.Translated("Page2", pages, "Keypad + / -: platform up / down (manual control)\nKeypad /: surge forward",
                 "Pavé + / - : plateforme en haut / en bas (contrôle manuel)\nPavé / : translation en avant");
 
             Ui.Button("QuitButton", canvas.transform, "Quit", menu.QuitButton);
-        }
-
-        static void Shortcut(Transform pages, string name, string english, string french)
-        {
-            Text text = Ui.Text(name, pages, english);
-            var translate = text.gameObject.AddComponent<TranslateText>();
-            translate.EnglishText = english;
-            translate.FrenchText = french;
         }
 
         /// <summary>The MCT's patient form: height and age checked as integers, the debug auto-validation, and the start button.</summary>

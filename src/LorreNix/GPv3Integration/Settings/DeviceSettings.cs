@@ -239,7 +239,7 @@ namespace LorreNix.GPv3Integration.Settings
         public override string ToString()
         {
             return
-                $" - ForcePlateDevice: {devices.GetSteeringWheelDevice().ToString()}\n" +
+                $" - SteeringWheelDevice: {devices.GetSteeringWheelDevice().ToString()}\n" +
                 $" - ForcePlateDevice: {devices.GetForcePlateDevice().ToString()}\n" +
                 $" - DynamicPlatformDevice: {devices.GetDynamicPlatformDevice().ToString()}";
         }

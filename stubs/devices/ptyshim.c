@@ -1,0 +1,82 @@
+/*
+ * Stand-in for a virtual serial cable's driver and Windows' TCP connect, loaded with LD_PRELOAD
+ * into the program: the modem-control ioctls (DTR, RTS, modem status) that a pseudo-terminal
+ * refuses succeed, as on a serial cable; a wait for a serial port's data keeps its read timeout
+ * when a signal interrupts it (Mono's collector signals its threads often, and Mono waits again for
+ * the whole timeout, so a silent device was never timed out; a serial driver's timeout is not
+ * affected by signals); a connect to 127.0.0.1 that is refused is tried again for
+ * up to three seconds, as Windows' TCP stack retries a refused SYN (a server just started is
+ * listening by then).
+ */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <netinet/in.h>
+#include <poll.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+#include <sys/socket.h>
+#include <time.h>
+#include <unistd.h>
+
+int ioctl(int fd, unsigned long request, ...)
+{
+    static int (*real_ioctl)(int, unsigned long, ...);
+    if (!real_ioctl) real_ioctl = dlsym(RTLD_NEXT, "ioctl");
+    va_list args;
+    va_start(args, request);
+    void *arg = va_arg(args, void *);
+    va_end(args);
+    int result = real_ioctl(fd, request, arg);
+    if (result == -1 && (errno == ENOTTY || errno == EINVAL)
+        && (request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC))
+    {
+        if (request == TIOCMGET && arg) *(int *)arg = 0;
+        errno = 0;
+        return 0;
+    }
+    return result;
+}
+
+int connect(int fd, const struct sockaddr *address, socklen_t length)
+{
+    static int (*real_connect)(int, const struct sockaddr *, socklen_t);
+    if (!real_connect) real_connect = dlsym(RTLD_NEXT, "connect");
+    int result = real_connect(fd, address, length);
+    const struct sockaddr_in *inet = (const struct sockaddr_in *)address;
+    if (address->sa_family != AF_INET || inet->sin_addr.s_addr != htonl(INADDR_LOOPBACK)) return result;
+    struct timespec pause = { 0, 20 * 1000 * 1000 };
+    for (int attempt = 0; attempt < 150 && result == -1 && errno == ECONNREFUSED; attempt++)
+    {
+        nanosleep(&pause, 0);
+        result = real_connect(fd, address, length);
+    }
+    return result;
+}
+
+static long long now_ms(void)
+{
+    struct timespec t;
+    clock_gettime(CLOCK_MONOTONIC, &t);
+    return t.tv_sec * 1000LL + t.tv_nsec / 1000000;
+}
+
+int poll(struct pollfd *fds, nfds_t count, int timeout)
+{
+    static int (*real_poll)(struct pollfd *, nfds_t, int);
+    if (!real_poll) real_poll = dlsym(RTLD_NEXT, "poll");
+    if (count != 1 || timeout <= 0 || !isatty(fds[0].fd)) return real_poll(fds, count, timeout);
+    long long deadline = now_ms() + timeout;
+    int result;
+    while ((result = real_poll(fds, count, timeout)) == -1 && errno == EINTR)
+    {
+        long long left = deadline - now_ms();
+        if (left <= 0)
+        {
+            fds[0].revents = 0;
+            return 0;
+        }
+        timeout = (int)left;
+    }
+    return result;
+}
