@@ -12,9 +12,9 @@ using UnityEngine.UI;
 namespace Player
 {
     /// <summary>
-    /// The person's input and screen: one command per line (click, type, toggle, key, wait, show,
-    /// quit), one per frame. A path is GameObject names joined by '/'. The end of the input
-    /// quits the application.
+    /// The person's input and screen: one command per line (click, type, toggle, set, drag, key,
+    /// screen, pose, wait, show, quit), one per frame. A path is GameObject names joined by '/'. The
+    /// end of the input quits the application.
     /// </summary>
     public sealed class Commands
     {
@@ -22,6 +22,7 @@ namespace Player
         readonly TextWriter _screen;
         float _waitUntil;
         bool _quitAsked;
+        Action _nextFrame;
 
         public Commands(TextReader input, TextWriter screen)
         {
@@ -46,6 +47,13 @@ namespace Player
 
         public void RunPending()
         {
+            if (_nextFrame != null)
+            {
+                Action action = _nextFrame;
+                _nextFrame = null;
+                action();
+                return;
+            }
             string line;
             if (Time.realtimeSinceStartup >= _waitUntil && _lines.TryTake(out line))
                 Run(line);
@@ -68,7 +76,11 @@ namespace Player
                     case "click": Click(Find(argument)); break;
                     case "type": Type(argument); break;
                     case "toggle": Toggle(argument); break;
+                    case "set": Set(argument); break;
+                    case "drag": Drag(argument); break;
                     case "key": Key(argument); break;
+                    case "screen": Screen(argument); break;
+                    case "pose": Pose(argument); break;
                     case "wait": _waitUntil = Time.realtimeSinceStartup + float.Parse(argument, CultureInfo.InvariantCulture); break;
                     case "show": Show(argument); break;
                     case "quit": Application.Quit(); break;
@@ -133,11 +145,50 @@ namespace Player
             if (toggle.IsActive() && toggle.IsInteractable()) toggle.isOn = parts[1] == "on";
         }
 
+        static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+        /// <summary>Moves a slider to a value, as dragging its handle does.</summary>
+        static void Set(string argument)
+        {
+            string[] parts = argument.Split(' ');
+            Slider slider = Find(parts[0]).GetComponent<Slider>();
+            if (slider.IsActive() && slider.IsInteractable()) slider.value = Number(parts[1]);
+        }
+
+        /// <summary>Presses the pointer on the object, moves it by (dx, dy) pixels, and releases it on the next frame.</summary>
+        void Drag(string argument)
+        {
+            string[] parts = argument.Split(' ');
+            GameObject target = Find(parts[0]);
+            var data = new PointerEventData();
+            Engine.MousePosition = target.transform.position;
+            Handler<IPointerDownHandler>(target)?.OnPointerDown(data);
+            Engine.MousePosition += new Vector3(Number(parts[1]), Number(parts[2]));
+            _nextFrame = () => Handler<IPointerUpHandler>(target)?.OnPointerUp(data);
+        }
+
+        /// <summary>The window's size in pixels.</summary>
+        static void Screen(string argument)
+        {
+            string[] parts = argument.Split(' ');
+            Engine.ScreenWidth = int.Parse(parts[0]);
+            Engine.ScreenHeight = int.Parse(parts[1]);
+        }
+
+        /// <summary>Places an object: its local position (x y z) and its local rotation (Euler angles x y z, in degrees).</summary>
+        static void Pose(string argument)
+        {
+            string[] parts = argument.Split(' ');
+            Transform target = Find(parts[0]).transform;
+            target.localPosition = new Vector3(Number(parts[1]), Number(parts[2]), Number(parts[3]));
+            target.localEulerAngles = new Vector3(Number(parts[4]), Number(parts[5]), Number(parts[6]));
+        }
+
         static void Key(string argument)
         {
             string[] parts = argument.Split(' ');
             KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[0], true);
-            Engine.PressKey(key, parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
+            Engine.PressKey(key, parts.Length > 1 ? Number(parts[1]) : 0f);
         }
 
         void Show(string path)
@@ -148,10 +199,14 @@ namespace Player
             _screen.Write(screen.ToString());
         }
 
-        /// <summary>The lines of an active object and its children; an object with nothing to show and no child to show is left out.</summary>
+        /// <summary>
+        /// The lines of an active object and its children; an object faded out (alpha 0), or with nothing
+        /// to show and no child to show, is left out.
+        /// </summary>
         static string Describe(GameObject go, int depth)
         {
-            if (!go.activeInHierarchy) return "";
+            CanvasRenderer renderer = go.GetComponent<CanvasRenderer>();
+            if (!go.activeInHierarchy || renderer != null && renderer.GetAlpha() == 0f) return "";
             var children = new StringBuilder();
             foreach (Transform child in go.transform)
                 children.Append(Describe(child.gameObject, depth + 1));
@@ -167,6 +222,10 @@ namespace Player
             RectTransform rect = go.transform as RectTransform;
             if (rect != null && rect.anchorMin == rect.anchorMax)
                 line.Append(" @").Append(rect.anchorMin.ToString("0.00"));
+            if (rect != null && rect.anchoredPosition != Vector2.zero)
+                line.Append(" +").Append(rect.anchoredPosition.ToString("0"));
+            if (rect != null && rect.anchorMin == rect.anchorMax)
+                line.Append(' ').Append(rect.rect.width.ToString("0", CultureInfo.InvariantCulture)).Append('x').Append(rect.rect.height.ToString("0", CultureInfo.InvariantCulture));
             Selectable selectable = go.GetComponent<Selectable>();
             if (selectable != null && !selectable.interactable) line.Append(" (disabled)");
             if (line.Length == 0 && children.Length == 0) return "";

@@ -13,8 +13,12 @@ namespace Player
             var camera = new GameObject("Main Camera").AddComponent<Camera>();
             camera.tag = "MainCamera";
             camera.transform.localPosition = new Vector3(0, 1.7f, 0);
+            // An object standing on the platform: its tilt and height, relative to where it starts, move the platform.
+            new GameObject("Platform").AddComponent<TransformToMotionMovements>();
             GameObject canvas = Ui.Canvas("Exercise");
             BuildPlatformPanel(canvas.transform);
+            BuildMct(canvas.transform);
+            BuildAnalysis();
         }
 
         /// <summary>

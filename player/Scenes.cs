@@ -36,11 +36,15 @@ namespace Player
             new GameObject("Variables").AddComponent<Variables>();
 
             GameObject canvas = Ui.Canvas("Menu");
+            // The header: the logo square on the left, the texts in the rest.
             GameObject header = Ui.Node("Header", canvas.transform);
             Image logo = Ui.Add<Image>("Logo", header.transform);
-            Text name = Ui.Text("SoftwareName", header.transform, "");
-            Text version = Ui.Text("SoftwareVersion", header.transform, "");
-            Text udi = Ui.Text("ProductUID", header.transform, "");
+            GameObject texts = Ui.Node("Texts", header.transform);
+            Text name = Ui.Text("SoftwareName", texts.transform, "");
+            Text version = Ui.Text("SoftwareVersion", texts.transform, "");
+            Text udi = Ui.Text("ProductUID", texts.transform, "");
+            ((RectTransform)header.transform).anchorMin = new Vector2(0, 0.85f);
+            header.AddComponent<AspectRatioFitterAlignLayout>().Set("_leftRect", logo.rectTransform).Set("_rightRect", (RectTransform)texts.transform);
             // The tab bar finds its panels as its parent's third child.
             GameObject tabs = Ui.Node("Tabs", canvas.transform, typeof(UI_LeftPanel));
             GameObject panels = Ui.Node("Panels", canvas.transform);
@@ -59,6 +63,11 @@ namespace Player
             GameObject shortcutsTemplate = Engine.CreatePrefab(() =>
             {
                 GameObject panel = Ui.Node("PanelShortcuts", null);
+                // A window that the person can drag around.
+                var window = (RectTransform)panel.transform;
+                window.anchorMin = window.anchorMax = new Vector2(0.5f, 0.5f);
+                window.sizeDelta = new Vector2(600, 300);
+                panel.AddComponent<Draggable>();
                 var carousel = panel.AddComponent<UI_Raccourcis>();
                 carousel.content = Ui.Node("Pages", panel.transform);
                 carousel.leftArrow = Ui.Button("LeftArrow", panel.transform, "<", carousel.Previous).gameObject;
@@ -82,14 +91,21 @@ namespace Player
             // The menus the scene declares, made through the menu's own calls.
             menu.AddNewMenu("MCT");
             menu.AddNewShortcuts("Shortcuts");
+            menu.AddNewMenu("Files");
             BuildPatientForm(panels.transform.Find("Panel_MCT"), menu);
+            BuildFilesPanel(panels.transform.Find("Panel_Files"));
             Transform pages = panels.transform.Find("Panel_Shortcuts/Pages");
             Ui.Translated("Page1", pages, "Escape: leave the exercise\nF: show or hide the frame rate",
                 "Échap : quitter l'exercice\nF : afficher ou cacher la fréquence d'images");
             Ui.Translated("Page2", pages, "Keypad + / -: platform up / down (manual control)\nKeypad /: surge forward",
                 "Pavé + / - : plateforme en haut / en bas (contrôle manuel)\nPavé / : translation en avant");
 
-            Ui.Button("QuitButton", canvas.transform, "Quit", menu.QuitButton);
+            // The quit button: its icon and label centred side by side.
+            Button quit = Ui.Button("QuitButton", canvas.transform, "Quit", menu.QuitButton);
+            var quitRect = (RectTransform)quit.transform;
+            quitRect.anchorMin = quitRect.anchorMax = new Vector2(1, 0);
+            quitRect.sizeDelta = new Vector2(300, 60);
+            quit.gameObject.AddComponent<IconButtonLayout>().Set("_image", Ui.Add<Image>("Icon", quit.transform)).Set("_text", quit.GetComponentInChildren<Text>());
         }
 
         /// <summary>The MCT's patient form: height and age checked as integers, the debug auto-validation, and the start button.</summary>
@@ -97,14 +113,28 @@ namespace Player
         {
             var gui = panel.gameObject.AddComponent<GUIBehaviour>();
             Ui.Text("HeightLabel", panel, "Height (cm)");
-            Ui.Input("Height", panel, gui.OnPatientHeightChanged, typeof(InputFieldIntegerChecker))
-                .GetComponent<InputFieldIntegerChecker>().Set("_min", 100).Set("_max", 230);
+            InputField height = Ui.Input("Height", panel, gui.OnPatientHeightChanged, typeof(InputFieldIntegerChecker));
+            height.GetComponent<InputFieldIntegerChecker>().Set("_min", 100).Set("_max", 230);
             Ui.Text("AgeLabel", panel, "Age (years)");
-            Ui.Input("Age", panel, gui.OnPatientAgeChanged, typeof(InputFieldIntegerChecker))
-                .GetComponent<InputFieldIntegerChecker>().Set("_min", 18).Set("_max", 110);
+            InputField age = Ui.Input("Age", panel, gui.OnPatientAgeChanged, typeof(InputFieldIntegerChecker));
+            age.GetComponent<InputFieldIntegerChecker>().Set("_min", 18).Set("_max", 110);
             Ui.Toggle("Autovalidation", panel, "Auto-validation (debug)", gui.OnAutovalidationChanged);
             Button start = Ui.Button("StartButton", panel, "Start", () => menu.StartButton(SceneManagerLast()));
             panel.gameObject.AddComponent<CheckerManager>().Set("_selectableElements", new List<Selectable> { start });
+
+            // The launcher exchange: the MCT module's patient parameters are these two fields. Opening
+            // the MCT tab imports the launcher's values, an edited field is written back to Input.json.
+            var handler = panel.gameObject.AddComponent<CommunicationManagerHandler>();
+            var module = new CommunicationModule("Motor Control Test");
+            foreach (var field in new[] { (height, "Taille du patient", "Patient height"), (age, "Âge du patient", "Patient age") })
+            {
+                var parameter = new CommunicationParameter(new DictionaryStringString { { "French", field.Item2 }, { "English", field.Item3 } },
+                    uiComponents: new List<UnityEngine.Object> { field.Item1 }, suffix: field.Item1 == height ? "cm" : "");
+                module.Parameters[parameter.Id] = parameter;
+                field.Item1.onEndEdit.AddPersistentListener(new UnityEngine.Events.UnityAction<string>(_ => handler.RefreshInputFile()));
+            }
+            handler.CommunicationModules = new List<CommunicationModule> { module };
+            menu.content_button.Find("Button_MCT").GetComponent<Button>().onClick.AddPersistentListener(new UnityEngine.Events.UnityAction(handler.ImportInputValuesToModule));
         }
 
         static int SceneManagerLast() => UnityEngine.SceneManagement.SceneManager.sceneCountInBuildSettings - 1;

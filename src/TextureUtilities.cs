@@ -71,8 +71,8 @@ public static class TextureUtilities
             }
         }
 
-        var croppedWidth = lastNonWhitePixelX - firstNonWhitePixelX;
-        var croppedHeight = lastNonWhitePixelY - firstNonWhitePixelY;
+        var croppedWidth = lastNonWhitePixelX - firstNonWhitePixelX + 1;
+        var croppedHeight = lastNonWhitePixelY - firstNonWhitePixelY + 1;
         var croppedPixels = that.GetPixels(firstNonWhitePixelX,
                                            firstNonWhitePixelY,
                                            croppedWidth,

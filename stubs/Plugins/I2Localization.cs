@@ -1,6 +1,6 @@
 /*
  * Stand-in for I2 Localization (I2.Loc): the current language, term translations and the
- * language-change event. Terms come from the plain table Data/I2Languages.csv beside the player
+ * language-change event. Terms come from the plain table Data/Resources/I2Languages.csv beside the player
  * (a header "Key;English;French", then one term per line), the form I2 imports and exports.
  */
 using System;
@@ -49,7 +49,7 @@ namespace I2.Loc
             {
                 if (_terms != null) return _terms;
                 _terms = new Dictionary<string, Dictionary<string, string>>();
-                string path = Application.dataPath + "/I2Languages.csv";
+                string path = Application.dataPath + "/Resources/I2Languages.csv";
                 if (!File.Exists(path)) return _terms;
                 string[] lines = File.ReadAllLines(path);
                 string[] languages = lines.Length > 0 ? lines[0].Split(';') : new string[0];

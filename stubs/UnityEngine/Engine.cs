@@ -318,6 +318,7 @@ namespace UnityEngine
                 if (b._started && b.isActiveAndEnabled && !b._destroyed)
                     Send(b, "Update");
             RunRoutines(false);
+            Camera.RenderAll();
             _inEndOfFrame = true;
             RunRoutines(true);
             _inEndOfFrame = false;

@@ -1,7 +1,8 @@
 /*
  * Stand-in for Unity's textures, cameras and renderers. Textures hold real pixels (row 0 at the
  * bottom, as in Unity); PNG and JPEG encoding hand on to System.Drawing. There is no renderer:
- * cameras draw nothing and a RenderTexture stays blank (transparent) at its size.
+ * a camera draws nothing; each frame an enabled camera clears its target texture to its background
+ * colour, as its clear does before drawing, and a RenderTexture is otherwise blank (transparent).
  */
 using System;
 using System.Drawing.Imaging;
@@ -167,10 +168,25 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
-    /// <summary>A camera of the scene; nothing is rendered, its target texture stays as it is.</summary>
+    /// <summary>A camera of the scene: it clears its target texture to its background colour and draws nothing.</summary>
     public sealed class Camera : Behaviour
     {
         public RenderTexture targetTexture { get; set; }
+
+        /// <summary>Unity's default clear colour.</summary>
+        public Color backgroundColor { get; set; } = new Color(0.192156866f, 0.3019608f, 0.4745098f, 0f);
+
+        /// <summary>The cameras' part of a frame: each enabled camera with a target clears it.</summary>
+        internal static void RenderAll()
+        {
+            foreach (Object o in Engine.FindObjects(typeof(Camera)))
+            {
+                Camera camera = (Camera)o;
+                if (!camera.enabled || camera.targetTexture == null) continue;
+                Color[] pixels = camera.targetTexture._pixels;
+                for (int i = 0; i < pixels.Length; i++) pixels[i] = camera.backgroundColor;
+            }
+        }
 
         public static Camera main
         {

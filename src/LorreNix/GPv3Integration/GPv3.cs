@@ -81,6 +81,7 @@ namespace LorreNix.GPv3Integration
 
         public static string GetName(string key)
         {
+            Initialize();
             string displayname = null;
             if (ExistsAsParameter(key))
             {
@@ -112,6 +113,7 @@ namespace LorreNix.GPv3Integration
 
         public static Units GetUnit(string key)
         {
+            Initialize();
             if (ExistsAsParameter(key))
             {
                 return s_parameters[key].GetUnit();

@@ -59,7 +59,7 @@ namespace LorreNix.Parameters
         {
             File.WriteAllText(path, JsonConvert.SerializeObject(settings, Formatting.Indented));
             if (DebugMode)
-                Debug.Log("[CommunicationManager] " + Path.GetFileName(path) + " written, " + settings.Settings.SessionParametersManager.ParameterManager.Parameters.Count + " parameters");
+                Debug.Log("[CommunicationManager] " + Path.GetFileName(path) + " written, " + (settings?.Settings.SessionParametersManager.ParameterManager.Parameters.Count ?? 0) + " parameters");
         }
     }
 }

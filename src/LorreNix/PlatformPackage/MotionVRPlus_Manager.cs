@@ -75,7 +75,7 @@ namespace LorreNix.PlatformPackage
 
         public static SurgeData GetSentData()
         {
-            return PersistentSingleton<MotionVRPlus_Manager>.Instance == null
+            return PersistentSingleton<MotionVRPlus_Manager>.Instance == null || Instance._sentData == null
                 ? new SurgeData(0f, 1f)
                 : PersistentSingleton<MotionVRPlus_Manager>.Instance._sentData;
         }
