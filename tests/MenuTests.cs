@@ -20,9 +20,9 @@ namespace Tests
 
             Load(Player.Scenes.Menu);
 
-            Assert.Equal("Plateforme d'équilibre", Find<Text>("Menu/Header/SoftwareName").text);
-            Assert.Equal("Version 1.0.0", Find<Text>("Menu/Header/SoftwareVersion").text);
-            Assert.Equal("IUD : 0000000000001 - v1.0.0", Find<Text>("Menu/Header/ProductUID").text);
+            Assert.Equal("Plateforme d'équilibre", Find<Text>("Menu/Header/Texts/SoftwareName").text);
+            Assert.Equal("Version 1.0.0", Find<Text>("Menu/Header/Texts/SoftwareVersion").text);
+            Assert.Equal("IUD : 0000000000001 - v1.0.0", Find<Text>("Menu/Header/Texts/ProductUID").text);
         }
 
         [Fact]
