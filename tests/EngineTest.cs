@@ -15,20 +15,28 @@ namespace Tests
     public abstract class EngineTest : IDisposable
     {
         protected readonly string Folder;
+        readonly StringWriter _log = new StringWriter();
+        readonly TextWriter _console = System.Console.Out;
+        readonly string _directory = Environment.CurrentDirectory;
 
         protected EngineTest()
         {
+            System.Console.SetOut(TextWriter.Synchronized(_log));
             Folder = Path.Combine(Path.GetTempPath(), "enginetest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder + "/Data");
             Environment.SetEnvironmentVariable("HOME", Folder);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder + "/.config");
             Engine.Reset();
             Engine.DataPath = Folder + "/Data";
+            Environment.CurrentDirectory = Folder;
             LocalSettings.Singleton = null;
             CommonSettings.Singleton = null;
             DeviceSettings.Singleton = null;
             I2.Loc.LocalizationManager.CurrentLanguage = "English";
         }
+
+        /// <summary>What the program logged so far.</summary>
+        protected string Log => _log.ToString();
 
         /// <summary>The folder of the settings files (devices.settings, local.settings).</summary>
         protected string LocalFolder => Folder + "/.config/Solvira/SolviraGPv3";
@@ -39,6 +47,21 @@ namespace Tests
             Player.Scenes.Register();
             Engine.LoadScene(scene);
             Engine.Step();
+        }
+
+        /// <summary>Loads the exercise scene as the player reaches it: the menu first (it holds Variables).</summary>
+        protected void LoadExercise()
+        {
+            Load(Player.Scenes.Menu);
+            Engine.LoadScene(Player.Scenes.Exercise);
+            Engine.Step();
+        }
+
+        /// <summary>Asks the application to quit and runs frames until the quit goes through.</summary>
+        protected void Quit(float seconds = 20)
+        {
+            Application.Quit();
+            Assert.True(RunUntil(() => Engine.HasQuit, seconds), "the application did not quit");
         }
 
         /// <summary>Runs frames (about 60 a second) until the condition holds or the time runs out.</summary>
@@ -64,6 +87,8 @@ namespace Tests
         public virtual void Dispose()
         {
             Engine.Reset();
+            System.Console.SetOut(_console);
+            Environment.CurrentDirectory = _directory;
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }

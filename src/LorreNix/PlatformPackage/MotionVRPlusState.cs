@@ -269,7 +269,7 @@ namespace LorreNix.PlatformPackage
         {
             if (_result == null)
             {
-                if (MotionVRPlus_Manager.CurrentSurgeDevice.GetSCN6().FailureHappened)
+                if (MotionVRPlus_Manager.CurrentSurgeDevice.GetSCN6()?.FailureHappened ?? true)
                 {
                     return new StateMachine.Quit((int)Result.Timeout);
                 }
