@@ -33,6 +33,12 @@ namespace Tests
             return device;
         }
 
+        /// <summary>A symbolic link, removed with the stand-ins.</summary>
+        public static void Link(string target, string link)
+        {
+            Process.Start("ln", "-sfn " + target + " '" + link + "'").WaitForExit();
+        }
+
         /// <summary>The two plates, streaming the load profile given as text (see stubs/devices/Plates.cs).</summary>
         public void Plates(string profile)
         {

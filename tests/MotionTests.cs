@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using LorreNix.GPv3Integration.Settings;
+using LorreNix.PlatformPackage;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The motion platforms in the exercise scene, against their stand-ins.</summary>
+    public class MotionTests : EngineTest
+    {
+        static readonly Player.Commands Person = new Player.Commands(new StringReader(""), TextWriter.Null);
+
+        /// <summary>Collects the 14-byte frames that arrive on the MotionVR port's device end.</summary>
+        sealed class FrameSink
+        {
+            readonly List<string> _frames = new List<string>();
+
+            public FrameSink(string port)
+            {
+                var input = new FileStream(port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+                new Thread(() =>
+                {
+                    var frame = new byte[14];
+                    try
+                    {
+                        while (true)
+                        {
+                            if (input.ReadByte() != 0xAA) continue;
+                            frame[0] = 0xAA;
+                            for (int i = 1; i < 14; i++) frame[i] = (byte)input.ReadByte();
+                            lock (_frames) _frames.Add(BitConverter.ToString(frame).Replace('-', ' '));
+                        }
+                    }
+                    catch (IOException) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            public bool Received(string frame)
+            {
+                lock (_frames) return _frames.Contains(frame);
+            }
+
+            public string Last
+            {
+                get { lock (_frames) return _frames.LastOrDefault(); }
+            }
+        }
+
+        /// <summary>The COM8 port of the MotionVR, as the program opens it (\\.\COM8 in its working folder).</summary>
+        FrameSink MotionVRPort(StandIns devices)
+        {
+            var sink = new FrameSink(devices.Port("COM8"));
+            StandIns.Link("/dev/ttyUSB_tCOM8", Folder + "/\\\\.\\COM8");
+            return sink;
+        }
+
+        [Fact]
+        public void MotionVRIsInitialisedThenTiltingThePlatformObjectSendsThePitchRollAndHeaveFrames()
+        {
+            using (var devices = new StandIns(Folder))
+            {
+                FrameSink sink = MotionVRPort(devices);
+                LoadExercise();
+                Assert.True(RunUntil(() => MotionVR.IsReady(), 15), "MotionVR is not running");
+                Assert.True(sink.Received("AA 01 04 05 1F 00 00 00 00 00 0B 96 55 00"), "speed 0.02 at initialization");
+                Assert.True(sink.Received("AA 02 9F FF 9F FF 9F FF 9F FF A9 26 55 00"), "neutral at initialization");
+                Assert.True(sink.Received("AA 01 04 FF FF 00 00 00 00 00 5C 78 55 00"), "speed 1 once initialized");
+                MotionVR_Manager.FactorGlobal = 1f;
+
+                Person.Run("pose Platform 0 0 0 12 0 0");
+                Assert.True(RunUntil(() => sink.Last == "AA 02 40 00 40 00 FB FF FB FF 8C A5 55 00", 3), "pitch 1: " + sink.Last);
+                Person.Run("pose Platform 0 0 0 0 0 -6");
+                Assert.True(RunUntil(() => sink.Last == "AA 02 70 87 CF 77 CF 77 70 87 5F AB 55 00", 3), "roll 0.5: " + sink.Last);
+                Person.Run("pose Platform 0 0.075 0 0 0 0");
+                Assert.True(RunUntil(() => sink.Last == "AA 02 FB FF FB FF FB FF FB FF 26 87 55 00", 3), "heave 1: " + sink.Last);
+            }
+        }
+
+        [Fact]
+        public void FactorsApplyByDirectionAndALowCeilingCapsTheHeave()
+        {
+            Directory.CreateDirectory(LocalFolder);
+            DeviceSettings.Singleton.room.ceilingHeight = 2.2f;
+            using (var devices = new StandIns(Folder))
+            {
+                FrameSink sink = MotionVRPort(devices);
+                LoadExercise();
+                MotionVR_Manager.FactorRear = 0.5f;
+                MotionVR_Manager.FactorFront = 1f;
+                MotionVR_Manager.FactorLeft = 0.2f;
+                MotionVR_Manager.FactorRight = 0.4f;
+                MotionVR_Manager.FactorTop = 1f;
+                LogicalModifiers applied = MotionVR_Manager.CurrentDynamicPlatformDevice.ApplyFactors(new LogicalModifiers(-1f, 1f, 0.5f));
+                Assert.Equal(new Vector3(-0.5f, 0.4f, 0.5f), applied.ToVector3());
+                applied = MotionVR_Manager.CurrentDynamicPlatformDevice.ApplyFactors(new LogicalModifiers(1f, -1f, 0f));
+                Assert.Equal(new Vector3(1f, -0.2f, 0f), applied.ToVector3());
+
+                Assert.True(RunUntil(() => MotionVR.IsReady(), 15), "MotionVR is not running");
+                // A 2.2 m ceiling leaves a third of the heave: 0.125 + 0.075 / 3 m on every cylinder.
+                Person.Run("pose Platform 0 0.075 0 0 0 0");
+                Assert.True(RunUntil(() => sink.Last != null && sink.Last.StartsWith("AA 02 BF FF BF FF BF FF BF FF"), 3), "capped heave: " + sink.Last);
+            }
+        }
+
+        [Fact]
+        public void MotionVRPlusReachesTheSCN6ServerAndMovesTheSurge()
+        {
+            string server = Folder + "/Data/StreamingAssets/PlatformsPackage/Devices/SCN6/bin";
+            Directory.CreateDirectory(server);
+            File.Copy(StandIns.Repository + "/stubs/devices/SCN6/bin/Debug/net48/SCN6_server.exe", server + "/SCN6_server.exe");
+            Environment.SetEnvironmentVariable("PATH", StandIns.Repository + "/stubs/devices:" + Environment.GetEnvironmentVariable("PATH"));
+            using (var devices = new StandIns(Folder))
+            {
+                devices.Port("COM9");
+                LoadExercise();
+                Assert.True(RunUntil(() => MotionVRPlus.IsReady(), 20), "MotionVR+ is not running");
+
+                MotionVRPlus.SendRealSurgePositionAndSpeed(0.035f, 0.1f);
+                Assert.True(RunUntil(() => ServerLog().Contains("MOVE_SCN6 -3500"), 5), ServerLog());
+                string log = ServerLog();
+                Assert.True(log.IndexOf("SET_SPEED_SCN6 3750") < log.IndexOf("MOVE_SCN6 -3500"));
+                Assert.True(RunUntil(() => Mathf.Abs(MotionVRPlus.GetRealData().Surge - 0.035f) < 1e-4f, 2), "surge sent " + MotionVRPlus.GetRealData().Surge);
+                Assert.Equal(0.1f, MotionVRPlus.GetRealData().Speed, 4);
+
+                MotionVRPlus.StopMoving();
+                Assert.True(RunUntil(() => ServerLog().Contains("STOP_MOVE_SCN6"), 5));
+
+                Quit(30);
+                log = ServerLog();
+                Assert.True(log.IndexOf("SET_SPEED_SCN6 250") < log.IndexOf("MOVE_BLOCKING_SCN6 -3500") && log.IndexOf("MOVE_BLOCKING_SCN6 -3500") < log.IndexOf("CLOSE_SERVER"), log);
+            }
+        }
+
+        string ServerLog()
+        {
+            string path = Folder + "/scn6_server.log";
+            if (!File.Exists(path)) return "";
+            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
+        }
+
+        [Fact]
+        public void MotionSystemTakesControlFromForceSeatPMAndSendsTheTopTablePosition()
+        {
+            Directory.CreateDirectory(LocalFolder);
+            DeviceSettings.Singleton.devices.dynamicPlatform = "motionsystem";
+            using (var devices = new StandIns(Folder))
+            {
+                File.Copy("/bin/sleep", Folder + "/ForceSeatPM");
+                devices.Start(Folder + "/ForceSeatPM", "infinity");
+                LoadExercise();
+                Assert.True(RunUntil(() => MotionVR.IsReady(), 10), "the MotionSystem is not running");
+
+                Person.Run("pose Platform 0 0 0 12 0 0");
+                // The default factor 0.25 of pitch 1: 0.25 x 32767.
+                Assert.True(RunUntil(() => Log.Contains("[ForceSeatMI] top table pitch 8192 roll 0 heave 0"), 3));
+                Assert.Equal(0.25f, MotionVR.GetModifiers().Pitch, 3);
+
+                Quit();
+                Assert.Contains("[ForceSeatMI] motion control ended", Log);
+            }
+        }
+    }
+}
