@@ -84,6 +84,14 @@ namespace Tests
 
         protected static T Find<T>(string path) where T : Component => Player.Commands.Find(path).GetComponent<T>();
 
+        /// <summary>One of the person's commands, as the player runs it; a command that fails fails the test.</summary>
+        protected void Person(string command)
+        {
+            var screen = new StringWriter();
+            new Player.Commands(new StringReader(""), screen).Run(command);
+            Assert.DoesNotContain("Command failed", screen.ToString());
+        }
+
         public virtual void Dispose()
         {
             Engine.Reset();

@@ -41,7 +41,7 @@ namespace Tests
                 LoadExercise();
                 Assert.True(RunUntil(() => Near(StaticVR_Manager.GetWeight(), 140f, 0.5f), 15));
 
-                new Player.Commands(new StringReader(""), TextWriter.Null).Run("click Exercise/Panel/MainPanel/StaticVRBlock/StaticVRFeedback/TareButton");
+                Person("click Exercise/Panel/MainPanel/StaticVRBlock/StaticVRFeedback/TareButton");
 
                 Assert.True(RunUntil(() => Near(StaticVR_Manager.GetWeight(), 0f, 0.5f), 5), "weight after tare " + StaticVR_Manager.GetWeight());
                 Assert.Equal(40f, DeviceSettings.Singleton.KFORCE.leftBaseline.frontRight);

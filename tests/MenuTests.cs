@@ -29,20 +29,19 @@ namespace Tests
         public void StartIsEnabledOnlyWhenHeightAndAgeAreValidAndTheyReachVariables()
         {
             Load(Player.Scenes.Menu);
-            var commands = new Player.Commands(new StringReader(""), TextWriter.Null);
             Button start = Find<Button>("Menu/Panels/Panel_MCT/StartButton");
             Assert.False(start.interactable);
 
-            commands.Run("type Menu/Panels/Panel_MCT/Height 999");
-            commands.Run("type Menu/Panels/Panel_MCT/Age 65");
+            Person("type Menu/Panels/Panel_MCT/Height 999");
+            Person("type Menu/Panels/Panel_MCT/Age 65");
             Assert.False(start.interactable);
 
-            commands.Run("type Menu/Panels/Panel_MCT/Height 182");
+            Person("type Menu/Panels/Panel_MCT/Height 182");
             Assert.True(start.interactable);
             Assert.Equal(182f, Variables.Instance.PatientHeight);
             Assert.Equal(AgeRange.From60To69, Variables.Instance.AgeRange);
 
-            commands.Run("type Menu/Panels/Panel_MCT/Age ");
+            Person("type Menu/Panels/Panel_MCT/Age ");
             Assert.False(start.interactable);
         }
 

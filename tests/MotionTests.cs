@@ -13,8 +13,6 @@ namespace Tests
     /// <summary>The motion platforms in the exercise scene, against their stand-ins.</summary>
     public class MotionTests : EngineTest
     {
-        static readonly Player.Commands Person = new Player.Commands(new StringReader(""), TextWriter.Null);
-
         /// <summary>Collects the 14-byte frames that arrive on the MotionVR port's device end.</summary>
         sealed class FrameSink
         {
@@ -72,11 +70,11 @@ namespace Tests
                 Assert.True(sink.Received("AA 01 04 FF FF 00 00 00 00 00 5C 78 55 00"), "speed 1 once initialized");
                 MotionVR_Manager.FactorGlobal = 1f;
 
-                Person.Run("pose Platform 0 0 0 12 0 0");
+                Person("pose Platform 0 0 0 12 0 0");
                 Assert.True(RunUntil(() => sink.Last == "AA 02 40 00 40 00 FB FF FB FF 8C A5 55 00", 3), "pitch 1: " + sink.Last);
-                Person.Run("pose Platform 0 0 0 0 0 -6");
+                Person("pose Platform 0 0 0 0 0 -6");
                 Assert.True(RunUntil(() => sink.Last == "AA 02 70 87 CF 77 CF 77 70 87 5F AB 55 00", 3), "roll 0.5: " + sink.Last);
-                Person.Run("pose Platform 0 0.075 0 0 0 0");
+                Person("pose Platform 0 0.075 0 0 0 0");
                 Assert.True(RunUntil(() => sink.Last == "AA 02 FB FF FB FF FB FF FB FF 26 87 55 00", 3), "heave 1: " + sink.Last);
             }
         }
@@ -102,7 +100,7 @@ namespace Tests
 
                 Assert.True(RunUntil(() => MotionVR.IsReady(), 15), "MotionVR is not running");
                 // A 2.2 m ceiling leaves a third of the heave: 0.125 + 0.075 / 3 m on every cylinder.
-                Person.Run("pose Platform 0 0.075 0 0 0 0");
+                Person("pose Platform 0 0.075 0 0 0 0");
                 Assert.True(RunUntil(() => sink.Last != null && sink.Last.StartsWith("AA 02 BF FF BF FF BF FF BF FF"), 3), "capped heave: " + sink.Last);
             }
         }
@@ -156,7 +154,7 @@ namespace Tests
                 LoadExercise();
                 Assert.True(RunUntil(() => MotionVR.IsReady(), 10), "the MotionSystem is not running");
 
-                Person.Run("pose Platform 0 0 0 12 0 0");
+                Person("pose Platform 0 0 0 12 0 0");
                 // The default factor 0.25 of pitch 1: 0.25 x 32767.
                 Assert.True(RunUntil(() => Log.Contains("[ForceSeatMI] top table pitch 8192 roll 0 heave 0"), 3));
                 Assert.Equal(0.25f, MotionVR.GetModifiers().Pitch, 3);
