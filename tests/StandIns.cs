@@ -49,9 +49,12 @@ namespace Tests
 
         public Process Start(string file, string arguments)
         {
-            var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true });
-            process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (Output) Output.Add(e.Data); };
+            var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            DataReceivedEventHandler collect = (sender, e) => { if (e.Data != null) lock (Output) Output.Add(e.Data); };
+            process.OutputDataReceived += collect;
+            process.ErrorDataReceived += collect;
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             _processes.Add(process);
             return process;
         }
@@ -66,8 +69,9 @@ namespace Tests
 
         public void Dispose()
         {
-            foreach (Process process in _processes)
-                try { process.Kill(); process.WaitForExit(2000); } catch (InvalidOperationException) { }
+            // The simulators first, then the pseudo-terminals they use.
+            for (int i = _processes.Count - 1; i >= 0; i--)
+                try { _processes[i].Kill(); _processes[i].WaitForExit(2000); } catch (InvalidOperationException) { }
             foreach (string link in _links) File.Delete(link);
         }
     }

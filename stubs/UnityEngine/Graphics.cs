@@ -158,6 +158,9 @@ namespace UnityEngine
         }
 
         public static RenderTexture active { get; set; }
+
+        /// <summary>The colour a camera last cleared it to: nothing else draws into it.</summary>
+        internal Color? _clearedTo;
     }
 
     public sealed class Sprite : Object
@@ -182,9 +185,10 @@ namespace UnityEngine
             foreach (Object o in Engine.FindObjects(typeof(Camera)))
             {
                 Camera camera = (Camera)o;
-                if (!camera.enabled || camera.targetTexture == null) continue;
-                Color[] pixels = camera.targetTexture._pixels;
-                for (int i = 0; i < pixels.Length; i++) pixels[i] = camera.backgroundColor;
+                RenderTexture target = camera.targetTexture;
+                if (!camera.enabled || target == null || target._clearedTo == camera.backgroundColor) continue;
+                for (int i = 0; i < target._pixels.Length; i++) target._pixels[i] = camera.backgroundColor;
+                target._clearedTo = camera.backgroundColor;
             }
         }
 

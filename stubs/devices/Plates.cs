@@ -111,15 +111,22 @@ namespace Devices
                     lock (gate)
                     {
                         if (!streaming || loads == null) continue;
-                        output.Write(Frame(tick, loads), 0, 17);
-                        output.Flush();
+                        try
+                        {
+                            output.Write(Frame(tick, loads), 0, 17);
+                            output.Flush();
+                        }
+                        catch (IOException)
+                        {
+                            return;
+                        }
                     }
                     tick = (tick + 1) % 18761;
                 }
             }) { IsBackground = true, Name = side + " flow" }.Start();
 
             int command;
-            while ((command = input.ReadByte()) >= 0)
+            while ((command = Read(input)) >= 0)
             {
                 if (LoadsNow(left) == null) continue;
                 lock (gate)
@@ -144,6 +151,13 @@ namespace Devices
                     }
                 }
             }
+        }
+
+        /// <summary>The next byte from the host, or -1 once the port is gone.</summary>
+        static int Read(Stream input)
+        {
+            try { return input.ReadByte(); }
+            catch (IOException) { return -1; }
         }
 
         /// <summary>FF FF FE, tick, then rear left, rear right, front right, front left in kg x 10000.</summary>

@@ -40,7 +40,7 @@ namespace LorreNix.PlatformPackage.UI
 
         void ComputedResults(AnalysisResult result)
         {
-            if(result == null)
+            if(result?.frequencyGraphTexture == null)
             {
                 Console.LogError("[Analysis] Can't display a null result", "", true);
                 return;
