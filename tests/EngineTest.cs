@@ -23,7 +23,8 @@ namespace Tests
         {
             System.Console.SetOut(TextWriter.Synchronized(_log));
             Folder = Path.Combine(Path.GetTempPath(), "enginetest-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Folder + "/Data");
+            Directory.CreateDirectory(Folder + "/Data/Resources");
+            File.Copy(StandIns.Repository + "/src/Resources/I2Languages.csv", Folder + "/Data/Resources/I2Languages.csv");
             Environment.SetEnvironmentVariable("HOME", Folder);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder + "/.config");
             Engine.Reset();

@@ -78,7 +78,7 @@ namespace MCT.StateMachine
         )
         {
             var reactionTime = Computer.ComputeReactionTime(records, reversed) ?? 0f;
-            var endPhaseTime = Computer.ComputeEndPhaseTime(records, reactionTime);
+            var endPhaseTime = Computer.ComputeEndPhaseTime(records, reactionTime, reversed);
             var (velTop, velBottom) = Computer.ComputeVelocitiesTopBottom(records, reactionTime, endPhaseTime);
 
             const float recordsTestingTime = 0.5f;
