@@ -68,20 +68,27 @@ namespace Tests
 
         static int Pages(string pdf) => Regex.Matches(File.ReadAllText(pdf), "/Type /Page ").Count;
 
+        /// <summary>The plates under a swaying person, the exercise loaded, and a recording of 100 points started from its button; the report goes to the given file.</summary>
+        StandIns RecordSway(string pdf)
+        {
+            SFB.StandaloneFileBrowser.ChoosePath = prompt => pdf;
+            var devices = new StandIns(Folder);
+            devices.Plates(File.ReadAllText(StandIns.Repository + "/stubs/devices/profiles/sway.txt"));
+            LoadExercise();
+            Assert.True(RunUntil(() => StaticVR_Manager.IsReady(), 15));
+            Frames(2);
+            Person("click " + Block + "StartRecording");
+            Assert.Equal(Analysis_Manager.State.Recording, Analysis_Manager.GetState());
+            Assert.True(RunUntil(() => Analysis_Manager.GetResult().statokinesigramGraphPoints.Count >= 100, 15));
+            return devices;
+        }
+
         [Fact]
         public void StartAndStopRecordTheSwayAndTheReportIsSavedAsAPdfPageACamera()
         {
             string pdf = Folder + "/report.pdf";
-            SFB.StandaloneFileBrowser.ChoosePath = prompt => pdf;
-            using (var devices = new StandIns(Folder))
+            using (RecordSway(pdf))
             {
-                devices.Plates(File.ReadAllText(StandIns.Repository + "/stubs/devices/profiles/sway.txt"));
-                LoadExercise();
-                Assert.True(RunUntil(() => StaticVR_Manager.IsReady(), 15));
-                Frames(2);
-                Person("click " + Block + "StartRecording");
-                Assert.Equal(Analysis_Manager.State.Recording, Analysis_Manager.GetState());
-                Assert.True(RunUntil(() => Analysis_Manager.GetResult().statokinesigramGraphPoints.Count >= 100, 15));
                 Person("click " + Block + "StopRecording");
                 Assert.True(RunUntil(() => File.Exists(pdf), 10), "no report written: " + string.Join("\n", Regex.Matches(Log, "(Analysis|Anaysis|StaticVR\\]|Exception|Error)[^\n]*").Cast<Match>().Select(m => m.Value)));
                 Assert.Equal(2, Pages(pdf));
@@ -92,16 +99,8 @@ namespace Tests
         public void QuittingWhileRecordingComputesAndExportsBeforeTheApplicationQuits()
         {
             string pdf = Folder + "/report.pdf";
-            SFB.StandaloneFileBrowser.ChoosePath = prompt => pdf;
-            using (var devices = new StandIns(Folder))
+            using (RecordSway(pdf))
             {
-                devices.Plates(File.ReadAllText(StandIns.Repository + "/stubs/devices/profiles/sway.txt"));
-                LoadExercise();
-                Assert.True(RunUntil(() => StaticVR_Manager.IsReady(), 15));
-                Frames(2);
-                Person("click " + Block + "StartRecording");
-                Assert.True(RunUntil(() => Analysis_Manager.GetResult().statokinesigramGraphPoints.Count >= 100, 15));
-
                 Application.Quit();
                 Assert.True(RunUntil(() => Engine.HasQuit, 30), Log.Substring(Math.Max(0, Log.Length - 3000)));
                 Assert.Equal(2, Pages(pdf));
