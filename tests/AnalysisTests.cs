@@ -107,13 +107,5 @@ namespace Tests
                 Assert.True(Log.IndexOf("[Analysis] Exportation done") < Log.IndexOf("[Analysis] Authorized closure"));
             }
         }
-
-        readonly Func<string, string> _dialog = SFB.StandaloneFileBrowser.ChoosePath;
-
-        public override void Dispose()
-        {
-            SFB.StandaloneFileBrowser.ChoosePath = _dialog;
-            base.Dispose();
-        }
     }
 }

@@ -14,7 +14,6 @@ namespace Tests
     public class ComponentTests : EngineTest
     {
         const string Files = "Menu/Panels/Panel_Files/";
-        readonly Func<string, string> _choosePath = StandaloneFileBrowser.ChoosePath;
 
         void OpenTab(string name)
         {
@@ -22,12 +21,6 @@ namespace Tests
             Person("click Menu/Tabs/Button_" + name);
             // The panel shows on the next frame, its Start runs on the one after.
             Frames(2);
-        }
-
-        public override void Dispose()
-        {
-            StandaloneFileBrowser.ChoosePath = _choosePath;
-            base.Dispose();
         }
 
         [Fact]

@@ -18,6 +18,7 @@ namespace Tests
         readonly StringWriter _log = new StringWriter();
         readonly TextWriter _console = System.Console.Out;
         readonly string _directory = Environment.CurrentDirectory;
+        readonly Func<string, string> _choosePath = SFB.StandaloneFileBrowser.ChoosePath;
 
         protected EngineTest()
         {
@@ -93,8 +94,34 @@ namespace Tests
             Assert.DoesNotContain("Command failed", screen.ToString());
         }
 
+        /// <summary>Whether the object at the path is active.</summary>
+        protected static bool Shown(string path)
+        {
+            try { return Player.Commands.Find(path) != null; }
+            catch (ArgumentException) { return false; }
+        }
+
+        /// <summary>The SCN6 server stand-in where the program launches it, and cmd.exe on the path.</summary>
+        protected void Scn6Server()
+        {
+            string server = Folder + "/Data/StreamingAssets/PlatformsPackage/Devices/SCN6/bin";
+            Directory.CreateDirectory(server);
+            File.Copy(StandIns.Repository + "/stubs/devices/SCN6/bin/Debug/net48/SCN6_server.exe", server + "/SCN6_server.exe");
+            Environment.SetEnvironmentVariable("PATH", StandIns.Repository + "/stubs/devices:" + Environment.GetEnvironmentVariable("PATH"));
+        }
+
+        /// <summary>What the SCN6 server stand-in logged so far.</summary>
+        protected string ServerLog()
+        {
+            string path = Folder + "/scn6_server.log";
+            if (!File.Exists(path)) return "";
+            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
+        }
+
         public virtual void Dispose()
         {
+            SFB.StandaloneFileBrowser.ChoosePath = _choosePath;
             Engine.Reset();
             System.Console.SetOut(_console);
             Environment.CurrentDirectory = _directory;

@@ -17,29 +17,6 @@ namespace Tests
     {
         const string Mct = "Exercise/MCT/";
 
-        /// <summary>The SCN6 server stand-in where the program launches it, and cmd.exe on the path.</summary>
-        void Scn6Server()
-        {
-            string server = Folder + "/Data/StreamingAssets/PlatformsPackage/Devices/SCN6/bin";
-            Directory.CreateDirectory(server);
-            File.Copy(StandIns.Repository + "/stubs/devices/SCN6/bin/Debug/net48/SCN6_server.exe", server + "/SCN6_server.exe");
-            Environment.SetEnvironmentVariable("PATH", StandIns.Repository + "/stubs/devices:" + Environment.GetEnvironmentVariable("PATH"));
-        }
-
-        string ServerLog()
-        {
-            string path = Folder + "/scn6_server.log";
-            if (!File.Exists(path)) return "";
-            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                return reader.ReadToEnd();
-        }
-
-        static bool Shown(string path)
-        {
-            try { return Player.Commands.Find(path) != null; }
-            catch (ArgumentException) { return false; }
-        }
-
         List<string> States() => Regex.Matches(Log, @"\[MCT\] (\w+)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
 
         [Fact]

@@ -108,10 +108,7 @@ namespace Tests
         [Fact]
         public void MotionVRPlusReachesTheSCN6ServerAndMovesTheSurge()
         {
-            string server = Folder + "/Data/StreamingAssets/PlatformsPackage/Devices/SCN6/bin";
-            Directory.CreateDirectory(server);
-            File.Copy(StandIns.Repository + "/stubs/devices/SCN6/bin/Debug/net48/SCN6_server.exe", server + "/SCN6_server.exe");
-            Environment.SetEnvironmentVariable("PATH", StandIns.Repository + "/stubs/devices:" + Environment.GetEnvironmentVariable("PATH"));
+            Scn6Server();
             using (var devices = new StandIns(Folder))
             {
                 devices.Port("COM9");
@@ -132,14 +129,6 @@ namespace Tests
                 log = ServerLog();
                 Assert.True(log.IndexOf("SET_SPEED_SCN6 250") < log.IndexOf("MOVE_BLOCKING_SCN6 -3500") && log.IndexOf("MOVE_BLOCKING_SCN6 -3500") < log.IndexOf("CLOSE_SERVER"), log);
             }
-        }
-
-        string ServerLog()
-        {
-            string path = Folder + "/scn6_server.log";
-            if (!File.Exists(path)) return "";
-            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                return reader.ReadToEnd();
         }
 
         [Fact]

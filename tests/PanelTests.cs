@@ -13,12 +13,6 @@ namespace Tests
         const string Main = "Exercise/Panel/MainPanel/";
         const string MotionVRSettings = "Exercise/Panel/SubPanel/SubPanel_MotionVRBlock/";
 
-        static bool Shown(string path)
-        {
-            try { return Player.Commands.Find(path) != null; }
-            catch (System.ArgumentException) { return false; }
-        }
-
         [Fact]
         public void StatesAndWeightFollowTheDevicesInTheCommonSettingsUnits()
         {

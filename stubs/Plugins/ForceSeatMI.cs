@@ -21,7 +21,6 @@ namespace MotionSystems
         public short heave;
         public short sway;
         public short surge;
-        public ushort maxSpeed;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]

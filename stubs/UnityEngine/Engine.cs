@@ -496,7 +496,6 @@ namespace UnityEngine
         public static float time => Engine.RealTime;
         public static float realtimeSinceStartup => Engine.RealTime;
         public static float timeSinceLevelLoad => Engine.LevelTime;
-        public static int frameCount => Engine.FrameCount;
     }
 
     public enum SystemLanguage { English = 10, French = 14, Unknown = 42 }

@@ -24,7 +24,6 @@ namespace UnityEngine
             set { _name = value; }
         }
 
-        public int GetInstanceID() => _id;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o._destroyed;
 
@@ -104,7 +103,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public sealed class GameObject : Object
@@ -136,7 +134,6 @@ namespace UnityEngine
 
         public Transform transform => _transform;
         public GameObject gameObject => this;
-        public int layer { get; set; }
 
         public string tag
         {
@@ -255,14 +252,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => _children[index];
         public int GetSiblingIndex() => _parent == null ? Engine.RootIndex(this) : _parent._children.IndexOf(this);
 
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent == null) return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)

@@ -101,7 +101,6 @@ namespace UnityEngine.UI
         }
 
         public RectTransform rectTransform => (RectTransform)transform;
-        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -131,7 +130,6 @@ namespace UnityEngine.UI
         [SerializeField] int m_FontSize = 14;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 
         /// <summary>No font here: an average glyph is half the font size wide.</summary>
         public float preferredWidth => m_Text.Length * m_FontSize * 0.5f;
