@@ -7,7 +7,9 @@ namespace LorreNix
     /// <summary>
     /// Runs one piece of work on its own thread, held by a child GameObject of the object that needs
     /// it. An exception of the work is logged instead of ending the process; destroying the
-    /// controller stops its thread.
+    /// controller stops its thread. Stopping interrupts the thread at its next sleep or wait (the
+    /// device loops sleep every frame) rather than aborting it: Mono can crash the process when it
+    /// aborts a thread that is ending, which is when the callers stop it.
     /// </summary>
     public class ThreadController : MonoBehaviour
     {
@@ -37,7 +39,7 @@ namespace LorreNix
                 {
                     work();
                 }
-                catch (ThreadAbortException)
+                catch (ThreadInterruptedException)
                 {
                 }
                 catch (Exception e)
@@ -56,10 +58,18 @@ namespace LorreNix
 
         public bool IsRunning() => _thread != null && _thread.IsAlive;
 
+        /// <summary>
+        /// Interrupts the thread until it ends, waiting for it up to a second.
+        /// </summary>
         public void StopThread()
         {
-            if (IsRunning() && _thread != Thread.CurrentThread)
-                _thread.Abort();
+            Thread thread = _thread;
+            if (thread == null || thread == Thread.CurrentThread) return;
+            for (int waited = 0; thread.IsAlive && waited < 1000; waited += 20)
+            {
+                thread.Interrupt();
+                thread.Join(20);
+            }
         }
 
         void OnDestroy() => StopThread();
