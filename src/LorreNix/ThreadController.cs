@@ -8,8 +8,9 @@ namespace LorreNix
     /// Runs one piece of work on its own thread, held by a child GameObject of the object that needs
     /// it. An exception of the work is logged instead of ending the process; destroying the
     /// controller stops its thread. Stopping interrupts the thread at its next sleep or wait (the
-    /// device loops sleep every frame) rather than aborting it: Mono can crash the process when it
-    /// aborts a thread that is ending, which is when the callers stop it.
+    /// device loops sleep every frame) rather than aborting it: under Mono an abort that lands while
+    /// the thread opens a serial port (MotionVR's research does) leaves a stream whose finalizer
+    /// closes fd 0, and the process dies when a file next opens as fd 0.
     /// </summary>
     public class ThreadController : MonoBehaviour
     {

@@ -6,14 +6,20 @@
  * the whole timeout, so a silent device was never timed out; a serial driver's timeout is not
  * affected by signals); a connect to 127.0.0.1 that is refused is tried again for
  * up to three seconds, as Windows' TCP stack retries a refused SYN (a server just started is
- * listening by then).
+ * listening by then). The machine's own serial ports (/dev/ttyS*, the onboard COM1/COM2 that the
+ * program's port research leaves out by name) are left out of the listing of /dev: nothing is
+ * plugged into them here, and a research thread aborted while it opens one can leave Mono a serial
+ * stream that never got its descriptor, whose finalizer then closes fd 0 (Mono aborts the process
+ * when a file later opens as fd 0: "mono_fdhandle_insert: duplicate File fd 0").
  */
 #define _GNU_SOURCE
+#include <dirent.h>
 #include <dlfcn.h>
 #include <errno.h>
 #include <netinet/in.h>
 #include <poll.h>
 #include <stdarg.h>
+#include <string.h>
 #include <sys/ioctl.h>
 #include <sys/socket.h>
 #include <time.h>
@@ -79,4 +85,15 @@ int poll(struct pollfd *fds, nfds_t count, int timeout)
         timeout = (int)left;
     }
     return result;
+}
+
+int readdir_r(DIR *directory, struct dirent *entry, struct dirent **result)
+{
+    static int (*real_readdir_r)(DIR *, struct dirent *, struct dirent **);
+    if (!real_readdir_r) real_readdir_r = dlsym(RTLD_NEXT, "readdir_r");
+    int error;
+    while ((error = real_readdir_r(directory, entry, result)) == 0 && *result
+           && strncmp((*result)->d_name, "ttyS", 4) == 0)
+        ;
+    return error;
 }
