@@ -10,7 +10,9 @@
  * program's port research leaves out by name) are left out of the listing of /dev: nothing is
  * plugged into them here, and a research thread aborted while it opens one can leave Mono a serial
  * stream that never got its descriptor, whose finalizer then closes fd 0 (Mono aborts the process
- * when a file later opens as fd 0: "mono_fdhandle_insert: duplicate File fd 0").
+ * when a file later opens as fd 0: "mono_fdhandle_insert: duplicate File fd 0"). The same happens
+ * to the plates' research threads, which the program aborts: a close of fd 0 (standard input,
+ * which none of these programs closes on purpose) is therefore left undone.
  */
 #define _GNU_SOURCE
 #include <dirent.h>
@@ -96,4 +98,12 @@ int readdir_r(DIR *directory, struct dirent *entry, struct dirent **result)
            && strncmp((*result)->d_name, "ttyS", 4) == 0)
         ;
     return error;
+}
+
+int close(int fd)
+{
+    static int (*real_close)(int);
+    if (!real_close) real_close = dlsym(RTLD_NEXT, "close");
+    if (fd == 0) return 0;
+    return real_close(fd);
 }
