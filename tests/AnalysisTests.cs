@@ -38,6 +38,8 @@ namespace Tests
             // is taken of, swings at twice that.
             AnalysisResult sway = Compute(1000, t => new Vector2(20f * Mathf.Sin(2f * Mathf.PI * 1.5f * t), 0f));
             Assert.Equal(3f, sway.mainFrequency, 1);
+            // The magnitudes are divided by the FFT's length (about 3380 / 16384 here), then rounded up for the graph's axis.
+            Assert.Equal(1f, sway.maximalMagnitude);
             Assert.Equal(40f, sway.amplitude.x, 1);
             Assert.Equal(10f, sway.duration, 1);
             Assert.NotNull(sway.frequencyGraphTexture);

@@ -153,7 +153,7 @@ namespace LorreNix.PlatformPackage
             float frequenciesStep = frequency / complexArray.Length;
             for (int i = 0; i < complexArray.Length; i++)
             {
-                fourrierResults.Add(new FourrierResult(i * frequenciesStep, (float)complexArray[i].Magnitude()));
+                fourrierResults.Add(new FourrierResult(i * frequenciesStep, (float)complexArray[i].Magnitude() / complexArray.Length));
             }
 
             // Create results
