@@ -58,9 +58,10 @@ namespace Tests
                 // Three quarters of the weight on the left foot, the left foot's pressure to its front.
                 devices.Plates("0  30 30 0 0  5 5 5 5");
                 LoadExercise();
-                Assert.True(RunUntil(() => Find<Text>("Exercise/MCT/SymmetryIndicator/Left").text == "75%", 15), Find<Text>("Exercise/MCT/SymmetryIndicator/Left").text);
+                // The symmetry is smoothed: its value is waited for, then the texts that show it.
+                Assert.True(RunUntil(() => Math.Round(Variables.Instance.Symmetry, 2) == -0.5, 15), "symmetry " + Variables.Instance.Symmetry);
+                Assert.Equal("75%", Find<Text>("Exercise/MCT/SymmetryIndicator/Left").text);
                 Assert.Equal("25%", Find<Text>("Exercise/MCT/SymmetryIndicator/Right").text);
-                Assert.Equal(-0.5f, Variables.Instance.Symmetry, 2);
                 RectTransform left = Find<RectTransform>("Exercise/MCT/Plates/LeftPlate/COPLeft");
                 Assert.True(RunUntil(() => left.anchorMin.y > 0.99f, 3), "left centre of pressure " + left.anchorMin);
                 Assert.Equal(0.5f, left.anchorMin.x, 2);
