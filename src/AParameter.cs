@@ -21,11 +21,6 @@ public class AParameter
     public string Prefix;
     public bool IsDirector;
 
-    public AParameter()
-    {
-        Name = new DictionaryStringString();
-    }
-
     public AParameter(DictionaryStringString name, object content, bool visibility, Type paramType, string suffix, string prefix, bool isDirector)
     {
         Name = name;

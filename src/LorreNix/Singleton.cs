@@ -5,7 +5,7 @@ namespace LorreNix
     /// <summary>
     /// One instance of <typeparamref name="T"/> in the scene. <see cref="Instance"/> is null while none
     /// exists; a subclass whose Awake does not call the base one is still found in the scene. A second
-    /// instance is marked <see cref="DuplicatedSingleton"/> and destroys its GameObject.
+    /// instance destroys its GameObject.
     /// </summary>
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
@@ -21,8 +21,6 @@ namespace LorreNix
             }
         }
 
-        protected bool DuplicatedSingleton { get; private set; }
-
         protected virtual void Awake()
         {
             if (_instance == null || _instance == this)
@@ -30,7 +28,6 @@ namespace LorreNix
                 _instance = this as T;
                 return;
             }
-            DuplicatedSingleton = true;
             Destroy(gameObject);
         }
     }

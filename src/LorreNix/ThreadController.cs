@@ -27,11 +27,11 @@ namespace LorreNix
         }
 
         /// <summary>
-        /// Starts <paramref name="work"/> on a new thread; <paramref name="onEnded"/> runs on that thread
-        /// once the work is over. A foreground thread (<paramref name="isBackground"/> false) keeps the
-        /// process alive until it ends.
+        /// Starts <paramref name="work"/> on a new thread. A foreground thread (<paramref name="isBackground"/>
+        /// false) keeps the process alive until it ends. The second argument, which the callers leave
+        /// null, is not used.
         /// </summary>
-        public void StartThread(Action work, Action onEnded = null, bool isBackground = true)
+        public void StartThread(Action work, Action unused = null, bool isBackground = true)
         {
             string threadName = name;
             _thread = new Thread(() =>
@@ -46,10 +46,6 @@ namespace LorreNix
                 catch (Exception e)
                 {
                     Console.LogException("[ThreadController] " + threadName, e);
-                }
-                finally
-                {
-                    onEnded?.Invoke();
                 }
             });
             _thread.Name = threadName;

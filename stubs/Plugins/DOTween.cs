@@ -13,7 +13,7 @@ using UnityEngine.UI;
 namespace DG.Tweening
 {
     public enum Ease { Linear = 1, InQuad = 5, OutQuad = 6 }
-    public enum RotateMode { Fast = 0, LocalAxisAdd = 3 }
+    public enum RotateMode { LocalAxisAdd = 3 }
     public delegate void TweenCallback();
 
     public abstract class Tween

@@ -50,7 +50,6 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build) => _scenes.Add(new KeyValuePair<string, Action>(name, build));
         internal static int SceneCount => _scenes.Count;
         internal static int ActiveScene => _activeScene;
-        internal static string SceneName(int index) => index >= 0 && index < _scenes.Count ? _scenes[index].Key : "";
         internal static int SceneIndex(string name) => _scenes.FindIndex(s => s.Key == name);
 
         internal static void RequestScene(int index)
@@ -363,7 +362,6 @@ namespace UnityEngine
             public Coroutine Handle;
             public object Wait;
             public int ResumeFrame;
-            public double ResumeTime;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator body)
@@ -420,14 +418,11 @@ namespace UnityEngine
             if (nested != null) wait = StartCoroutine(r.Owner, nested);
             r.Wait = wait;
             r.ResumeFrame = wait is WaitForEndOfFrame && !_inEndOfFrame ? FrameCount : FrameCount + 1;
-            WaitForSeconds seconds = wait as WaitForSeconds;
-            r.ResumeTime = seconds != null ? Time.time + seconds.Seconds : 0;
         }
 
         static bool Ready(Routine r, bool endOfFrame)
         {
             if ((r.Wait is WaitForEndOfFrame) != endOfFrame || FrameCount < r.ResumeFrame) return false;
-            if (r.Wait is WaitForSeconds) return Time.time >= r.ResumeTime;
             if (r.Wait is Coroutine) return ((Coroutine)r.Wait).IsDone;
             if (r.Wait is CustomYieldInstruction) return !((CustomYieldInstruction)r.Wait).keepWaiting;
             return true;
@@ -467,12 +462,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float Seconds;
-        public WaitForSeconds(float seconds) { Seconds = seconds; }
-    }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -554,7 +543,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public int buildIndex { get; internal set; }
-        public string name => Engine.SceneName(buildIndex);
     }
 
     public static class SceneManager

@@ -47,7 +47,6 @@ namespace UnityEngine
 
         Color Stored(Color c) => _alpha ? c : new Color(c.r, c.g, c.b, 1f);
 
-        public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, _height - 1) * _width + Mathf.Clamp(x, 0, _width - 1)];
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < _width && y < _height) _pixels[y * _width + x] = Stored(color);
@@ -270,15 +269,13 @@ namespace UnityEngine
             {
                 text = File.ReadAllText(new Uri(url).LocalPath);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                error = e.Message;
                 text = "";
             }
         }
 
         public string text { get; }
-        public string error { get; }
         public override bool keepWaiting => false;
     }
 
