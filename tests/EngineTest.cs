@@ -28,6 +28,7 @@ namespace Tests
             File.Copy(StandIns.Repository + "/src/Resources/I2Languages.csv", Folder + "/Data/Resources/I2Languages.csv");
             Environment.SetEnvironmentVariable("HOME", Folder);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder + "/.config");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder + "/.local/share");
             Engine.Reset();
             Engine.DataPath = Folder + "/Data";
             Environment.CurrentDirectory = Folder;
@@ -42,6 +43,9 @@ namespace Tests
 
         /// <summary>The folder of the settings files (devices.settings, local.settings).</summary>
         protected string LocalFolder => Folder + "/.config/Solvira/SolviraGPv3";
+
+        /// <summary>The folder of the common settings (common.settings): LocalLow's place here.</summary>
+        protected string DataFolder => Folder + "/.local/shareLow/Solvira/SolviraData";
 
         /// <summary>Loads a scene of the player as it starts it, and runs its first frame.</summary>
         protected void Load(int scene)

@@ -94,9 +94,13 @@ namespace Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
-            Directory.CreateDirectory(Folder + "/.configLow/Solvira/SolviraData");
-            File.WriteAllText(Folder + "/.configLow/Solvira/SolviraData/common.settings", "{\"localization\":{\"language\":\"fr\",\"dateFormat\":\"dmy\",\"unitSystem\":\"metric\"}}");
-            typeof(GPv3).GetField("s_isInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            Directory.CreateDirectory(DataFolder);
+            File.WriteAllText(DataFolder + "/common.settings", "{\"localization\":{\"language\":\"fr\",\"dateFormat\":\"dmy\",\"unitSystem\":\"metric\"}}");
+            // GPv3's tables start empty, as in a new run: a name or a unit asked first reads the files too.
+            typeof(GPv3).TypeInitializer.Invoke(null, null);
+            Assert.Equal("Temps de réaction", GPv3.GetName("reaction_time"));
+            typeof(GPv3).TypeInitializer.Invoke(null, null);
+            Assert.Equal(Units.Time_m, GPv3.GetUnit("sessionDuration"));
 
             Assert.False(GPv3.GetValue<bool>("limitedDuration"));
             Assert.Equal(10, GPv3.GetValue<int>("sessionDuration"));
@@ -110,8 +114,6 @@ namespace Tests
             Assert.Equal(25, GPv3.GetValue<int>("sessionDuration"));
 
             Assert.Equal("Durée de la session", GPv3.GetName("sessionDuration"));
-            Assert.Equal("Temps de réaction", GPv3.GetName("reaction_time"));
-            Assert.Equal(Units.Time_m, GPv3.GetUnit("sessionDuration"));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Tests
         [Fact]
         public void MenuShowsNameVersionAndUdiInTheLanguageOfTheCommonSettings()
         {
-            string data = Folder + "/.configLow/Solvira/SolviraData";
+            string data = DataFolder;
             Directory.CreateDirectory(data);
             File.WriteAllText(data + "/common.settings",
                 "{\"localization\":{\"language\":\"fr\",\"dateFormat\":\"dmy\",\"unitSystem\":\"metric\"}}");

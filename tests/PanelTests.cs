@@ -86,8 +86,8 @@ namespace Tests
         [Fact]
         public void ThePanelSlidesTheFrameRateTogglesAndTextsFollowTheLanguage()
         {
-            Directory.CreateDirectory(Folder + "/.configLow/Solvira/SolviraData");
-            File.WriteAllText(Folder + "/.configLow/Solvira/SolviraData/common.settings",
+            Directory.CreateDirectory(DataFolder);
+            File.WriteAllText(DataFolder + "/common.settings",
                 "{\"localization\":{\"language\":\"fr\",\"dateFormat\":\"dmy\",\"unitSystem\":\"metric\"}}");
             LoadExercise();
             Frames(2);

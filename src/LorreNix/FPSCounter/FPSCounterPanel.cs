@@ -37,6 +37,12 @@ namespace LorreNix.FPSCounter
             }
         }
 
+        // Unity stops the coroutine when the panel is deactivated: Update starts it again.
+        void OnDisable()
+        {
+            C_UpdateValue = null;
+        }
+
         /// PRIVATE FUNCTION ///
 
         IEnumerator _UpdateValue()

@@ -35,7 +35,7 @@ namespace LorreNix.GPv3Integration
         {
             get
             {
-                return CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "Low/Solvira/SolviraData");
+                return CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "Low/Solvira/SolviraData");
             }
         }
         public static string SolviraDataFolder
@@ -128,14 +128,14 @@ namespace LorreNix.GPv3Integration
                 CommonSettings.Singleton = importedSettings;
                 if (importationResult == FileLoader.ImportationResult.INCOMPLETE)
                 {
-                    ExportSerializable(CommonSettings.Singleton, SolviraLocalFolder + "/common.settings");
+                    ExportSerializable(CommonSettings.Singleton, SolviraDataFolder + "/common.settings");
                 }
                 return true;
             }
             else if (createDefault)
             {
                 CommonSettings.Singleton = new CommonSettings();
-                ExportSerializable(CommonSettings.Singleton, SolviraLocalFolder + "/common.settings");
+                ExportSerializable(CommonSettings.Singleton, SolviraDataFolder + "/common.settings");
                 return true;
             }
             return false;

@@ -299,7 +299,7 @@ namespace LorreNix.GPv3Integration
                 throw new InvalidParameterException("The key " + parameterKey + " doesn't exist.");
             }
 
-            if (s_parameters[parameterKey].value != value)
+            if (!Equals(s_parameters[parameterKey].value, value))
             {
                 s_parameters[parameterKey].value = value;
                 OnParameterValueChanged?.Invoke(parameterKey);
@@ -313,7 +313,7 @@ namespace LorreNix.GPv3Integration
                 throw new InvalidParameterException("The key " + resultKey + " doesn't exist.");
             }
 
-            if (s_result[resultKey].@default != value)
+            if (!Equals(s_result[resultKey].@default, value))
             {
                 s_result[resultKey].@default = value;
                 OnResultValueChanged?.Invoke(resultKey);
