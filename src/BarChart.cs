@@ -353,7 +353,7 @@ public class BarChart : MonoBehaviour
         {
             step = 1.0f / legendCount;
             int idx = 0;
-            foreach ( string graphName in _legend )
+            foreach ( string graphName in _legend.Take ( _values.Count ) )
             {
                 CreateLegendElement ( percentage, percentage + step, graphName );
                 float percentageBar = Mathf.InverseLerp ( currentPosBefore, currentPosAfter, _values[ idx ] );

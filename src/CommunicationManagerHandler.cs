@@ -25,7 +25,7 @@ public class CommunicationManagerHandler : MonoBehaviour
         {
             return;
         }
-        string selectedModuleName = settings.SelectedModule.Split(';')[0];
+        string selectedModuleName = settings.SelectedModule?.Split(';')[0];
 
         CommunicationModule settingsSelectedModule = CommunicationModules.Find(x => x.Name == selectedModuleName);
         if (settingsSelectedModule == null && CommunicationModules != null && CommunicationModules.Count > 0)
@@ -37,6 +37,10 @@ public class CommunicationManagerHandler : MonoBehaviour
                 return;
             }
         }
+        if (settingsSelectedModule == null)
+        {
+            return;
+        }
         if(refreshSelectedModuleName)
         {
             string panel = "";
@@ -46,7 +50,7 @@ public class CommunicationManagerHandler : MonoBehaviour
                 {
                     foreach (Transform t in ModuleSettingsChecker.panels[0].transform)
                     {
-                        Debug.Log(t.name + " " + t.GetComponent<Toggle>().isOn);
+                        Debug.Log(t.name + " " + t.GetComponent<Toggle>()?.isOn);
                         if (t.GetComponent<Toggle>() != null && t.GetComponent<Toggle>().isOn)
                         {
                             panel = ";" + t.gameObject.name;
@@ -80,6 +84,10 @@ public class CommunicationManagerHandler : MonoBehaviour
             if (cp.Name.ContainsKey("French"))
             {
                 target.ParameterManager.Parameters[p.Value.Name["French"]] = new AParameter(newName, null, p.Value.Visibility, p.Value.ParamType, p.Value.Suffix, p.Value.Prefix, p.Value.IsDirector);
+            }
+            else
+            {
+                continue;
             }
 
             switch (cp.StatusType)
@@ -233,7 +241,7 @@ public class CommunicationManagerHandler : MonoBehaviour
         for (int i = 0; i < CommunicationModules.Count; i++)
         {
             Debug.Log(CommunicationModules[i].Name + " X " + CommunicationManagerInstance.InputSettings.SelectedModule);
-            if (CommunicationModules[i].Name == CommunicationManagerInstance.InputSettings.SelectedModule.Split(';')[0])
+            if (CommunicationModules[i].Name == CommunicationManagerInstance.InputSettings.SelectedModule?.Split(';')[0])
             {
                 selectedModule = CommunicationModules[i];
                 break;
@@ -249,7 +257,7 @@ public class CommunicationManagerHandler : MonoBehaviour
         {
             foreach (KeyValuePair<string, CommunicationParameter> cp in selectedModule.Parameters)
             {
-                if (cp.Value.Name["French"] != p.Value.Name["French"])
+                if (cp.Value?.Name["French"] != p.Value.Name["French"])
                     continue;
 
                 CommunicationParameter dst = cp.Value;

@@ -158,6 +158,7 @@ public class CommunicationParameter
 
         UIComponents = other.UIComponents != null ? new List<UnityEngine.Object>(other.UIComponents) : new List<UnityEngine.Object>();
         SliderBlock = other.SliderBlock;
+        SliderBlockV2 = other.SliderBlockV2;
 
         Visibility = other.Visibility;
         ParamType = other.ParamType;
@@ -210,11 +211,11 @@ public class CommunicationParameter
             StatusType.GetHashCode() ^
             UIType.GetHashCode() ^
             FSMStringName.GetHashCode() ^
-            ScriptReference.GetHashCode() ^
-            ImportMethodName.GetHashCode() ^
-            ExportMethodName.GetHashCode() ^
+            (ScriptReference?.GetHashCode() ?? 0) ^
+            (ImportMethodName?.GetHashCode() ?? 0) ^
+            (ExportMethodName?.GetHashCode() ?? 0) ^
             UIComponents.GetHashCode() ^
-            SliderBlock.GetHashCode() ^
+            (SliderBlock?.GetHashCode() ?? 0) ^
             Visibility.GetHashCode() ^
             ParamType.GetHashCode() ^
             Prefix.GetHashCode() ^

@@ -1,7 +1,7 @@
 /*
  * Turns ints or loosely written names into enum values, logging a warning and returning the
  * caller's default when nothing fits. The name parser first tries an exact, case-insensitive
- * parse, then falls back to scanning members by position through the int overload.
+ * parse, then falls back to scanning the members in order.
  */
 using UnityEngine;
 
@@ -29,7 +29,7 @@ public class EnumParser : MonoBehaviour {
         {
             for (int i = 0; i < System.Enum.GetValues(typeof(T)).Length; i++)
             {
-                T test = Parse<T>(i, default(T));
+                T test = (T)System.Enum.GetValues(typeof(T)).GetValue(i);
 
                 // The first member whose lowercase name contains the input, or is contained in it,
                 // wins. With members Red and DarkRed, the input dark returns DarkRed.

@@ -104,7 +104,7 @@ public class FourierTransform
                     }
                     catch (Exception)
                     {
-                        Debug.LogError("Trying to access index " + oddIndex + " on " + output.Length);
+                        throw new ArgumentException("Trying to access index " + oddIndex + " on " + output.Length + ": the length must be a power of two.");
                     }
                 }
             }

@@ -124,10 +124,12 @@ public class GraduationDispenser : MonoBehaviour
         if ( Min >= Max )
         {
             ClearGraduations ( );
+            _lastGraduationsStr = "";
             return;
         }
         IEnumerable<float> graduations = StepUtilities.GetGraduations ( Min, Max, MaxGraduationCount, _stepStartingPoint == StepStartingPoint.Max );
-        string graduationsStr = graduations.Aggregate ( "", ( oldOne, newOne ) => oldOne + ";" + newOne );
+        // The positions depend on the range and the direction too.
+        string graduationsStr = graduations.Aggregate ( Min + ";" + Max + ";" + _direction, ( oldOne, newOne ) => oldOne + ";" + newOne );
         if ( graduationsStr == _lastGraduationsStr )
         {
             return;

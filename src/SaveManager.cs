@@ -70,7 +70,7 @@ public class SaveManager : Singleton<SaveManager>
     {
         if(textureBytes.Length == 0)
         {
-            throw new ArgumentException("textureBytes", "textureByes was expected to be an array of bytes with at least one value.");
+            throw new ArgumentException("textureBytes was expected to be an array of bytes with at least one value.", "textureBytes");
         }
 
         if(this._usingGP)
@@ -255,6 +255,7 @@ public class SaveManager : Singleton<SaveManager>
                 texture.DeleteWhiteEdges();
             }
             this.SaveTextureAsPNGResults(texture, imagePrefix, imageRenderInfo.EnglishName, imageRenderInfo.FrenchName, dateforFile);
+            Destroy(texture);
         }
 
         UnityEngine.Debug.Log("Results images saved in \"" + (this._usingGP ? this.GP_Images_Path : this.userSavesDirectory) + "\"");

@@ -93,12 +93,14 @@ public static class StepUtilities
         var stepInfo = GetSimpleStepInfo(min, max, maxGraduationNb - 1);
 
         var graduations = new List<float>();
-        var currentValue = startPointIsMax ? max : min;
+        var startValue = startPointIsMax ? max : min;
+        var currentValue = startValue;
         var delta = startPointIsMax ? -stepInfo.simpleStep : stepInfo.simpleStep;
         for (var i = 0; i < stepInfo.stepNumber + 1 && (min <= currentValue && currentValue <= max); i++)
         {
             graduations.Add(currentValue);
-            currentValue += delta;
+            // Computed from the start, so that rounding errors do not add up past the end.
+            currentValue = startValue + (i + 1) * delta;
         }
         return graduations;
     }

@@ -71,6 +71,12 @@ public static class TextureUtilities
             }
         }
 
+        // Nothing but white: nothing to crop.
+        if (lastNonWhitePixelX < firstNonWhitePixelX)
+        {
+            return that;
+        }
+
         var croppedWidth = lastNonWhitePixelX - firstNonWhitePixelX + 1;
         var croppedHeight = lastNonWhitePixelY - firstNonWhitePixelY + 1;
         var croppedPixels = that.GetPixels(firstNonWhitePixelX,

@@ -63,6 +63,22 @@ namespace Tests
             Assert.Equal(new[] { "6.0", "8.0", "10.0", "12.0", "14.0", "16.0", "18.0" }, Graduations("VerticalAxis"));
             Assert.Equal(new[] { "0", "1", "2", "3", "4", "5" }, Graduations("HorizontalAxis"));
 
+            // An empty range clears the graduations, and they come back with the range.
+            var vertical = Find<GraduationDispenser>(Files + "NormsGraph/VerticalAxis");
+            float max = vertical.Max;
+            vertical.Max = vertical.Min;
+            Frames(1);
+            Assert.Empty(Graduations("VerticalAxis"));
+            vertical.Max = max;
+            Frames(1);
+            Assert.Equal(7, Graduations("VerticalAxis").Length);
+            // The same values laid out the other way.
+            vertical.DirectionValue = GraduationDispenser.Direction.UpToDown;
+            Frames(1);
+            Assert.Equal(1f, vertical.GetComponentsInChildren<Graduation>().Single(g => g.GetComponentInChildren<UnityEngine.UI.Text>().text == "6.0").GetComponent<RectTransform>().anchorMin.y);
+            // Steps of a tenth reach the end of the range.
+            Assert.Equal(11, StepUtilities.GetGraduations(0f, 1f, 11).Count);
+
             Vector2[] points = Player.Commands.Find(Files + "NormsGraph").GetComponentsInChildren<UILineRenderer>().SelectMany(line => line.Points).ToArray();
             Assert.Equal(3 * 6, points.Length);
             Assert.Equal(0f, points.Min(point => point.x));

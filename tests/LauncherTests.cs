@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LorreNix.GPv3Integration;
 using LorreNix.GPv3Integration.Settings;
+using LorreNix.Parameters;
 using MCT;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -58,8 +61,17 @@ namespace Tests
             File.WriteAllText(Folder + "/gp.lock", "");
             WriteInput("172", "67");
             Load(Player.Scenes.Menu);
+            // The module's variant is the toggled child of its first settings panel; a child without a toggle is passed over.
+            var checker = Find<CommunicationManagerHandler>("Menu/Panels/Panel_MCT").ModuleSettingsChecker = new GameObject("Checker").AddComponent<ModuleSettingsChecker>();
+            checker.panels = new[] { new GameObject("Variants") };
+            new GameObject("Title").transform.SetParent(checker.panels[0].transform);
+            var standard = new GameObject("Standard").AddComponent<Toggle>();
+            standard.transform.SetParent(checker.panels[0].transform);
+            standard.isOn = true;
+
             Person("type " + Form + "Age 81");
             JObject parameters = Parameters("Input.json");
+            Assert.Equal("Motor Control Test;Standard", (string)JObject.Parse(File.ReadAllText(Folder + "/Input.json"))["SelectedModule"]);
             Assert.Equal("81", (string)parameters["Âge du patient"]["Content"]);
             Assert.Equal("cm", (string)parameters["Taille du patient"]["Suffix"]);
             Assert.Equal("P1", (string)JObject.Parse(File.ReadAllText(Folder + "/Input.json"))["SelectedPatient"]);
@@ -83,6 +95,16 @@ namespace Tests
                 Assert.True(File.Exists(images + (string)image.Value["Content"]), (string)image.Value["Content"]);
             }
             Assert.Equal("P1", (string)JObject.Parse(File.ReadAllText(Folder + "/Output.json"))["SelectedPatient"]);
+        }
+
+        [Fact]
+        public void AParameterHashesWithoutItsOptionalPartsAndItsCopyKeepsThem()
+        {
+            var parameter = new CommunicationParameter();
+            Assert.Contains(parameter, new HashSet<CommunicationParameter> { parameter });
+
+            parameter.SliderBlockV2 = new GameObject("Slider").AddComponent<SliderBlockV2>();
+            Assert.Same(parameter.SliderBlockV2, parameter.Clone().SliderBlockV2);
         }
 
         [Fact]

@@ -48,6 +48,11 @@ namespace Tests
             Assert.Equal("60%", Find<Text>(Results + "WeightSymmetries/Condition1/Right").text);
             // The paired charts share their maximum.
             Assert.Equal(Find<BarChart>(Results + "Charts/VelocityTop").maximumOverrideVal, Find<BarChart>(Results + "Charts/VelocityBottomNorm").maximumOverrideVal);
+
+            // Fewer values than legends: a bar for each value.
+            Find<BarChart>(Results + "Charts/ReactionTimeLeft").values = new System.Collections.Generic.List<float> { 0.1f, 0.2f };
+            Frames(1);
+            Assert.Equal(2, Bars("ReactionTimeLeft").Length);
         }
 
         [Fact]
@@ -86,6 +91,13 @@ namespace Tests
             Assert.Equal(2, texture.width);
             Assert.Equal(2, texture.height);
             Assert.Equal(new Color[] { Color.black, Color.black, Color.black, Color.red }, texture.GetPixels());
+
+            // Nothing but white: nothing to crop.
+            var blank = new Texture2D(4, 3);
+            blank.SetPixels(Enumerable.Repeat(Color.white, 12).ToArray());
+            blank.DeleteWhiteEdges();
+            Assert.Equal(4, blank.width);
+            Assert.Equal(3, blank.height);
         }
 
         [Fact]
