@@ -44,6 +44,9 @@ namespace Tests
                 Person("click Exercise/Panel/MainPanel/StaticVRBlock/StaticVRFeedback/TareButton");
 
                 Assert.True(RunUntil(() => Near(StaticVR_Manager.GetWeight(), 0f, 0.5f), 5), "weight after tare " + StaticVR_Manager.GetWeight());
+                // No weight on either plate: the symmetry is even.
+                Assert.True(RunUntil(() => StaticVR_Manager.GetLeftWeight() == 0f && StaticVR_Manager.GetRightWeight() == 0f, 5));
+                Assert.Equal((0.5f, 0.5f), MCT.StatokinesigramManager.GetWeightSymmetryPercentage());
                 Assert.Equal(40f, DeviceSettings.Singleton.KFORCE.leftBaseline.frontRight);
                 Assert.Contains("\"frontRight\": 40.0", File.ReadAllText(LocalFolder + "/devices.settings"));
             }

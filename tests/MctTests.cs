@@ -53,6 +53,13 @@ namespace Tests
                     States().Skip(8).Take(7).Concat(States().Skip(15)).ToArray());
                 Assert.True(Shown(Mct + "Conditions/Condition0/Trial1/Loading"));
                 Assert.False(Shown(Mct + "Conditions/Condition0/Trial2/Loading"));
+
+                // Interrupted while the patient stabilizes: the trial is neither done nor counted.
+                Assert.True(RunUntil(() => States().Count(s => s == "PatientStabilization") == 2, 40), string.Join(" ", States()));
+                Person("click " + Mct + "InterruptionButton");
+                Assert.True(RunUntil(() => Shown(Mct + "InterruptionPopup"), 2));
+                Assert.Null(Variables.Instance.GetResult(0, 1));
+                Assert.False(Shown(Mct + "Conditions/Condition0/Trial1/Done"));
             }
         }
 
@@ -83,6 +90,46 @@ namespace Tests
             data.CurrentConditionIndex = 2;
             Assert.False(data.ConditionIsForward);
             Assert.Equal(0.5527f * 170f * Mathf.Sin(3.2f * Mathf.Deg2Rad), InitTranslation.ComputeInitTranslationGoal(data), 4);
+        }
+
+        [Fact]
+        public void AClearedProgressBarEmptiesWhileItWasStillFilling()
+        {
+            var bar = new GameObject("ProgressBar", typeof(RectTransform), typeof(Image)).AddComponent<ProgressBar>();
+            Frames(1);
+            bar.TweenTo(0.8f);
+            Frames(5);
+            bar.Clear();
+            // The tweens run on real time: the filling one would end after the emptying one.
+            RunUntil(() => false, 1.5f);
+            Assert.Equal(0f, bar.GetComponent<RectTransform>().anchorMax.x);
+        }
+
+        [Fact]
+        public void VelocitiesOfShortSegmentsAveragesAndTheExportFollowTheResultsRules()
+        {
+            // Backward differences: a segment of two samples has one velocity.
+            List<Record<float>> velocities = Computer.ComputeVelocities2(new[] { new Record<float> { Time = 0f, Value = 0f }, new Record<float> { Time = 0.5f, Value = 1f } });
+            Assert.Equal(2f, velocities.Single().Value);
+
+            // A condition's average keeps every value of its trials.
+            var trial = new OneFootResult { ReactionTime = 0.2f, EndPhaseTime = 1f, VelocityTop = 4f, VelocityBottom = 2f };
+            var average = Variables.ComputeConditionAveragedResult(new[] { new Result { FootResults = (trial, trial) }, new Result { FootResults = (trial * 2f, trial) } });
+            Assert.Equal(1.5f, average.FootResults.Left.EndPhaseTime);
+
+            // The exported JSON is the same whatever the machine's culture.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                string json = new Result { FootResults = (trial, trial), WeightSymmetry = 0.25f }.ToJson();
+                Assert.Equal(0.25f, (float)Newtonsoft.Json.Linq.JObject.Parse(json)["weight_symmetry"]);
+                Assert.Equal(0.2f, (float)Newtonsoft.Json.Linq.JObject.Parse(json)["left"]["reaction_time"]);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -111,7 +111,8 @@ namespace MCT
                 try
                 {
                     minimumIndex = yMinimumIndices.First(minIndex => minIndex > maximumIndex) - 1;
-                    minimumRawIndex = GetExtrema(velocities.Select(record => record.Value)).Item2.First(velMaximumIndex => velMaximumIndex > minimumIndex);
+                    // Velocity i stands for position i + 1.
+                    minimumRawIndex = GetExtrema(velocities.Select(record => record.Value)).Item2.First(velMaximumIndex => velMaximumIndex > minimumIndex) + 1;
                     Debug.Log("Computing end-phase time using velocities");
                 } catch (InvalidOperationException)
                 {
@@ -253,7 +254,7 @@ namespace MCT
             Record<float> previousRecord = default(Record<float>);
             Record<float> record = records.First();
 
-            for (int i = 1; i < records.Count() - 1; i++)
+            for (int i = 1; i < records.Count(); i++)
             {
                 previousRecord = record;
                 record = records.ElementAt(i);

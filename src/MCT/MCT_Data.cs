@@ -32,6 +32,7 @@ namespace MCT
             return new OneFootResult()
             {
                 ReactionTime = a.ReactionTime + b.ReactionTime,
+                EndPhaseTime = a.EndPhaseTime + b.EndPhaseTime,
                 VelocityTop = a.VelocityTop + b.VelocityTop,
                 VelocityBottom = a.VelocityBottom + b.VelocityBottom
             };
@@ -42,6 +43,7 @@ namespace MCT
             return new OneFootResult()
             {
                 ReactionTime = a.ReactionTime * multiplier,
+                EndPhaseTime = a.EndPhaseTime * multiplier,
                 VelocityTop = a.VelocityTop * multiplier,
                 VelocityBottom = a.VelocityBottom * multiplier
             };
@@ -59,10 +61,10 @@ namespace MCT
         public string ToJson()
         {
             return $"{{ " +
-                $"\"reaction_time\": {ReactionTime}, " +
-                $"\"end_phase_time\": {EndPhaseTime}, " +
-                $"\"velocity_top\": {VelocityTop}, " +
-                $"\"velocity_bottom\": {VelocityBottom} }}";
+                System.FormattableString.Invariant($"\"reaction_time\": {ReactionTime}, ") +
+                System.FormattableString.Invariant($"\"end_phase_time\": {EndPhaseTime}, ") +
+                System.FormattableString.Invariant($"\"velocity_top\": {VelocityTop}, ") +
+                System.FormattableString.Invariant($"\"velocity_bottom\": {VelocityBottom} }}");
         }
     }
 
@@ -130,7 +132,7 @@ namespace MCT
             return $"{{ " +
                 $"\"left\": {FootResults.Left.ToJson()}, " +
                 $"\"right\": {FootResults.Right.ToJson()}, " +
-                $"\"weight_symmetry\": {WeightSymmetry} }}";
+                System.FormattableString.Invariant($"\"weight_symmetry\": {WeightSymmetry} }}");
         }
     }
 

@@ -84,7 +84,7 @@ namespace MCT
 
             if (_symmetryIndicator)
             {
-                HandleSymmetryIndicator(_statokinesigramRecords.Count == 0 ? GetWeightSymmetry() : _statokinesigramRecords.Last().WeightSymmetry, coherent);
+                HandleSymmetryIndicator(_statokinesigramRecords.Count == 0 || !_recording ? GetWeightSymmetry() : _statokinesigramRecords.Last().WeightSymmetry, coherent);
             }
             PlaceLeft(coherent);
             PlaceRight(coherent);
@@ -96,6 +96,8 @@ namespace MCT
             float? right = StaticVR_Manager.GetRightWeight();
             if (!left.HasValue || !right.HasValue) return null;
             float sum = left.Value + right.Value;
+            if (sum <= 0) // No weight measured
+                return (.5f, .5f);
             return (left.Value / sum, right.Value / sum);
         }
 

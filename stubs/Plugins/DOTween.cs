@@ -99,6 +99,7 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.Loops = loops; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.Delay = delay; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.Completed = action; return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.Target = target; return t; }
 
         /// <summary>Tweens from the given value to the current one (the end value becomes the start).</summary>
         public static TweenerCore<Vector2> From(this TweenerCore<Vector2> t, Vector2 fromValue, bool setImmediately)

@@ -29,17 +29,24 @@ namespace MCT.StateMachine
         {
             var condition = _sharedData.UIConditions[_sharedData.CurrentConditionIndex.Value];
             condition.ProgressBar.TweenTo(_initProgress + ProgressPart, true);
-            condition.StatusChangers[_sharedData.CurrentTrialIndex.Value].Status = StatusChanger.StatusTypes.Done;
+            // An interrupted trial is neither done nor counted: it is redone.
+            if (!_interrupted)
+            {
+                condition.StatusChangers[_sharedData.CurrentTrialIndex.Value].Status = StatusChanger.StatusTypes.Done;
+            }
             condition.COPLeft.gameObject.SetActive(false);
             condition.COPRight.gameObject.SetActive(false);
             
             StatokinesigramManager.Instance.StopRecording();
-            var result = ComputeResults(_sharedData.ConditionIsForward);
-            Debug.Log(result);
-            Variables.Instance.SetResult(_sharedData.CurrentConditionIndex.Value,
-                _sharedData.CurrentTrialIndex.Value, result);
-            ResultsSetter.Instance.SetResult(_sharedData.CurrentConditionIndex.Value,
-                Variables.Instance.GetConditionAveragedResult(_sharedData.CurrentConditionIndex.Value));
+            if (!_interrupted)
+            {
+                var result = ComputeResults(_sharedData.ConditionIsForward);
+                Debug.Log(result);
+                Variables.Instance.SetResult(_sharedData.CurrentConditionIndex.Value,
+                    _sharedData.CurrentTrialIndex.Value, result);
+                ResultsSetter.Instance.SetResult(_sharedData.CurrentConditionIndex.Value,
+                    Variables.Instance.GetConditionAveragedResult(_sharedData.CurrentConditionIndex.Value));
+            }
             StatokinesigramManager.Instance.ClearRecords();
 
             _sharedData.InterruptionButton.onClick.RemoveListener(OnInterruptionClicked);

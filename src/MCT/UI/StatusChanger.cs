@@ -75,11 +75,11 @@ namespace MCT.UI
 
 		private void Awake()
 		{
-			_waiting.gameObject.SetActive(true);
-			_loading.gameObject.SetActive(false);
-			_done.gameObject.SetActive(false);
+			_waiting.gameObject.SetActive(_status == StatusTypes.Waiting);
+			_loading.gameObject.SetActive(_status == StatusTypes.Loading);
+			_done.gameObject.SetActive(_status == StatusTypes.Done);
 
-			_background.color = _waitingColor;
+			_background.color = _status == StatusTypes.Loading ? _loadingColor : _status == StatusTypes.Done ? _doneColor : _waitingColor;
 		}
 
 		#endregion

@@ -68,7 +68,7 @@ namespace MCT.UI
 				var data = StatokinesigramManager.GetWeightSymmetryPercentage();
 				CorrectDatas = data != null;
 
-				var (leftPercentage, rightPercentage) = data.Value;
+				var (leftPercentage, rightPercentage) = data ?? (.5f, .5f);
 				_leftPercentage = leftPercentage;
 				_rightPercentage = rightPercentage;
 
