@@ -1,8 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using LorreNix.GPv3Integration.Settings;
 using LorreNix.PlatformPackage;
 using UnityEngine;
@@ -49,6 +55,47 @@ namespace Tests
             }
         }
 
+        /// <summary>An SCN6 server that answers each command ("INIT_SCN6 COM9", ...) with what its script gives.</summary>
+        sealed class ScriptedServer : IDisposable
+        {
+            readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+            readonly Func<string, string> _answer;
+
+            public ScriptedServer(Func<string, string> answer)
+            {
+                _answer = answer;
+                _listener.Start();
+            }
+
+            /// <summary>A client socket connected to the server, which serves it on its own thread.</summary>
+            public Socket Connect()
+            {
+                var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                client.Connect((IPEndPoint)_listener.LocalEndpoint);
+                Socket served = _listener.AcceptSocket();
+                new Thread(() =>
+                {
+                    string pending = "";
+                    var buffer = new byte[256];
+                    int read, end;
+                    try
+                    {
+                        while ((read = served.Receive(buffer)) > 0)
+                        {
+                            for (pending += Encoding.ASCII.GetString(buffer, 0, read); (end = pending.IndexOf('.')) >= 0; pending = pending.Substring(end + 1))
+                                served.Send(Encoding.ASCII.GetBytes(_answer(pending.Substring(0, end))));
+                        }
+                    }
+                    catch (SocketException) { }
+                }) { IsBackground = true }.Start();
+                return client;
+            }
+
+            public void Dispose() => _listener.Stop();
+        }
+
+        static readonly FieldInfo Scn6Socket = typeof(SCN6_SocketCommunication).GetField("_socket", BindingFlags.NonPublic | BindingFlags.Instance);
+
         /// <summary>The COM8 port of the MotionVR, as the program opens it (\\.\COM8 in its working folder).</summary>
         FrameSink MotionVRPort(StandIns devices)
         {
@@ -76,7 +123,24 @@ namespace Tests
                 Assert.True(RunUntil(() => sink.Last == "AA 02 70 87 CF 77 CF 77 70 87 5F AB 55 00", 3), "roll 0.5: " + sink.Last);
                 Person("pose Platform 0 0.075 0 0 0 0");
                 Assert.True(RunUntil(() => sink.Last == "AA 02 FB FF FB FF FB FF FB FF 26 87 55 00", 3), "heave 1: " + sink.Last);
+
+                // An object that starts raised: its start is its origin, so it sends no heave.
+                Player.Commands.Find("Platform").SetActive(false);
+                new GameObject("Raised").AddComponent<TransformToMotionMovements>().transform.position = new Vector3(0f, 1f, 0f);
+                Assert.True(RunUntil(() => MotionVR.GetModifiers().Heave == 0f, 3), "heave " + MotionVR.GetModifiers().Heave);
             }
+        }
+
+        [Fact]
+        public void WithoutADynamicPlatformTheModifiersAreKeptAsSent()
+        {
+            Directory.CreateDirectory(LocalFolder);
+            DeviceSettings.Singleton.devices.dynamicPlatform = "none";
+            LoadExercise();
+            MotionVR_Manager.Instance.usage = Usage.Optionnal;
+            var modifiers = new LogicalModifiers(0.5f, 0f, 0f);
+            MotionVR.SendModifiers(modifiers);
+            Assert.Same(modifiers, typeof(MotionVR_Manager).GetField("_wantedModifier", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MotionVR_Manager.Instance));
         }
 
         [Fact]
@@ -128,6 +192,76 @@ namespace Tests
                 Quit(30);
                 log = ServerLog();
                 Assert.True(log.IndexOf("SET_SPEED_SCN6 250") < log.IndexOf("MOVE_BLOCKING_SCN6 -3500") && log.IndexOf("MOVE_BLOCKING_SCN6 -3500") < log.IndexOf("CLOSE_SERVER"), log);
+            }
+        }
+
+        [Fact]
+        public void TheSCN6ClientReadsJoinedRepliesResendsAFailedInitAndKeepsSendingAfterAClose()
+        {
+            int inits = 0;
+            var moveGate = new ManualResetEventSlim(true);
+            using (var server = new ScriptedServer(command =>
+            {
+                if (command.StartsWith("INIT_SCN6") && ++inits == 1) return "OK.FAIL.";
+                if (command.StartsWith("MOVE_SCN6")) moveGate.Wait();
+                return "OK.DONE.";
+            }))
+            {
+                var scn6 = new SCN6_SocketCommunication();
+                Scn6Socket.SetValue(scn6, server.Connect());
+
+                // A refused INIT is sent again by the next Initialize; replies that come in one
+                // segment are taken one by one.
+                Assert.NotEqual("", scn6.Initialize(9).Result);
+                Assert.Equal("", scn6.Initialize(9).Result);
+                Assert.Equal(2, inits);
+                Assert.True(scn6.SendData(SCN6_SocketCommunication.MessageType.MoveSCN6, "-100").Result);
+                Assert.True(scn6.SendData(SCN6_SocketCommunication.MessageType.SetSpeedSCN6, "250").Result);
+
+                // Closed while a send waits for its turn: that send is dropped, and the sends of the
+                // next connection are not held up.
+                moveGate.Reset();
+                Task<bool> moving = scn6.SendData(SCN6_SocketCommunication.MessageType.MoveSCN6, "-200");
+                Task<bool> waiting = scn6.SendData(SCN6_SocketCommunication.MessageType.SetSpeedSCN6, "100");
+                Task<string> closing = scn6.Close(true);
+                moveGate.Set();
+                Assert.True(closing.Wait(5000), "the close did not end");
+                Assert.False(waiting.Result);
+                Scn6Socket.SetValue(scn6, server.Connect());
+                Task<string> again = scn6.Initialize(9);
+                Assert.True(again.Wait(5000), "a send is held up after the close");
+                Assert.Equal("", again.Result);
+
+                // The socket gone while sending: the send fails, and closing the failed connection ends.
+                ((Socket)Scn6Socket.GetValue(scn6)).Close();
+                Assert.False(scn6.SendData(SCN6_SocketCommunication.MessageType.MoveSCN6, "0").Result);
+                Assert.True(scn6.FailureHappened);
+                Assert.True(scn6.Close(true).Wait(5000));
+            }
+        }
+
+        [Fact]
+        public void TheSCN6ClientReconnectsAfterACloseAndGivesUpOnAServerThatStopsAnswering()
+        {
+            Scn6Server();
+            string server = Folder + "/Data/StreamingAssets";
+            var scn6 = new SCN6_SocketCommunication { ReceiveTimeout = 500 };
+            try
+            {
+                Assert.Equal("", scn6.Initialize(9).Result);
+                Assert.Equal("", scn6.Close(true).Result);
+                Assert.Equal("", scn6.Initialize(9).Result);
+                Assert.True(scn6.SendData(SCN6_SocketCommunication.MessageType.MoveSCN6, "-100").Result);
+                Assert.Contains("MOVE_SCN6 -100", ServerLog());
+
+                Process.Start("pkill", "-STOP -f " + server).WaitForExit();
+                Task<bool> move = scn6.SendData(SCN6_SocketCommunication.MessageType.MoveSCN6, "-200");
+                Assert.True(move.Wait(5000), "the send waits for ever");
+                Assert.False(move.Result);
+            }
+            finally
+            {
+                Process.Start("pkill", "-KILL -f " + server).WaitForExit();
             }
         }
 

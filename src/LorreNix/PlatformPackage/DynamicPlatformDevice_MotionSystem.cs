@@ -172,10 +172,10 @@ namespace LorreNix.PlatformPackage
 
         public override void ForcedClosure()
         {
-            ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Close();
             if (_threadController != null)
                 if (_threadController.IsRunning())
                     _threadController.StopThread();
+            ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Close();
         }
 
         public override bool QuitAllowed(bool silentMode = false)

@@ -161,8 +161,8 @@ namespace LorreNix.PlatformPackage
             listHex.Add("00");
             try
             {
-                SendHexToMotionVRSerialPort(listHex.ToArray());
-                MotionVR_Manager.SetSentLogicalModifiers(modifiers);
+                if (SendHexToMotionVRSerialPort(listHex.ToArray()))
+                    MotionVR_Manager.SetSentLogicalModifiers(modifiers);
             }
             catch (Exception ex)
             {

@@ -129,7 +129,7 @@ namespace LorreNix.PlatformPackage
 
         internal Task<string> OpenSCN6(ushort portIndex)
         {
-            if (SerialPort.GetPortNames().ToList().Find(x => x.Contains("COM" + portIndex)) == null)
+            if (SerialPort.GetPortNames().ToList().Find(x => x.EndsWith("COM" + portIndex)) == null)
             {
                 return null;
             }
@@ -138,6 +138,7 @@ namespace LorreNix.PlatformPackage
                 CloseSCN6(true);
 
             _scn6 = new SCN6_SocketCommunication();
+            previousSpeedSent = -1f;
             if (_scn6 != null && !_scn6.FailureHappened)
             {
                 return _scn6.Initialize(portIndex);
@@ -156,9 +157,9 @@ namespace LorreNix.PlatformPackage
             SurgeData data = MotionVRPlus_Manager.GetDataToSend();
 
             Task<bool> taskSpeedReceived = SendSpeedToActuator(data.Speed);
-            if (taskSpeedReceived != null) await taskSpeedReceived;
+            if (taskSpeedReceived != null && !await taskSpeedReceived) return false;
 
-            await SendSurgeToActuator(data.Surge);
+            if (!await SendSurgeToActuator(data.Surge)) return false;
 
             MotionVRPlus_Manager.SetSentData(data);
             return true;
@@ -188,8 +189,10 @@ namespace LorreNix.PlatformPackage
         {
             if (IsSCN6Ready())
             {
-                string status = await _scn6.Close(emergency);
-                _scn6 = null;
+                // A connection opened meanwhile stays.
+                SCN6_SocketCommunication scn6 = _scn6;
+                string status = await scn6.Close(emergency);
+                if (_scn6 == scn6) _scn6 = null;
                 Solvira.Console.Log("[MotionVR+] SCN6 closed", status, MotionVRPlus_Manager.Verbose);
             }
         }

@@ -43,7 +43,7 @@ namespace LorreNix.PlatformPackage
             {
                 if (timer.Elapsed.TotalSeconds > duration)
                 {
-                    Solvira.Console.LogWarning("[MotionVR+] Timeout", "Can't open the serial port COM9.", MotionVR_Manager.Verbose);
+                    Solvira.Console.LogWarning("[MotionVR+] Timeout", "Can't open the serial port COM9.", MotionVRPlus_Manager.Verbose);
 
                     return new StateMachine.Stop((int)Result.LostDevice);
                 }
@@ -197,8 +197,8 @@ namespace LorreNix.PlatformPackage
                     _result.ContinueWith(async res => {
                         if (await res)
                         {
-                            _result = null;
                             _lastSentSurge = surge;
+                            _result = null;
                         }
                         else
                         {

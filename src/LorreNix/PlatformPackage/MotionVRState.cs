@@ -227,6 +227,7 @@ namespace LorreNix.PlatformPackage
         #region enter & exit
         public override StateMachine.State Process()
         {
+            if (MotionVR_Manager.IsShutdownInProgress()) return new MotionVRState_Closure();
             System.Nullable<float> height = MotionVR_Manager.GetEmergencyOverridedHeight();
             if (height != null)
             {

@@ -210,7 +210,7 @@ namespace LorreNix.PlatformPackage
         public static void SendModifiers(LogicalModifiers modifiers)
         {
             if (!IsEmergencyStop())
-                Instance._wantedModifier = CurrentDynamicPlatformDevice.ApplyFactors(modifiers);
+                Instance._wantedModifier = CurrentDynamicPlatformDevice?.ApplyFactors(modifiers) ?? modifiers;
         }
         public static void SendRawModifiers(LogicalModifiers modifiers)
         {

@@ -224,8 +224,9 @@ namespace LorreNix.PlatformPackage
             
             // Can't have try except because Socket.Close() can fail.
             await Task.Run(() => {
-                _socket.Close();
+                _socket?.Close();
             });
+            _socket = null;
 
             return returnString;
         }
@@ -242,13 +243,13 @@ namespace LorreNix.PlatformPackage
             if (!force)
             {
                 // Prevent the last order to be repeated and used the last value
-                if (preventRepeat && _lastOrder == messageType) return _lastDataReturn;
+                if (preventRepeat && _lastOrder == messageType && _lastDataReturn) return _lastDataReturn;
 
                 // While there is a packet waiting to be sent.
                 await _sendSemaphore.WaitAsync();
 
                 // Prevent unneeded async tasks to send unneeded messages when Close is called
-                if (_cancelAllPendingTasks) { return false; }
+                if (_cancelAllPendingTasks) { _sendSemaphore.Release(); return false; }
             }
             _lastOrder = messageType;
 
@@ -360,6 +361,7 @@ namespace LorreNix.PlatformPackage
                     s = tempSocket;
                     break;
                 }
+                tempSocket.Close();
             }
 
             return s;
@@ -423,7 +425,7 @@ namespace LorreNix.PlatformPackage
             launchprocess.Start();
             launchprocess.WaitForExit();
             
-            Process serverprocess = new Process();
+            Process serverprocess = null;
             ProcessStartInfo serverStartInfo = new ProcessStartInfo();
             serverStartInfo.FileName = _useStreamingAssets ? Application.streamingAssetsPath + @"\" + _scn6ServerPath : _scn6ServerPath;
             serverStartInfo.Arguments = $"{port} {_outputFilePath}";
@@ -491,6 +493,8 @@ namespace LorreNix.PlatformPackage
             }
             else
             {
+                _socket.ReceiveTimeout = (int)ReceiveTimeout;
+                _socket.SendTimeout = (int)SendTimeout;
                 return "";
             }
         }
@@ -505,7 +509,7 @@ namespace LorreNix.PlatformPackage
         {
             try
             {
-                _socket.Send(UTF8Encoding.ASCII.GetBytes(data + "."));
+                _socket?.Send(UTF8Encoding.ASCII.GetBytes(data + "."));
             }
             catch (ObjectDisposedException)
             {
@@ -546,11 +550,11 @@ namespace LorreNix.PlatformPackage
             // return when socket is closed
             if (returnValue <= 0) return "";
 
-            string buff = UTF8Encoding.ASCII.GetString(buffer);
+            string buff = UTF8Encoding.ASCII.GetString(buffer, 0, returnValue);
 
             if (buff.Count((c) => c == '.') > 1)
             {
-                IEnumerable<string> buffs = buff.Split('.');
+                IEnumerable<string> buffs = buff.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 
                 foreach (string buff_ in buffs.Skip(1))
                 {
@@ -587,6 +591,10 @@ namespace LorreNix.PlatformPackage
         {
             // Send data
             SendData(data);
+            if (_socket == null)
+            {
+                return false;
+            }
 
             // Verify that SCN6 server have received the message (wait for the second OK, sending back for confirming execution).
             bool confirmation = await WaitMessage("OK");

@@ -68,7 +68,7 @@ namespace LorreNix.PlatformPackage
 
 		public override int GetHashCode()
 		{
-			return System.Tuple.Create(_surge, _speed).GetHashCode();
+			return System.Tuple.Create(Surge, Speed).GetHashCode();
 		}
 
 		public static bool operator ==(SurgeData data1, SurgeData data2)

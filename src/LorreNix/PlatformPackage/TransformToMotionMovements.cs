@@ -24,6 +24,7 @@ namespace LorreNix.PlatformPackage
             {
                 GameObject originGameObject = new GameObject(gameObject.name + "_Origin");
                 originGameObject.transform.SetParent(transform.parent);
+                originGameObject.transform.position = transform.position;
                 origin = originGameObject.transform;
             }
         }
