@@ -48,6 +48,33 @@ namespace Tests
             // axes, 10 x 10 x (1/2 - 4/pi^2) each, times 4.6 for 90 %.
             AnalysisResult circle = Compute(1000, t => 10f * new Vector2(Mathf.Sin(2f * Mathf.PI * t), Mathf.Cos(2f * Mathf.PI * t)));
             Assert.Equal(Mathf.PI * 4.6f * 100f * (0.5f - 4f / (Mathf.PI * Mathf.PI)), circle.confidenceEllipseRealArea, 0);
+
+            // A small sway of 1.5 Hz to the right of the centre: the spectrum is the distance's only,
+            // and the amplitude is the sway's, not the distance from the centre.
+            AnalysisResult aside = Compute(1000, t => new Vector2(10f + 2f * Mathf.Sin(2f * Mathf.PI * 1.5f * t), 0f));
+            Assert.Equal(1.5f, aside.mainFrequency, 1);
+            Assert.Equal(4f, aside.amplitude.x, 1);
+
+            // Two samples at the same time: no speed out of them.
+            var twice = new AnalysisResult();
+            DateTime now = DateTime.Now;
+            foreach (var sample in new[] { (now, 0f), (now.AddSeconds(0.01), 1f), (now.AddSeconds(0.01), 2f) })
+                twice.UpdateSimpleResults(new RecordedData(sample.Item1, true, Vector2.zero, new Vector2(sample.Item2, 0f), false, new LogicalModifiers(0, 0, 0), false, 0f, new Vector3(0, 1.7f, 0), Quaternion.identity));
+            Assert.False(float.IsInfinity(twice.angularSpeed));
+        }
+
+        [Fact]
+        public void ARecordingLongerThanTheSpectrumKeepsItsFrequenciesAndItsDurationInTheReport()
+        {
+            // 220 s at 100 Hz: the spectrum takes its first 16384 samples.
+            AnalysisResult result = Compute(22000, t => new Vector2(20f * Mathf.Sin(2f * Mathf.PI * 1.5f * t), 0f));
+            Assert.Equal(3f, result.mainFrequency, 1);
+
+            SFB.StandaloneFileBrowser.ChoosePath = prompt => Folder + "/long.pdf";
+            LoadExercise();
+            Analysis_Manager.Instance.computedResultCallback(result);
+            Assert.True(RunUntil(() => File.Exists(Folder + "/long.pdf"), 10));
+            Assert.StartsWith("00:03:39\n", Find<UnityEngine.UI.Text>("Report/Results/DataText").text);
         }
 
         [Fact]
@@ -94,6 +121,13 @@ namespace Tests
                 Person("click " + Block + "StopRecording");
                 Assert.True(RunUntil(() => File.Exists(pdf), 10), "no report written: " + string.Join("\n", Regex.Matches(Log, "(Analysis|Anaysis|StaticVR\\]|Exception|Error)[^\n]*").Cast<Match>().Select(m => m.Value)));
                 Assert.Equal(2, Pages(pdf));
+
+                // Asked to quit during a second recording, the report's dialog cancelled: the quit goes on.
+                SFB.StandaloneFileBrowser.ChoosePath = prompt => "";
+                Person("click " + Block + "StartRecording");
+                Assert.True(RunUntil(() => Analysis_Manager.GetResult().statokinesigramGraphPoints.Count >= 100, 15));
+                Application.Quit();
+                Assert.True(RunUntil(() => Engine.HasQuit, 30), "the application did not quit");
             }
         }
 

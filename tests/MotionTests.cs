@@ -111,6 +111,7 @@ namespace Tests
             {
                 FrameSink sink = MotionVRPort(devices);
                 LoadExercise();
+                Assert.True(RunUntil(() => Shown("Exercise/Panel/MovetoRestPosition"), 10), "no rest position popup while the MotionVR initializes");
                 Assert.True(RunUntil(() => MotionVR.IsReady(), 15), "MotionVR is not running");
                 Assert.True(sink.Received("AA 01 04 05 1F 00 00 00 00 00 0B 96 55 00"), "speed 0.02 at initialization");
                 Assert.True(sink.Received("AA 02 9F FF 9F FF 9F FF 9F FF A9 26 55 00"), "neutral at initialization");

@@ -84,6 +84,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TheStartBlockerAndTheConnectionPopupsFollowTheNeededPlatforms()
+        {
+            LoadExercise();
+            // The MotionVR is needed and still searching: the start button stays hidden.
+            var blocker = new GameObject("Blocker", typeof(RectTransform)).AddComponent<StartButtonBlocker>();
+            new GameObject("Blocked").transform.SetParent(blocker.transform);
+            blocker.startButton = new GameObject("Start", typeof(RectTransform));
+            Frames(2);
+            Assert.True(Shown(Main + "MotionVRBlock/MotionVRState/Searching"));
+            Assert.False(blocker.startButton.activeSelf);
+
+            // Without a force plates popup, the MotionVR's shows.
+            Find<LorreNix.PlatformPackage.UI.PopupsManager>("Exercise/Panel").ConnectionIssueStaticVR = null;
+            Frames(2);
+            Assert.True(Shown("Exercise/Panel/ConnectionIssueMotionVR"));
+        }
+
+        [Fact]
         public void ThePanelSlidesTheFrameRateTogglesAndTextsFollowTheLanguage()
         {
             Directory.CreateDirectory(DataFolder);

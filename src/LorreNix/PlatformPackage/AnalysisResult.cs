@@ -64,6 +64,8 @@ namespace LorreNix.PlatformPackage
             averageCoG     = AdaptativeAverage(averageCoG   , recordedData.staticVRCoG    , _dataCount);
             averageRealCog = AdaptativeAverage(averageRealCog  , recordedData.staticVRRealCoG, _dataCount);
 
+            // The bounds start at the first position.
+            if (_dataCount == 0) minBoundRealCoG = maxBoundRealCoG = recordedData.staticVRRealCoG;
             if (recordedData.staticVRRealCoG.x < minBoundRealCoG.x) minBoundRealCoG.x = recordedData.staticVRRealCoG.x;
             if (recordedData.staticVRRealCoG.x > maxBoundRealCoG.x) maxBoundRealCoG.x = recordedData.staticVRRealCoG.x;
 
@@ -98,7 +100,7 @@ namespace LorreNix.PlatformPackage
             //on a clear data (e.g. we never move)
             float angularSpeedValue = Mathf.Asin(deltaValue / (Mathf.Clamp(detectedPatientHeight, 1.67f, 2.5f) * 1000f * 0.5527f)) * Mathf.Rad2Deg / deltaTime;
              
-            if (!float.IsNaN(angularSpeedValue))
+            if (!float.IsNaN(angularSpeedValue) && !float.IsInfinity(angularSpeedValue))
                 angularSpeed = AdaptativeAverage(angularSpeed, angularSpeedValue, _dataCount);
 
             // Add measures to the statokinesigram graph
@@ -128,7 +130,7 @@ namespace LorreNix.PlatformPackage
             evaluateComputeTime.Start();
 
             // Compute the sample frequency of the measures
-            float frequency = recordedData.Count / duration; // Recording data per seconds
+            float frequency = _dataCount / duration; // Recording data per seconds, over the whole recording
 
             // ---------- FFT TRANSFORMATION ----------
 
@@ -136,7 +138,7 @@ namespace LorreNix.PlatformPackage
             Complex[] complexArray = new Complex[(int)Mathf.Pow(2f, Mathf.Max(14f, Mathf.Ceil(Mathf.Log(recordedData.Count, 2f))))];
             for (int i = 0; i < complexArray.Length; i++)
             {
-                complexArray[i] = new Complex(i / frequency, i < recordedData.Count ? recordedData[i].staticVRRealCoG.magnitude : 0f);
+                complexArray[i] = new Complex(i < recordedData.Count ? recordedData[i].staticVRRealCoG.magnitude : 0f, 0f);
             }
 
             // Make the Fast-Fourier transformation
@@ -352,6 +354,7 @@ namespace LorreNix.PlatformPackage
                 if (renderedTexture)
                 {
                     File.WriteAllBytes(path, renderedTexture.EncodeToPNG());
+                    UnityEngine.Object.Destroy(renderedTexture);
                 }
             }
         }

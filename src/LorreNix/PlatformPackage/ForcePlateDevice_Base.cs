@@ -55,7 +55,7 @@ namespace LorreNix.PlatformPackage
             {
                 if (leftWeight + rightWeight < 2)
                 {
-                    return 0;
+                    return 0.5f; // Centre
                 }
 
                 float z1 = (leftDelta * size / totalSpace);

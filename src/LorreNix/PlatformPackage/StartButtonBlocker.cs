@@ -27,7 +27,7 @@ namespace LorreNix.PlatformPackage
             bool state = (
                         (MotionVR_Manager.Instance.usage == Usage.Optionnal) ||
                         (MotionVR_Manager.Instance.usage == Usage.Needed && MotionVR_Manager.GetState() == State.Running) ||
-                        (MotionVR_Manager.GetState() != State.Initialization)
+                        (MotionVR_Manager.Instance.usage != Usage.Needed && MotionVR_Manager.GetState() != State.Initialization)
             );
             transform.GetChild(0).gameObject.SetActive(!state);
             if(startButton)

@@ -254,6 +254,8 @@ namespace LorreNix.PlatformPackage
                     _callbackInvalidDevice(_serialPort, _portName);
                     return;
                 }
+                // Searching is over: the main thread must not take the port for a dead search and close it.
+                _stopwatch.Stop();
                 _thread = null;
                 switch (matchingState)
                 {

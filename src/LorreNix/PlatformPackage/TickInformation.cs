@@ -66,7 +66,7 @@ namespace LorreNix.PlatformPackage
         /// <param name="rearRight">Amplitude of RearRight actuator</param>
         public TickInformation(float frontLeft, float frontRight, float rearLeft, float rearRight)
         {
-            realTime = new DateTime();
+            realTime = DateTime.Now;
             ticks = 0;
             this.frontLeft = frontLeft;
             this.frontRight = frontRight;

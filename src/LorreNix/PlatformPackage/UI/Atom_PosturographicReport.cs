@@ -54,6 +54,15 @@ namespace LorreNix.PlatformPackage.UI
             {
                 StartCoroutine(ExportResult(result, path, Analysis_Manager.IsShutdownInProgress()));
             }
+            else
+            {
+                // Cancelled: nothing to export, and a pending quit goes on.
+                Analysis_Manager.Instance.StopExportation();
+                if (Analysis_Manager.IsShutdownInProgress())
+                {
+                    Application.Quit();
+                }
+            }
         }
 
         IEnumerator ExportResult(AnalysisResult result, string pdfPath, bool wantsToQuit)
@@ -88,6 +97,10 @@ namespace LorreNix.PlatformPackage.UI
                     .ToArray();
 
             document.createPDF(pdfPath);
+            foreach (Texture2D texture in textureToSave)
+            {
+                Destroy(texture);
+            }
 
             Debug.Log("[Analysis] Exported as " + pdfPath);
             foreach (Camera camera in reportCameras)
@@ -123,7 +136,7 @@ namespace LorreNix.PlatformPackage.UI
                 label.text = value.ToString(max >= 8 ? "F0" : "F2");
             }
 
-            var timespan = new TimeSpan(Mathf.RoundToInt(result.duration * (float)TimeSpan.TicksPerSecond));
+            var timespan = new TimeSpan((long)System.Math.Round(result.duration * (double)TimeSpan.TicksPerSecond));
             DataText.text =                                                                                              // Resultats
                 string.Format("{0:D2}:{1:D2}:{2:D2}", timespan.Hours, timespan.Minutes, timespan.Seconds) + "\n" +      // Duree mesure
                 "\n" +

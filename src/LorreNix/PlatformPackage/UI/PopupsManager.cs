@@ -66,11 +66,11 @@ namespace LorreNix.PlatformPackage.UI
             }
             if (ConnectionIssueMotionVR)
             {
-                ConnectionIssueMotionVR.SetActive(PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Needed && MotionVR_Manager.IsFound() == false && ConnectionIssueStaticVR.activeSelf == false);
+                ConnectionIssueMotionVR.SetActive(PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Needed && MotionVR_Manager.IsFound() == false && !(ConnectionIssueStaticVR && ConnectionIssueStaticVR.activeSelf));
             }
             if (ConnectionIssueMotionVRPlus)
             {
-                ConnectionIssueMotionVRPlus.SetActive(PersistentSingleton<MotionVRPlus_Manager>.Instance.usage == Usage.Needed && MotionVRPlus_Manager.IsFound() == false && ConnectionIssueStaticVR.activeSelf == false && ConnectionIssueMotionVR.activeSelf == false);
+                ConnectionIssueMotionVRPlus.SetActive(PersistentSingleton<MotionVRPlus_Manager>.Instance.usage == Usage.Needed && MotionVRPlus_Manager.IsFound() == false && !(ConnectionIssueStaticVR && ConnectionIssueStaticVR.activeSelf) && !(ConnectionIssueMotionVR && ConnectionIssueMotionVR.activeSelf));
             }
 
             if (EmergencyStop)
@@ -83,7 +83,7 @@ namespace LorreNix.PlatformPackage.UI
             }
             if (MovetoRestPosition)
             {
-                MovetoRestPosition.SetActive(MotionVR_Manager.IsInitializationInProgress() && MotionVRPlus_Manager.IsFound());
+                MovetoRestPosition.SetActive(MotionVR_Manager.IsInitializationInProgress() && MotionVR_Manager.IsFound());
             }
 
         }
