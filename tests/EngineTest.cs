@@ -16,13 +16,15 @@ namespace Tests
     {
         protected readonly string Folder;
         readonly StringWriter _log = new StringWriter();
+        readonly TextWriter _synchronizedLog;
         readonly TextWriter _console = System.Console.Out;
         readonly string _directory = Environment.CurrentDirectory;
         readonly Func<string, string> _choosePath = SFB.StandaloneFileBrowser.ChoosePath;
 
         protected EngineTest()
         {
-            System.Console.SetOut(TextWriter.Synchronized(_log));
+            _synchronizedLog = TextWriter.Synchronized(_log);
+            System.Console.SetOut(_synchronizedLog);
             Folder = Path.Combine(Path.GetTempPath(), "enginetest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder + "/Data/Resources");
             File.Copy(StandIns.Repository + "/src/Resources/I2Languages.csv", Folder + "/Data/Resources/I2Languages.csv");
@@ -38,8 +40,11 @@ namespace Tests
             I2.Loc.LocalizationManager.CurrentLanguage = "English";
         }
 
-        /// <summary>What the program logged so far.</summary>
-        protected string Log => _log.ToString();
+        /// <summary>What the program logged so far (read under the writers' lock: device threads write meanwhile).</summary>
+        protected string Log
+        {
+            get { lock (_synchronizedLog) return _log.ToString(); }
+        }
 
         /// <summary>The folder of the settings files (devices.settings, local.settings).</summary>
         protected string LocalFolder => Folder + "/.config/Solvira/SolviraGPv3";

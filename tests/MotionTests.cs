@@ -200,13 +200,7 @@ namespace Tests
         public void TheSCN6ClientReadsJoinedRepliesResendsAFailedInitAndKeepsSendingAfterAClose()
         {
             int inits = 0;
-            var moveGate = new ManualResetEventSlim(true);
-            using (var server = new ScriptedServer(command =>
-            {
-                if (command.StartsWith("INIT_SCN6") && ++inits == 1) return "OK.FAIL.";
-                if (command.StartsWith("MOVE_SCN6")) moveGate.Wait();
-                return "OK.DONE.";
-            }))
+            using (var server = new ScriptedServer(command => command.StartsWith("INIT_SCN6") && ++inits == 1 ? "OK.FAIL." : "OK.DONE."))
             {
                 var scn6 = new SCN6_SocketCommunication();
                 Scn6Socket.SetValue(scn6, server.Connect());
@@ -219,14 +213,13 @@ namespace Tests
                 Assert.True(scn6.SendData(SCN6_SocketCommunication.MessageType.MoveSCN6, "-100").Result);
                 Assert.True(scn6.SendData(SCN6_SocketCommunication.MessageType.SetSpeedSCN6, "250").Result);
 
-                // Closed while a send waits for its turn: that send is dropped, and the sends of the
-                // next connection are not held up.
-                moveGate.Reset();
-                Task<bool> moving = scn6.SendData(SCN6_SocketCommunication.MessageType.MoveSCN6, "-200");
+                // Closed while a send waits for its turn (a send in progress holds it): that send is
+                // dropped, and the sends of the next connection are not held up.
+                var turn = (SemaphoreSlim)typeof(SCN6_SocketCommunication).GetField("_sendSemaphore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scn6);
+                turn.Wait();
                 Task<bool> waiting = scn6.SendData(SCN6_SocketCommunication.MessageType.SetSpeedSCN6, "100");
-                Task<string> closing = scn6.Close(true);
-                moveGate.Set();
-                Assert.True(closing.Wait(5000), "the close did not end");
+                Assert.Equal("", scn6.Close(true).Result);
+                turn.Release();
                 Assert.False(waiting.Result);
                 Scn6Socket.SetValue(scn6, server.Connect());
                 Task<string> again = scn6.Initialize(9);

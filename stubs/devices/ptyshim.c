@@ -4,7 +4,9 @@
  * refuses succeed, as on a serial cable; a wait for a serial port's data keeps its read timeout
  * when a signal interrupts it (Mono's collector signals its threads often, and Mono waits again for
  * the whole timeout, so a silent device was never timed out; a serial driver's timeout is not
- * affected by signals); a connect to 127.0.0.1 that is refused is tried again for
+ * affected by signals), and so does a socket's receive timeout (SO_RCVTIMEO, which Mono would
+ * start again whole after each signal; on Windows it is not affected by them); a connect to
+ * 127.0.0.1 that is refused is tried again for
  * up to three seconds, as Windows' TCP stack retries a refused SYN (a server just started is
  * listening by then). The machine's own serial ports (/dev/ttyS*, the onboard COM1/COM2 that the
  * program's port research leaves out by name) are left out of the listing of /dev: nothing is
@@ -87,6 +89,44 @@ int poll(struct pollfd *fds, nfds_t count, int timeout)
         timeout = (int)left;
     }
     return result;
+}
+
+ssize_t recvfrom(int fd, void *buffer, size_t length, int flags, struct sockaddr *from, socklen_t *fromLength)
+{
+    static ssize_t (*real_recvfrom)(int, void *, size_t, int, struct sockaddr *, socklen_t *);
+    if (!real_recvfrom) real_recvfrom = dlsym(RTLD_NEXT, "recvfrom");
+    struct timeval timeout;
+    socklen_t size = sizeof timeout;
+    ssize_t result = real_recvfrom(fd, buffer, length, flags, from, fromLength);
+    if (result != -1 || errno != EINTR || getsockopt(fd, SOL_SOCKET, SO_RCVTIMEO, &timeout, &size) != 0
+        || (timeout.tv_sec == 0 && timeout.tv_usec == 0))
+        return result;
+    // Interrupted: wait again for what is left of the timeout only.
+    long long deadline = now_ms() - 1 + timeout.tv_sec * 1000LL + timeout.tv_usec / 1000;
+    struct timeval left = timeout;
+    do
+    {
+        long long remaining = deadline - now_ms();
+        if (remaining <= 0)
+        {
+            result = -1;
+            errno = EAGAIN;
+            break;
+        }
+        left.tv_sec = remaining / 1000;
+        left.tv_usec = (remaining % 1000) * 1000;
+        setsockopt(fd, SOL_SOCKET, SO_RCVTIMEO, &left, sizeof left);
+        result = real_recvfrom(fd, buffer, length, flags, from, fromLength);
+    } while (result == -1 && errno == EINTR);
+    int error = errno;
+    setsockopt(fd, SOL_SOCKET, SO_RCVTIMEO, &timeout, sizeof timeout);
+    errno = error;
+    return result;
+}
+
+ssize_t recv(int fd, void *buffer, size_t length, int flags)
+{
+    return recvfrom(fd, buffer, length, flags, 0, 0);
 }
 
 int readdir_r(DIR *directory, struct dirent *entry, struct dirent **result)
