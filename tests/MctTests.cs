@@ -122,9 +122,9 @@ namespace Tests
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
             try
             {
-                string json = new Result { FootResults = (trial, trial), WeightSymmetry = 0.25f }.ToJson();
-                Assert.Equal(0.25f, (float)Newtonsoft.Json.Linq.JObject.Parse(json)["weight_symmetry"]);
-                Assert.Equal(0.2f, (float)Newtonsoft.Json.Linq.JObject.Parse(json)["left"]["reaction_time"]);
+                var json = Newtonsoft.Json.Linq.JObject.Parse(new Result { FootResults = (trial, trial), WeightSymmetry = 0.25f }.ToJson());
+                Assert.Equal(0.25f, (float)json["weight_symmetry"]);
+                Assert.Equal(0.2f, (float)json["left"]["reaction_time"]);
             }
             finally
             {

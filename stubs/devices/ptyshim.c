@@ -95,15 +95,15 @@ ssize_t recvfrom(int fd, void *buffer, size_t length, int flags, struct sockaddr
 {
     static ssize_t (*real_recvfrom)(int, void *, size_t, int, struct sockaddr *, socklen_t *);
     if (!real_recvfrom) real_recvfrom = dlsym(RTLD_NEXT, "recvfrom");
-    struct timeval timeout;
+    struct timeval timeout, left;
     socklen_t size = sizeof timeout;
+    long long start = now_ms();
     ssize_t result = real_recvfrom(fd, buffer, length, flags, from, fromLength);
     if (result != -1 || errno != EINTR || getsockopt(fd, SOL_SOCKET, SO_RCVTIMEO, &timeout, &size) != 0
         || (timeout.tv_sec == 0 && timeout.tv_usec == 0))
         return result;
     // Interrupted: wait again for what is left of the timeout only.
-    long long deadline = now_ms() - 1 + timeout.tv_sec * 1000LL + timeout.tv_usec / 1000;
-    struct timeval left = timeout;
+    long long deadline = start + timeout.tv_sec * 1000LL + timeout.tv_usec / 1000;
     do
     {
         long long remaining = deadline - now_ms();
