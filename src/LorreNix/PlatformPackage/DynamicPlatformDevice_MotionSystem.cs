@@ -46,7 +46,7 @@ namespace LorreNix.PlatformPackage
                 m_platformPosition.mask = 0;
                 m_platformPosition.structSize = (byte)Marshal.SizeOf(m_platformPosition);
                 m_platformPosition.state = 0;
-                m_platformPosition.mask = (0x02 ^ 0x04);
+                m_platformPosition.mask = MotionSystems.FSMI_POS_BIT.STATE | MotionSystems.FSMI_POS_BIT.POSITION;
             }
             _threadController = null;
         }
@@ -57,7 +57,7 @@ namespace LorreNix.PlatformPackage
         #region Thread methods
         private void Thread()
         {
-            if (PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Disabled) return;
+            if (MotionVR_Manager.Instance.usage == Usage.Disabled) return;
             Console.Log("[MotionSystem] Thread started !", "", MotionVR_Manager.Verbose);
             _threadStateMachine = new StateMachine(new MotionSystemState_Research());
             Stopwatch watch = new Stopwatch();
@@ -175,7 +175,7 @@ namespace LorreNix.PlatformPackage
             if (_threadController != null)
                 if (_threadController.IsRunning())
                     _threadController.StopThread();
-            ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Close();
+            DynamicPlatformDevice_MotionSystem.Current.Close();
         }
 
         public override bool QuitAllowed(bool silentMode = false)

@@ -43,7 +43,7 @@ namespace LorreNix.PlatformPackage
         #region Thread methods
         protected virtual void Thread()
         {
-            if(PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Disabled)
+            if(MotionVR_Manager.Instance.usage == Usage.Disabled)
             {
                 return;
             }
@@ -170,12 +170,12 @@ namespace LorreNix.PlatformPackage
             }
         }
 
-        internal void SendRawDataToMotionVR(int[] cylinderLogicialValues)
+        internal void SendRawDataToMotionVR(int[] cylinderLogicalValues)
         {
             string[] hexValues = new string[4];
             for (int i = 0; i < 4; i++)
             {
-                hexValues[i] = Mathf.Clamp(cylinderLogicialValues[i], 0x200, 0xFBFF).ToString("X4");
+                hexValues[i] = Mathf.Clamp(cylinderLogicalValues[i], 0x200, 0xFBFF).ToString("X4");
             }
             List<string> listHex = new List<string>
             {
@@ -229,23 +229,23 @@ namespace LorreNix.PlatformPackage
 
         internal float GetCylinderSize(LogicalModifiers modifiers, float signPitch, float signRoll)
         {
-            float rr = (0.15f / Mathf.Tan(MaxPitchAmplitude / 2 * Mathf.Deg2Rad));
-            float RR = (0.15f / Mathf.Tan(MaxRollAmplitude / 2 * Mathf.Deg2Rad));
+            float pitchArm = 0.15f / Mathf.Tan(MaxPitchAmplitude / 2 * Mathf.Deg2Rad);
+            float rollArm = 0.15f / Mathf.Tan(MaxRollAmplitude / 2 * Mathf.Deg2Rad);
             return Mathf.Clamp(0.125f +
-                        signPitch * rr * Mathf.Tan(MaxPitchAmplitude / 2 * modifiers.Pitch * Mathf.Deg2Rad) / 2f +
-                        signRoll * RR * Mathf.Tan(MaxRollAmplitude / 2 * modifiers.Roll * Mathf.Deg2Rad) / 2f +
+                        signPitch * pitchArm * Mathf.Tan(MaxPitchAmplitude / 2 * modifiers.Pitch * Mathf.Deg2Rad) / 2f +
+                        signRoll * rollArm * Mathf.Tan(MaxRollAmplitude / 2 * modifiers.Roll * Mathf.Deg2Rad) / 2f +
                         modifiers.Heave * MaxHeaveAmplitude / 2f,
                         0.05f,
                         0.2f);
         }
 
-        internal static byte[] GetBytesFromHex(string[] Hex)
+        internal static byte[] GetBytesFromHex(string[] hex)
         {
-            byte[] hexByteArray = new byte[Hex.Length];
+            byte[] hexByteArray = new byte[hex.Length];
 
-            for (int i = 0; i < Hex.Length; i++)
+            for (int i = 0; i < hex.Length; i++)
             {
-                hexByteArray[i] = Convert.ToByte(Hex[i], 16);
+                hexByteArray[i] = Convert.ToByte(hex[i], 16);
             }
             return hexByteArray;
         }
@@ -290,7 +290,7 @@ namespace LorreNix.PlatformPackage
                 CloseSerialPort();
                 Console.Log("[MotionVR] Try to open serial port : " + index, "", MotionVR_Manager.Verbose);
                 string port = "\\\\.\\COM" + index;
-                _serialPort = new SerialPort(@port);
+                _serialPort = new SerialPort(port);
                 _serialPort.BaudRate = 19200;
                 _serialPort.DataBits = 8;
                 _serialPort.Parity = Parity.None;
@@ -315,7 +315,7 @@ namespace LorreNix.PlatformPackage
 
         internal bool IsSerialPortReady()
         {
-            return _serialPort != null && _serialPort.IsOpen ? true : false;
+            return _serialPort != null && _serialPort.IsOpen;
         }
 
         internal void CloseSerialPort()

@@ -36,9 +36,9 @@ namespace LorreNix.PlatformPackage
         /// </summary>
         protected virtual void Thread()
         {
-            if (PersistentSingleton<MotionVRPlus_Manager>.Instance.usage == Usage.Disabled)
+            if (MotionVRPlus_Manager.Instance.usage == Usage.Disabled)
                 return;
-            Solvira.Console.Log("[MotionVR+] Thread started !", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Thread started !", "", MotionVRPlus_Manager.Verbose);
 
             _threadStateMachine = new StateMachine(new MotionVRPlusState_Research());
 
@@ -59,7 +59,7 @@ namespace LorreNix.PlatformPackage
 
         public virtual void Activate()
         {
-            Solvira.Console.Log("[MotionVR+] Activate device", "SCN6 actuators", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Activate device", "SCN6 actuators", MotionVRPlus_Manager.Verbose);
             if (_threadController == null)
             {
                 _threadController = ThreadController.Instantiate(transform, "MotionVRPlus_ThreadController");
@@ -193,7 +193,7 @@ namespace LorreNix.PlatformPackage
                 SCN6_SocketCommunication scn6 = _scn6;
                 string status = await scn6.Close(emergency);
                 if (_scn6 == scn6) _scn6 = null;
-                Solvira.Console.Log("[MotionVR+] SCN6 closed", status, MotionVRPlus_Manager.Verbose);
+                Console.Log("[MotionVR+] SCN6 closed", status, MotionVRPlus_Manager.Verbose);
             }
         }
 
@@ -241,7 +241,7 @@ namespace LorreNix.PlatformPackage
             if (MotionVRPlus_Manager.IsEmergencyStop())
             {
                 if (!silentMode)
-                    Solvira.Console.Log("[MotionVR+] Authorized closure", "emergency stop", MotionVRPlus_Manager.Verbose);
+                    Console.Log("[MotionVR+] Authorized closure", "emergency stop", MotionVRPlus_Manager.Verbose);
                 ForcedClosure();
                 return true;
             }
@@ -249,7 +249,7 @@ namespace LorreNix.PlatformPackage
             if (_threadStateMachine.IsRunning() && MotionVRPlus_Manager.IsFound())
             {
                 if (!silentMode)
-                    Solvira.Console.Log("[MotionVR+] Blocked closure", "Homing needed", MotionVRPlus_Manager.Verbose);
+                    Console.Log("[MotionVR+] Blocked closure", "Homing needed", MotionVRPlus_Manager.Verbose);
                 return false;
             }
 
@@ -263,7 +263,7 @@ namespace LorreNix.PlatformPackage
             }
 
             if (!silentMode)
-                Solvira.Console.Log("[MotionVR+] Authorized closure", "Homing ended", MotionVRPlus_Manager.Verbose);
+                Console.Log("[MotionVR+] Authorized closure", "Homing ended", MotionVRPlus_Manager.Verbose);
             return true;
         }
 

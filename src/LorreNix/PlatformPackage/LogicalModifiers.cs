@@ -82,7 +82,7 @@ namespace LorreNix.PlatformPackage {
 		}
 
 
-		public static LogicalModifiers FromTransfroms(Transform localObject, Transform baseTransform, DynamicPlatformDevice_Base device) {
+		public static LogicalModifiers FromTransforms(Transform localObject, Transform baseTransform, DynamicPlatformDevice_Base device) {
 			// Logical modifiers data
 			LogicalModifiers result = new LogicalModifiers(0, 0, 0);
 

@@ -22,13 +22,13 @@ namespace LorreNix.PlatformPackage
             Console.Log("[MotionSystem] Enter State_Research", "", MotionVR_Manager.Verbose);
             timer = new System.Diagnostics.Stopwatch();
             timer.Start();
-            ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Open();
+            DynamicPlatformDevice_MotionSystem.Current.Open();
             base.Enter();
         }
 
         public override StateMachine.State Process()
         {
-            if (PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Optionnal)
+            if (MotionVR_Manager.Instance.usage == Usage.Optionnal)
             {
                 if (timer.Elapsed.TotalSeconds > duration)
                 {
@@ -36,11 +36,11 @@ namespace LorreNix.PlatformPackage
                     return new StateMachine.Stop((int)State.Disconnected);
                 }
             }
-            if (((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).IsReady())
+            if (DynamicPlatformDevice_MotionSystem.Current.IsReady())
                 return new MotionSystemState_Running();
             else
             {
-                ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Open();
+                DynamicPlatformDevice_MotionSystem.Current.Open();
                 return base.Process();
             }
         }
@@ -78,8 +78,7 @@ namespace LorreNix.PlatformPackage
             else if (MotionVR_Manager.IsShutdownInProgress()) return new MotionSystemState_Closure();
             else
             {
-                ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice)
-                            .SendCurrentDataToMotionSystem();
+                DynamicPlatformDevice_MotionSystem.Current.SendCurrentDataToMotionSystem();
             }
             return base.Process();
         }
@@ -107,7 +106,7 @@ namespace LorreNix.PlatformPackage
         public override void Enter()
         {
             Console.Log("[MotionSystem] Enter State_Closure", "", MotionVR_Manager.Verbose);
-            ((DynamicPlatformDevice_MotionSystem)MotionVR_Manager.CurrentDynamicPlatformDevice).Close();
+            DynamicPlatformDevice_MotionSystem.Current.Close();
             base.Enter();
         }
 

@@ -24,13 +24,13 @@ namespace LorreNix.PlatformPackage
 
         public override void Enter()
         {
-            Solvira.Console.Log("[MotionVR+] Enter State_Research", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Enter State_Research", "", MotionVRPlus_Manager.Verbose);
             timer = new System.Diagnostics.Stopwatch();
             timer.Start();
             _result = null;
             if (System.IO.Ports.SerialPort.GetPortNames().ToList().Find(x => x.Contains("COM" + 9)) == null)
             {
-                Solvira.Console.LogWarning("[MotionVR+] Can't find any device connected to the serial port COM" + 9, "Waiting for connection...", MotionVRPlus_Manager.Verbose);
+                Console.LogWarning("[MotionVR+] Can't find any device connected to the serial port COM" + 9, "Waiting for connection...", MotionVRPlus_Manager.Verbose);
             }
         }
 
@@ -39,11 +39,11 @@ namespace LorreNix.PlatformPackage
             if (MotionVRPlus_Manager.IsShutdownInProgress())
                 return new MotionVRPlusState_Closure();
 
-            if (PersistentSingleton<MotionVRPlus_Manager>.Instance.usage == Usage.Optionnal)
+            if (MotionVRPlus_Manager.Instance.usage == Usage.Optionnal)
             {
                 if (timer.Elapsed.TotalSeconds > duration)
                 {
-                    Solvira.Console.LogWarning("[MotionVR+] Timeout", "Can't open the serial port COM9.", MotionVRPlus_Manager.Verbose);
+                    Console.LogWarning("[MotionVR+] Timeout", "Can't open the serial port COM9.", MotionVRPlus_Manager.Verbose);
 
                     return new StateMachine.Stop((int)Result.LostDevice);
                 }
@@ -68,7 +68,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Exit()
         {
-            Solvira.Console.Log("[MotionVR+] Exit State_Research", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Exit State_Research", "", MotionVRPlus_Manager.Verbose);
         }
 
         public override int GetStateID()
@@ -84,7 +84,7 @@ namespace LorreNix.PlatformPackage
         private Task<bool> _result;
         public override void Enter()
         {
-            Solvira.Console.Log("[MotionVR+] Enter State_Initialization", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Enter State_Initialization", "", MotionVRPlus_Manager.Verbose);
             GPv3Integration.Settings.DeviceSettings.MotionVRPlusDetected();
             _increment = 0;
             _result = null;
@@ -139,13 +139,13 @@ namespace LorreNix.PlatformPackage
                 switch (_increment)
                 {
                     case 0:
-                        Solvira.Console.LogError("[MotionVR+] Communication error", "Can't set initial speed", true);
+                        Console.LogError("[MotionVR+] Communication error", "Can't set initial speed", true);
                         break;
                     case 1:
-                        Solvira.Console.LogError("[MotionVR+] Communication error", "Can't set initial position", true);
+                        Console.LogError("[MotionVR+] Communication error", "Can't set initial position", true);
                         break;
                     case 2:
-                        Solvira.Console.LogError("[MotionVR+] Communication error", "Can't set final speed", true);
+                        Console.LogError("[MotionVR+] Communication error", "Can't set final speed", true);
                         break;
                     default:
                         break;
@@ -155,7 +155,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Exit()
         {
-            Solvira.Console.Log("[MotionVR+] Exit State_Initialization", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Exit State_Initialization", "", MotionVRPlus_Manager.Verbose);
         }
 
         public override int GetStateID()
@@ -173,7 +173,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Enter()
         {
-            Solvira.Console.Log("[MotionVR+] Enter State_Running", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Enter State_Running", "", MotionVRPlus_Manager.Verbose);
             _result = null;
         }
 
@@ -202,7 +202,7 @@ namespace LorreNix.PlatformPackage
                         }
                         else
                         {
-                            Solvira.Console.LogError("[MotionVR+] Communication Error", "Can't send position", true);
+                            Console.LogError("[MotionVR+] Communication Error", "Can't send position", true);
                         }
                     });
                 }
@@ -212,7 +212,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Exit()
         {
-            Solvira.Console.Log("[MotionVR+] Exit State_Running", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Exit State_Running", "", MotionVRPlus_Manager.Verbose);
         }
 
         public override int GetStateID()
@@ -227,7 +227,7 @@ namespace LorreNix.PlatformPackage
         private bool closed;
         public override void Enter()
         {
-            Solvira.Console.Log("[MotionVR+] Enter State_ConnectionLost", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Enter State_ConnectionLost", "", MotionVRPlus_Manager.Verbose);
             timer = new System.Diagnostics.Stopwatch();
             timer.Start();
             closed = false;
@@ -247,7 +247,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Exit()
         {
-            Solvira.Console.Log("[MotionVR+] Exit State_ConnectionLost", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Exit State_ConnectionLost", "", MotionVRPlus_Manager.Verbose);
         }
 
         public override int GetStateID()
@@ -262,7 +262,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Enter()
         {
-            Solvira.Console.Log("[MotionVR+] Enter State_Closure", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Enter State_Closure", "", MotionVRPlus_Manager.Verbose);
         }
 
         public override StateMachine.State Process()
@@ -284,7 +284,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Exit()
         {
-            Solvira.Console.Log("[MotionVR+] Exit State_Closure", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Exit State_Closure", "", MotionVRPlus_Manager.Verbose);
         }
 
         public override int GetStateID()
@@ -297,7 +297,7 @@ namespace LorreNix.PlatformPackage
     {
         public override void Enter()
         {
-            Solvira.Console.Log("[MotionVR+] Enter State_EmergencyStop", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Enter State_EmergencyStop", "", MotionVRPlus_Manager.Verbose);
             MotionVRPlus_Manager.CurrentSurgeDevice.CloseSCN6(true);
         }
 
@@ -308,7 +308,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Exit()
         {
-            Solvira.Console.Log("[MotionVR+] Exit State_EmergencyStop", "", MotionVRPlus_Manager.Verbose);
+            Console.Log("[MotionVR+] Exit State_EmergencyStop", "", MotionVRPlus_Manager.Verbose);
         }
 
         public override int GetStateID()

@@ -32,19 +32,19 @@ namespace LorreNix.PlatformPackage
         {
             get
             {
-                if (PersistentSingleton<MotionVRPlus_Manager>.Instance == null)
+                if (Instance == null)
                     return null;
                 else
-                    return PersistentSingleton<MotionVRPlus_Manager>.Instance.surgeDevice;
+                    return Instance.surgeDevice;
             }
         }
         public static bool Verbose
         {
             get
             {
-                if (PersistentSingleton<MotionVRPlus_Manager>.Instance == null)
+                if (Instance == null)
                     return false;
-                return PersistentSingleton<MotionVRPlus_Manager>.Instance.verbose;
+                return Instance.verbose;
             }
         }
         public static bool MovementCanceled
@@ -75,9 +75,9 @@ namespace LorreNix.PlatformPackage
 
         public static SurgeData GetSentData()
         {
-            return PersistentSingleton<MotionVRPlus_Manager>.Instance == null || Instance._sentData == null
+            return Instance == null || Instance._sentData == null
                 ? new SurgeData(0f, 1f)
-                : PersistentSingleton<MotionVRPlus_Manager>.Instance._sentData;
+                : Instance._sentData;
         }
         public static void SendRealSurgePosition(float position)
         {
@@ -132,7 +132,7 @@ namespace LorreNix.PlatformPackage
         #region Internal
         internal static void Activate(SurgeData initialData)
         {
-            if (PersistentSingleton<MotionVRPlus_Manager>.Instance == null)
+            if (Instance == null)
                 return;
 
 
@@ -144,7 +144,7 @@ namespace LorreNix.PlatformPackage
         internal static void RestartResearch()
         {
             Console.Log("[MotionVR+] Restart research", "", Verbose);
-            if (PersistentSingleton<MotionVRPlus_Manager>.Instance)
+            if (Instance)
             {
                 if (GetState() == State.Disconnected || GetState() == State.Disabled)
                     Activate(Instance._initialData);
@@ -174,7 +174,7 @@ namespace LorreNix.PlatformPackage
         {
             var value = new SurgeData(0f, 1f);
 
-            return !PersistentSingleton<MotionVRPlus_Manager>.Instance
+            return !Instance
                 ? value
                 : MotionVR_Manager.ManualControlEnabled
                     ? Instance._dataFromInputs ?? value
@@ -188,7 +188,7 @@ namespace LorreNix.PlatformPackage
         }
         internal static SurgeData GetInitialData()
         {
-            return PersistentSingleton<MotionVRPlus_Manager>.Instance?._initialData ?? new SurgeData(0f, 1f);
+            return Instance?._initialData ?? new SurgeData(0f, 1f);
         }
 
         internal static void SetSentData(SurgeData data)

@@ -37,7 +37,7 @@ namespace LorreNix.PlatformPackage
         public override StateMachine.State Process()
         {
             if (MotionVR_Manager.IsShutdownInProgress()) return new MotionVRState_Closure();
-            if (PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Optionnal)
+            if (MotionVR_Manager.Instance.usage == Usage.Optionnal)
             {
                 if (timer.Elapsed.TotalSeconds > duration)
                 {
@@ -45,8 +45,8 @@ namespace LorreNix.PlatformPackage
                     return new StateMachine.Stop((int)State.Disconnected);
                 }
             }
-            ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).OpenSerialPort(8);
-            if (((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady())
+            DynamicPlatformDevice_MotionVR.Current.OpenSerialPort(8);
+            if (DynamicPlatformDevice_MotionVR.Current.IsSerialPortReady())
                 return new MotionVRState_Initialization();
             Thread.Sleep(1000);
             return base.Process();
@@ -84,8 +84,8 @@ namespace LorreNix.PlatformPackage
             timer.Start();
             try
             {
-                ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendInitToMotionVR(0.02f);
-                ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendDataToMotionVR(new LogicalModifiers(0, 0, 0));
+                DynamicPlatformDevice_MotionVR.Current.SendInitToMotionVR(0.02f);
+                DynamicPlatformDevice_MotionVR.Current.SendDataToMotionVR(new LogicalModifiers(0, 0, 0));
             }
             catch (Exception ex)
             {
@@ -96,7 +96,7 @@ namespace LorreNix.PlatformPackage
         public override StateMachine.State Process()
         {
             if (timer.Elapsed.TotalSeconds > duration) return new MotionVRState_Running();
-            ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendDataToMotionVR(new LogicalModifiers(0, 0, 0));
+            DynamicPlatformDevice_MotionVR.Current.SendDataToMotionVR(new LogicalModifiers(0, 0, 0));
             if (MotionVR_Manager.IsEmergencyStop()) return new MotionVRState_EmergencyStop();
             if (MotionVR_Manager.IsShutdownInProgress()) return new MotionVRState_Closure();
             return base.Process();
@@ -104,7 +104,7 @@ namespace LorreNix.PlatformPackage
 
         public override void Exit()
         {
-            ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendInitToMotionVR(1f);
+            DynamicPlatformDevice_MotionVR.Current.SendInitToMotionVR(1f);
             Console.Log("[MotionVR] Exit State_Initialization", "", MotionVR_Manager.Verbose);
         }
         #endregion
@@ -133,17 +133,17 @@ namespace LorreNix.PlatformPackage
             {
                 if (MotionVR_Manager.IsEmergencyStop()) return new MotionVRState_EmergencyStop();
                 if (MotionVR_Manager.IsShutdownInProgress()) return new MotionVRState_Closure();
-                if (!((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady())
-                    ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).OpenSerialPort(8);
+                if (!DynamicPlatformDevice_MotionVR.Current.IsSerialPortReady())
+                    DynamicPlatformDevice_MotionVR.Current.OpenSerialPort(8);
                 else
                 {
-                    ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendCurrentDataToMotionVR();
+                    DynamicPlatformDevice_MotionVR.Current.SendCurrentDataToMotionVR();
                 }
 
             }
             catch (Exception)
             {
-                ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).CloseSerialPort();
+                DynamicPlatformDevice_MotionVR.Current.CloseSerialPort();
                 Console.LogError("[MotionVR] Connection lost", "", true);
             }
             return base.Process();
@@ -159,7 +159,7 @@ namespace LorreNix.PlatformPackage
         #region Getters & Setters
         public override int GetStateID()
         {
-            if(!((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady())
+            if(!DynamicPlatformDevice_MotionVR.Current.IsSerialPortReady())
                 return (int)State.ConnectionLost;
             return (int)State.Running;
         }
@@ -179,11 +179,11 @@ namespace LorreNix.PlatformPackage
             Console.Log("[MotionVR] Enter State_Closure", "Release version", MotionVR_Manager.Verbose);
             try
             {
-                if (((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady())
+                if (DynamicPlatformDevice_MotionVR.Current.IsSerialPortReady())
                 {
-                    ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).OpenSerialPort(8);
-                    ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendInitToMotionVR(0.02f); //Slowy!
-                    ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendRawDataToMotionVR(new int[4] { 0, 0, 0, 0 });
+                    DynamicPlatformDevice_MotionVR.Current.OpenSerialPort(8);
+                    DynamicPlatformDevice_MotionVR.Current.SendInitToMotionVR(0.02f); //Slowy!
+                    DynamicPlatformDevice_MotionVR.Current.SendRawDataToMotionVR(new int[4] { 0, 0, 0, 0 });
                 }
             }
             catch (Exception ex)
@@ -196,17 +196,17 @@ namespace LorreNix.PlatformPackage
 
         public override StateMachine.State Process()
         {
-            if(timer.Elapsed.TotalSeconds > duration || !((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady()) return new StateMachine.Quit((int)State.Closed);
-            ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendRawDataToMotionVR(new int[4] { 0, 0, 0, 0 });
+            if(timer.Elapsed.TotalSeconds > duration || !DynamicPlatformDevice_MotionVR.Current.IsSerialPortReady()) return new StateMachine.Quit((int)State.Closed);
+            DynamicPlatformDevice_MotionVR.Current.SendRawDataToMotionVR(new int[4] { 0, 0, 0, 0 });
             return base.Process();
         }
 
         public override void Exit()
         {
             Console.Log("[MotionVR] Exit State_Closure", "", MotionVR_Manager.Verbose);
-            if (((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).IsSerialPortReady())
+            if (DynamicPlatformDevice_MotionVR.Current.IsSerialPortReady())
             {
-                ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).CloseSerialPort();
+                DynamicPlatformDevice_MotionVR.Current.CloseSerialPort();
             }
         }
         #endregion
@@ -228,17 +228,17 @@ namespace LorreNix.PlatformPackage
         public override StateMachine.State Process()
         {
             if (MotionVR_Manager.IsShutdownInProgress()) return new MotionVRState_Closure();
-            System.Nullable<float> height = MotionVR_Manager.GetEmergencyOverridedHeight();
+            float? height = MotionVR_Manager.GetEmergencyOverridedHeight();
             if (height != null)
             {
                 if (!_slowModeEnabled)
                 {
-                    ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendInitToMotionVR(0.02f);
+                    DynamicPlatformDevice_MotionVR.Current.SendInitToMotionVR(0.02f);
                     _slowModeEnabled = true;
                     Console.Log("[MotionVR] Emergency movement required, set speed to 0.02%", "", MotionVR_Manager.Verbose);
                 }
                 int logicalValue = Mathf.RoundToInt(Mathf.Clamp01((float)height) * 0xffff);
-                ((DynamicPlatformDevice_MotionVR)MotionVR_Manager.CurrentDynamicPlatformDevice).SendRawDataToMotionVR(
+                DynamicPlatformDevice_MotionVR.Current.SendRawDataToMotionVR(
                     new int[4]
                     {
                         logicalValue,

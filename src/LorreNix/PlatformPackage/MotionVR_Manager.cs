@@ -36,7 +36,7 @@ namespace LorreNix.PlatformPackage
         {
             get
             {
-                return PersistentSingleton<MotionVR_Manager>.Instance
+                return Instance
                     ? Instance._flexibleModeEnabled
                     : false;
             }
@@ -46,7 +46,7 @@ namespace LorreNix.PlatformPackage
         {
             get
             {
-                return PersistentSingleton<MotionVR_Manager>.Instance
+                return Instance
                     ? Instance._manualControlEnabled
                     : false;
             }
@@ -56,9 +56,9 @@ namespace LorreNix.PlatformPackage
         {
             get
             {
-                if (PersistentSingleton<MotionVR_Manager>.Instance == null)
+                if (Instance == null)
                     return false;
-                return PersistentSingleton<MotionVR_Manager>.Instance.verbose;
+                return Instance.verbose;
             }
         }
         public static float FactorGlobal
@@ -166,17 +166,17 @@ namespace LorreNix.PlatformPackage
         {
             get
             {
-                if (PersistentSingleton<MotionVR_Manager>.Instance == null)
+                if (Instance == null)
                     return null;
-                else if(PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Needed && DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE)
+                else if(Instance.usage == Usage.Needed && DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE)
                 {
                     Debug.LogWarning("DynamicPlatformDevice.NONE detected");
-                    return PersistentSingleton<MotionVR_Manager>.Instance.dynamicPlatformDevices[0];
+                    return Instance.dynamicPlatformDevices[0];
                 }
                 else if(DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE)
                     return null;
                 else
-                    return PersistentSingleton<MotionVR_Manager>.Instance.dynamicPlatformDevices[(int)DeviceSettings.GetDynamicPlatformDevice()];
+                    return Instance.dynamicPlatformDevices[(int)DeviceSettings.GetDynamicPlatformDevice()];
             }
         }
         #endregion
@@ -202,7 +202,7 @@ namespace LorreNix.PlatformPackage
 
         public static LogicalModifiers GetSentModifiers()
         {
-            return !PersistentSingleton<MotionVR_Manager>.Instance || Instance._sentModifier == null
+            return !Instance || Instance._sentModifier == null
                 ? new LogicalModifiers(0f, 0f, 0f)
                 : Instance._sentModifier;
         }
@@ -278,7 +278,7 @@ namespace LorreNix.PlatformPackage
         }
         internal static LogicalModifiers GetLogicalModifierToSend()
         {
-            if (!PersistentSingleton<MotionVR_Manager>.Instance)
+            if (!Instance)
                 return new LogicalModifiers(0f, 0f, 0f);
 
             if (ManualControlEnabled)
@@ -307,8 +307,8 @@ namespace LorreNix.PlatformPackage
         }
         internal static LogicalModifiers GetModifiersFromStaticVR()
         {
-            var vec2 = StaticVR_Manager.ClampCoP(StaticVR_Manager.GetFlexibleModeCoP());
-            return new LogicalModifiers(vec2.y, vec2.x, 0f);
+            var flexibleModeCoP = StaticVR_Manager.ClampCoP(StaticVR_Manager.GetFlexibleModeCoP());
+            return new LogicalModifiers(flexibleModeCoP.y, flexibleModeCoP.x, 0f);
         }
 
         internal static void SetSentLogicalModifiers(LogicalModifiers logicalModifiers)
@@ -325,10 +325,10 @@ namespace LorreNix.PlatformPackage
             float patientDefaultHeight = 1.80f; //Default height if not defined in GPv3 inputs
             Debug.LogWarning("Patient height is not defined and set to 1m80 by default. Please get it from the GPv3 inputs.");
             float theoreticalHeight = simulatorHeight + patientDefaultHeight;
-            var temp = theoreticalHeight - (DeviceSettings.Singleton.room.ceilingHeight - 0.05f);
+            float excessHeight = theoreticalHeight - (DeviceSettings.Singleton.room.ceilingHeight - 0.05f);
 
-            float result = 1f - Mathf.InverseLerp(0f, (CurrentDynamicPlatformDevice?.MaxHeaveAmplitude ?? 0) / 2f, temp);
-            if (temp > 0)
+            float result = 1f - Mathf.InverseLerp(0f, (CurrentDynamicPlatformDevice?.MaxHeaveAmplitude ?? 0) / 2f, excessHeight);
+            if (excessHeight > 0)
                 Debug.Log("Low ceiling height detected : " + DeviceSettings.Singleton.room.ceilingHeight + ". Max factor set to " + result);
             
             return result;
@@ -336,12 +336,12 @@ namespace LorreNix.PlatformPackage
 
         internal static void ForceHeightInEmergency(float heightValue)
         {
-            if (PersistentSingleton<MotionVR_Manager>.Instance != null)
-                PersistentSingleton<MotionVR_Manager>.Instance._emergencyOverrideHeight = heightValue;
+            if (Instance != null)
+                Instance._emergencyOverrideHeight = heightValue;
         }
         internal static float? GetEmergencyOverridedHeight()
         {
-            return PersistentSingleton<MotionVR_Manager>.Instance?._emergencyOverrideHeight;
+            return Instance?._emergencyOverrideHeight;
         }
 
         internal static LogicalModifiers ApplyFactors(LogicalModifiers modifiers)

@@ -99,7 +99,7 @@ namespace LorreNix.PlatformPackage
         /// <summary>
         /// Enum for status, used in SendData for verifying if everything is going ok or not.
         /// </summary>
-        private enum Statuss
+        private enum Status
         {
             Sending, WaitingOK, WaitingResult, ResultDone, ResultFailed
         }
@@ -415,17 +415,17 @@ namespace LorreNix.PlatformPackage
         /// <returns></returns>
         private Process LaunchSCN6Server(int port, string options = "")
         {
-            Process launchprocess = new Process();
-            ProcessStartInfo launchStartInfo = new ProcessStartInfo();
-            launchStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            launchStartInfo.FileName = "cmd.exe";
-            launchStartInfo.Arguments = $@"/C taskkill /F /im {_scn6ServerPath.Split('\\').Last()}"; // kill process to save computer thread
-            launchStartInfo.UseShellExecute = true;
-            launchprocess.StartInfo = launchStartInfo;
-            launchprocess.Start();
-            launchprocess.WaitForExit();
+            Process taskkillProcess = new Process();
+            ProcessStartInfo taskkillStartInfo = new ProcessStartInfo();
+            taskkillStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            taskkillStartInfo.FileName = "cmd.exe";
+            taskkillStartInfo.Arguments = $@"/C taskkill /F /im {_scn6ServerPath.Split('\\').Last()}"; // kill process to save computer thread
+            taskkillStartInfo.UseShellExecute = true;
+            taskkillProcess.StartInfo = taskkillStartInfo;
+            taskkillProcess.Start();
+            taskkillProcess.WaitForExit();
             
-            Process serverprocess = null;
+            Process serverProcess = null;
             ProcessStartInfo serverStartInfo = new ProcessStartInfo();
             serverStartInfo.FileName = _useStreamingAssets ? Application.streamingAssetsPath + @"\" + _scn6ServerPath : _scn6ServerPath;
             serverStartInfo.Arguments = $"{port} {_outputFilePath}";
@@ -436,7 +436,7 @@ namespace LorreNix.PlatformPackage
 
             try
             {
-                serverprocess = Process.Start(serverStartInfo);
+                serverProcess = Process.Start(serverStartInfo);
             }
             catch (Win32Exception ex)
             {
@@ -459,7 +459,7 @@ namespace LorreNix.PlatformPackage
                     Debug.LogError($"Filename not specified for launching scn6 server. Details: {ioex}");
             }
 
-            return serverprocess;
+            return serverProcess;
         }
         #endregion
 
@@ -509,7 +509,7 @@ namespace LorreNix.PlatformPackage
         {
             try
             {
-                _socket?.Send(UTF8Encoding.ASCII.GetBytes(data + "."));
+                _socket?.Send(Encoding.ASCII.GetBytes(data + "."));
             }
             catch (ObjectDisposedException)
             {
@@ -536,10 +536,10 @@ namespace LorreNix.PlatformPackage
                 return _pendingReceivedMessages.Dequeue();
             }
             byte[] buffer = new byte[_messageSize];
-            int returnValue = 0;
+            int receivedCount = 0;
             try
             {
-                returnValue = await Task.Run(()=> { return _socket.Receive(buffer); });
+                receivedCount = await Task.Run(()=> { return _socket.Receive(buffer); });
             }
             catch (SocketException ex)
             {
@@ -548,21 +548,21 @@ namespace LorreNix.PlatformPackage
                 _failureHappened = true;
             }
             // return when socket is closed
-            if (returnValue <= 0) return "";
+            if (receivedCount <= 0) return "";
 
-            string buff = UTF8Encoding.ASCII.GetString(buffer, 0, returnValue);
+            string received = Encoding.ASCII.GetString(buffer, 0, receivedCount);
 
-            if (buff.Count((c) => c == '.') > 1)
+            if (received.Count((c) => c == '.') > 1)
             {
-                IEnumerable<string> buffs = buff.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                IEnumerable<string> messages = received.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 
-                foreach (string buff_ in buffs.Skip(1))
+                foreach (string message in messages.Skip(1))
                 {
-                    _pendingReceivedMessages.Enqueue(buff_);
+                    _pendingReceivedMessages.Enqueue(message);
                 }
-                return buffs.First();
+                return messages.First();
             }
-            return buff;
+            return received;
         }
 
         /// <summary>
@@ -573,8 +573,8 @@ namespace LorreNix.PlatformPackage
         private async Task<bool> WaitMessage(string expectedMsg)
         {
             string buffer = await WaitMessage();
-            string[] splited = buffer.Split('.');
-            string recvMsg = splited.First();
+            string[] split = buffer.Split('.');
+            string recvMsg = split.First();
             return recvMsg == expectedMsg;
         }
         #endregion

@@ -31,7 +31,7 @@ namespace LorreNix.PlatformPackage
 
         private void Update()
         {
-            LogicalModifiers logicalModifiers = LogicalModifiers.FromTransfroms(transform, origin, MotionVR_Manager.CurrentDynamicPlatformDevice);
+            LogicalModifiers logicalModifiers = LogicalModifiers.FromTransforms(transform, origin, MotionVR_Manager.CurrentDynamicPlatformDevice);
 
             logicalModifiers.Pitch = followPitch ? logicalModifiers.Pitch : 0;
             logicalModifiers.Roll = followRoll ? logicalModifiers.Roll : 0;
