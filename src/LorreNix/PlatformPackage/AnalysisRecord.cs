@@ -35,9 +35,9 @@ namespace LorreNix.PlatformPackage
             _analysisResult = new AnalysisResult();
         }
 
-        public void Record(bool isStaticVRReady, Vector2 staticVRCoG, Vector2 staticVRRealCoG, bool isMotionVRReady, LogicalModifiers motionVRLogicialModifiers, bool isMotionVRPlusReady, float motionVRPlusSurge, Vector3 cameraLocalPosition, Quaternion cameraLocalRotation)
+        public void Record(bool isStaticVRReady, Vector2 staticVRCoG, Vector2 staticVRRealCoG, bool isMotionVRReady, LogicalModifiers motionVRLogicalModifiers, bool isMotionVRPlusReady, float motionVRPlusSurge, Vector3 cameraLocalPosition, Quaternion cameraLocalRotation)
         {
-            RecordedData data = new RecordedData(DateTime.Now, isStaticVRReady, staticVRCoG, staticVRRealCoG, isMotionVRReady, motionVRLogicialModifiers, isMotionVRPlusReady, motionVRPlusSurge, cameraLocalPosition, cameraLocalRotation);
+            RecordedData data = new RecordedData(DateTime.Now, isStaticVRReady, staticVRCoG, staticVRRealCoG, isMotionVRReady, motionVRLogicalModifiers, isMotionVRPlusReady, motionVRPlusSurge, cameraLocalPosition, cameraLocalRotation);
             if(_recordedData.Count == 0 || !_recordedData[_recordedData.Count-1].EqualsApproximatly(data, 1e-3f, 1e-3f, 1e-3f))
             {
                 _recordedData.Add(data);

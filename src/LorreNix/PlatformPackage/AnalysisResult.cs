@@ -45,12 +45,12 @@ namespace LorreNix.PlatformPackage
         public ThreadTexture confidenceEllipseGraphTexture = null;
 
         [Serializable]
-        private class FourrierResult
+        private class FourierResult
         {
             public float frequency;
             public float magnitude;
 
-            public FourrierResult(float frequency, float magnitude)
+            public FourierResult(float frequency, float magnitude)
             {
                 this.frequency = frequency;
                 this.magnitude = magnitude;
@@ -151,29 +151,29 @@ namespace LorreNix.PlatformPackage
             evaluateComputeTime.Restart();
 
             // Get frequency array of the FFT
-            List<FourrierResult> fourrierResults = new List<FourrierResult>();
+            List<FourierResult> fourierResults = new List<FourierResult>();
             float frequenciesStep = frequency / complexArray.Length;
             for (int i = 0; i < complexArray.Length; i++)
             {
-                fourrierResults.Add(new FourrierResult(i * frequenciesStep, (float)complexArray[i].Magnitude() / complexArray.Length));
+                fourierResults.Add(new FourierResult(i * frequenciesStep, (float)complexArray[i].Magnitude() / complexArray.Length));
             }
 
             // Create results
-            int iMinFrequency = fourrierResults.FindLastIndex(x => x.frequency < minimalFrequency); // Clamp to min
-            int iMaxFrequency = fourrierResults.FindIndex(x => x.frequency > maximalFrequency);     // Clamp to max
+            int iMinFrequency = fourierResults.FindLastIndex(x => x.frequency < minimalFrequency); // Clamp to min
+            int iMaxFrequency = fourierResults.FindIndex(x => x.frequency > maximalFrequency);     // Clamp to max
 
             float maximalAttendedMagnitude = 0.0f;
             for (int i = iMinFrequency; i <= iMaxFrequency; i++)
             {
-                if (maximalMagnitude <= fourrierResults[i].magnitude)
+                if (maximalMagnitude <= fourierResults[i].magnitude)
                 {
-                    maximalMagnitude = fourrierResults[i].magnitude;
+                    maximalMagnitude = fourierResults[i].magnitude;
                 }
 
-                if (fourrierResults[i].frequency >= minimalFrequency && fourrierResults[i].frequency <= maximalFrequency && maximalAttendedMagnitude <= fourrierResults[i].magnitude)
+                if (fourierResults[i].frequency >= minimalFrequency && fourierResults[i].frequency <= maximalFrequency && maximalAttendedMagnitude <= fourierResults[i].magnitude)
                 {
-                    maximalAttendedMagnitude = fourrierResults[i].magnitude;
-                    mainFrequency = fourrierResults[i].frequency;
+                    maximalAttendedMagnitude = fourierResults[i].magnitude;
+                    mainFrequency = fourierResults[i].frequency;
                 }
             }
 
@@ -185,14 +185,14 @@ namespace LorreNix.PlatformPackage
                 float value = i / 1023f;
                 float frequencyValue = Mathf.Lerp(minimalFrequency, maximalFrequency, value);
 
-                int iA = fourrierResults.FindLastIndex(x => x.frequency < frequencyValue);
+                int iA = fourierResults.FindLastIndex(x => x.frequency < frequencyValue);
                 int iB = iA + 1;
 
-                iA = Mathf.Clamp(iA, 0, fourrierResults.Count - 1);
-                iB = Mathf.Clamp(iB, 0, fourrierResults.Count - 1);
+                iA = Mathf.Clamp(iA, 0, fourierResults.Count - 1);
+                iB = Mathf.Clamp(iB, 0, fourierResults.Count - 1);
 
-                float timeValue = Mathf.InverseLerp(fourrierResults[iA].frequency, fourrierResults[iB].frequency, frequencyValue);
-                float magnitudeValue = Mathf.Lerp(fourrierResults[iA].magnitude, fourrierResults[iB].magnitude, timeValue);
+                float timeValue = Mathf.InverseLerp(fourierResults[iA].frequency, fourierResults[iB].frequency, frequencyValue);
+                float magnitudeValue = Mathf.Lerp(fourierResults[iA].magnitude, fourierResults[iB].magnitude, timeValue);
 
                 // Add attended frequency
                 frequencyGraphPoints.Add(new Vector2(value, magnitudeValue / maximalMagnitude));
@@ -304,7 +304,7 @@ namespace LorreNix.PlatformPackage
                 }
             }
 
-            private Color Abs(Color c)
+            private Color Opaque(Color c)
             {
                 return new Color(c.r, c.g, c.b);
             }
@@ -334,7 +334,7 @@ namespace LorreNix.PlatformPackage
                     return;
                 }
 
-                array[x + (y * width)] = Color.Lerp(Abs(array[x + (y * width)]), Abs(color), color.a);
+                array[x + (y * width)] = Color.Lerp(Opaque(array[x + (y * width)]), Opaque(color), color.a);
             }
 
             public Texture2D GeneratedTexture()

@@ -50,7 +50,7 @@ namespace LorreNix.PlatformPackage
 
 		public override int GetStateID()
 		{
-			return 2;
+			return (int)Analysis_Manager.State.Computing;
 		}
 
 		private void Thread()

@@ -59,7 +59,7 @@ namespace LorreNix.PlatformPackage
 
 		public override int GetStateID()
 		{
-			return 1;
+			return (int)Analysis_Manager.State.Recording;
 		}
 	}
 }

@@ -52,11 +52,11 @@ namespace LorreNix.PlatformPackage
         {
             get
             {
-                if (Singleton<Analysis_Manager>.Instance == null)
+                if (Instance == null)
                 {
                     return false;
                 }
-                return Singleton<Analysis_Manager>.Instance.verbose;
+                return Instance.verbose;
             }
         }
        #endregion
@@ -82,11 +82,11 @@ namespace LorreNix.PlatformPackage
         #region State functions
         public static void StartRecording()
         {
-            if (Singleton<Analysis_Manager>.Instance != null)
+            if (Instance != null)
             {
                 Console.Log("[Anaysis] Start recording", "", Verbose);
-                Singleton<Analysis_Manager>.Instance._analysisRecord = new AnalysisRecord();
-                Singleton<Analysis_Manager>.Instance._stateMachine.ForceState(new AnalysisState_Recording());
+                Instance._analysisRecord = new AnalysisRecord();
+                Instance._stateMachine.ForceState(new AnalysisState_Recording());
             }
             else
             {
@@ -98,7 +98,7 @@ namespace LorreNix.PlatformPackage
             if (GetState() == State.Recording)
             {
                 Console.Log("[Anaysis] Stop recording", "Prepare for exportation", Verbose);
-                Singleton<Analysis_Manager>.Instance._stateMachine.ForceState(new AnalysisState_Computing());
+                Instance._stateMachine.ForceState(new AnalysisState_Computing());
             }
         }
         /// <summary>
@@ -107,15 +107,15 @@ namespace LorreNix.PlatformPackage
         /// <returns>The state of the analysis module</returns>
         public static State GetState()
         {
-            if (Singleton<Analysis_Manager>.Instance?._stateMachine == null || !Singleton<Analysis_Manager>.Instance._stateMachine.IsRunning())
+            if (Instance?._stateMachine == null || !Instance._stateMachine.IsRunning())
             {
                 return State.Error;
             }
-            return (State)Singleton<Analysis_Manager>.Instance._stateMachine.GetStateID();
+            return (State)Instance._stateMachine.GetStateID();
         }
         public static bool IsShutdownInProgress()
         {
-            return Singleton<Analysis_Manager>.Instance._shutdownInProgress;
+            return Instance._shutdownInProgress;
         }
         #endregion
 
@@ -123,7 +123,7 @@ namespace LorreNix.PlatformPackage
         #region Result Computation
         public static AnalysisResult GetResult()
         {
-            return Singleton<Analysis_Manager>.Instance?._analysisRecord?.GetResult();
+            return Instance?._analysisRecord?.GetResult();
         }
 
         public static bool IsComputationComplete()

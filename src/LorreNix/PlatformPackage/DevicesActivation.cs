@@ -17,19 +17,19 @@ namespace LorreNix.PlatformPackage
 
 		void Start()
 		{
-			if(activateStaticVROnStart & PersistentSingleton<StaticVR_Manager>.Instance) 
+			if(activateStaticVROnStart && StaticVR_Manager.Instance) 
 			{
 				// Static VR
 				StaticVR_Manager.Activate();
 			}
 
-			if(activateMotionVROnStart & PersistentSingleton<MotionVR_Manager>.Instance)
+			if(activateMotionVROnStart && MotionVR_Manager.Instance)
 			{
 				// Motion VR
 				MotionVR_Manager.Activate();
 			}
 
-			if(activateMotionVRPlusOnStart & PersistentSingleton<MotionVRPlus_Manager>.Instance) 
+			if(activateMotionVRPlusOnStart && MotionVRPlus_Manager.Instance) 
 			{
 				// Motion VR Plus
 				MotionVRPlus_Manager.Activate(intialSurgeData);

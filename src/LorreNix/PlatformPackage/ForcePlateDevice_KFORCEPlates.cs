@@ -25,7 +25,7 @@ namespace LorreNix.PlatformPackage
         #endregion
 
         #region Kalman filter settings
-        public ForcePlateDevice_Base.KalmanSettings _kalmanSettings;
+        public KalmanSettings _kalmanSettings;
         #endregion
 
         #region Protected
@@ -77,7 +77,7 @@ namespace LorreNix.PlatformPackage
             Console.Log("[StaticVR] Activate device", "KFORCE Plates", StaticVR_Manager.Verbose);
             if (_threadController == null)
             {
-                _threadController = ThreadController.Instantiate(PersistentSingleton<StaticVR_Manager>.Instance.transform, "ForcePlateDevice_StaticVR_ThreadController");
+                _threadController = ThreadController.Instantiate(StaticVR_Manager.Instance.transform, "ForcePlateDevice_StaticVR_ThreadController");
             }
             if (!_threadController.IsRunning())
             {
@@ -102,8 +102,7 @@ namespace LorreNix.PlatformPackage
         }
         public override State GetState()
         {
-            State state = base.GetState();
-            return state;
+            return base.GetState();
         }
 
         public override Vector2 GetCoP()
@@ -296,7 +295,7 @@ namespace LorreNix.PlatformPackage
                 _flexibleModeCoPAverage = new TimeScaledAverage<Vector2>(500);
             }
             _flexibleModeCoPAverage.AddValue(_rawCoP);
-            _flexibleModeCoP = _flexibleModeCoPAverage.GetLinearSmoothAvg(PersistentSingleton<StaticVR_Manager>.Instance.flexibleModeSmoothnessDuration);
+            _flexibleModeCoP = _flexibleModeCoPAverage.GetLinearSmoothAvg(StaticVR_Manager.Instance.flexibleModeSmoothnessDuration);
         }
 
         internal bool IsDataFlow()

@@ -162,11 +162,11 @@ namespace LorreNix.PlatformPackage
 		/// <param name="flag">Flag.</param>
 		internal float GetWeight(DateTime date, PlatformWeightFlag flag) 
 		{
-			TickInformation toSend = smoothingClass.GetSmoothedTickInformation(date) - GetBaseline() ;
-			if(toSend.GetTotalWeight() < StaticVR_Manager.Instance.minimalWeight)
+			TickInformation weight = smoothingClass.GetSmoothedTickInformation(date) - GetBaseline() ;
+			if(weight.GetTotalWeight() < StaticVR_Manager.Instance.minimalWeight)
 				return 0f;
 
-			return toSend.GetWeight(flag);
+			return weight.GetWeight(flag);
 		}
 
 		/// <summary>
@@ -185,11 +185,11 @@ namespace LorreNix.PlatformPackage
 		/// <param name="flag">Flag.</param>
 		internal float GetRawWeight(PlatformWeightFlag flag) 
 		{
-			TickInformation toSend = smoothingClass.GetRawTickInformation() - GetBaseline();
-			if(toSend.GetTotalWeight() < StaticVR_Manager.Instance.minimalWeight)
+			TickInformation weight = smoothingClass.GetRawTickInformation() - GetBaseline();
+			if(weight.GetTotalWeight() < StaticVR_Manager.Instance.minimalWeight)
 				return 0f;
 
-			return toSend.GetWeight(flag);
+			return weight.GetWeight(flag);
 		}
 
 		/// <summary>
@@ -247,8 +247,8 @@ namespace LorreNix.PlatformPackage
 		private TickInformation ReadDataFlow()
 		{
 			
-			string full = _serialPort.ReadByte ().ToString ("X2");
-			_receivedHexStrings.Add (full);
+			string hexByte = _serialPort.ReadByte ().ToString ("X2");
+			_receivedHexStrings.Add (hexByte);
 
 			// New frame header received? Extract the previous frame
 			if (_receivedHexStrings.Count > 4 
@@ -402,18 +402,18 @@ namespace LorreNix.PlatformPackage
 			{
 				if(kalmanFilter == null) 
 				{
-					kalmanFilter = new KalmanFilter(new Vector4(value, 0, 0, 0), (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)._kalmanSettings.model, (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)._kalmanSettings.processNoise, (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)._kalmanSettings.confidenceMeasure, date);
+					kalmanFilter = new KalmanFilter(new Vector4(value, 0, 0, 0), ForcePlateDevice_KFORCEPlates.Current._kalmanSettings.model, ForcePlateDevice_KFORCEPlates.Current._kalmanSettings.processNoise, ForcePlateDevice_KFORCEPlates.Current._kalmanSettings.confidenceMeasure, date);
 				}
 				else 
 				{
-					if(kalmanFilter.GetProcessNoise() != (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)._kalmanSettings.processNoise) 
+					if(kalmanFilter.GetProcessNoise() != ForcePlateDevice_KFORCEPlates.Current._kalmanSettings.processNoise) 
 					{
-						kalmanFilter.SetProcessNoise((StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)._kalmanSettings.processNoise);
+						kalmanFilter.SetProcessNoise(ForcePlateDevice_KFORCEPlates.Current._kalmanSettings.processNoise);
 					}
 
-					if(kalmanFilter.GetConfidenceMesure() != (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)._kalmanSettings.confidenceMeasure) 
+					if(kalmanFilter.GetConfidenceMesure() != ForcePlateDevice_KFORCEPlates.Current._kalmanSettings.confidenceMeasure) 
 					{
-						kalmanFilter.SetConfidenceMesure((StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)._kalmanSettings.confidenceMeasure);
+						kalmanFilter.SetConfidenceMesure(ForcePlateDevice_KFORCEPlates.Current._kalmanSettings.confidenceMeasure);
 					}
 
 					kalmanFilter.Apply(value, date);

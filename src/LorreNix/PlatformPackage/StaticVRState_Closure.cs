@@ -18,7 +18,7 @@ namespace LorreNix.PlatformPackage
         {
             Console.Log("[StaticVR] Enter State_Closure", "", StaticVR_Manager.Verbose);
 
-            ForcePlateDevice_KFORCEPlates device = StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates;
+            ForcePlateDevice_KFORCEPlates device = ForcePlateDevice_KFORCEPlates.Current;
             device?.GetLeftPlatform()?.StopDataFlow();
             device?.GetRightPlatform()?.StopDataFlow();
 
@@ -31,7 +31,7 @@ namespace LorreNix.PlatformPackage
         {
             if (timer.Elapsed.TotalSeconds > duration)
             {
-                return new StateMachine.Quit(7);
+                return new StateMachine.Quit((int)State.Closed);
             }
             return base.Process();
         }
@@ -40,14 +40,14 @@ namespace LorreNix.PlatformPackage
         {
             Console.Log("[StaticVR] Exit State_Closure", "", StaticVR_Manager.Verbose);
 
-            (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates).CloseLeftPlatform();
-            (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates).CloseRightPlatform();
+            ForcePlateDevice_KFORCEPlates.Current.CloseLeftPlatform();
+            ForcePlateDevice_KFORCEPlates.Current.CloseRightPlatform();
             base.Exit();
         }
 
         public override int GetStateID()
         {
-            return 6;
+            return (int)State.Closing;
         }
         #endregion
 

@@ -16,7 +16,7 @@ namespace LorreNix.PlatformPackage
 
         public override int GetStateID()
         {
-            return 5;
+            return (int)State.ConnectionLost;
         }
         #endregion
     }

@@ -46,15 +46,15 @@ namespace LorreNix.PlatformPackage
             {
                 return new StaticVRState_Closure();
             }
-            if (PersistentSingleton<StaticVR_Manager>.Instance.usage == Usage.Optionnal)
+            if (StaticVR_Manager.Instance.usage == Usage.Optionnal)
             {
                 if (timer.Elapsed.TotalSeconds > duration)
                 {
                     Console.LogWarning("[StaticVR] Timeout", "Can't find the platforms.", StaticVR_Manager.Verbose);
-                    return new StateMachine.Stop(1);
+                    return new StateMachine.Stop((int)State.Disconnected);
                 }
             }
-            ForcePlateDevice_KFORCEPlates device = StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates;
+            ForcePlateDevice_KFORCEPlates device = ForcePlateDevice_KFORCEPlates.Current;
             if (device?.GetLeftPlatform()?.GetSerialPort()?.IsOpen == true && device?.GetRightPlatform()?.GetSerialPort()?.IsOpen == true)
             {
                 return new StaticVRState_Running();
@@ -123,7 +123,7 @@ namespace LorreNix.PlatformPackage
 
         public override int GetStateID()
         {
-            return 2;
+            return (int)State.Searching;
         }
         #endregion
 
@@ -340,13 +340,13 @@ namespace LorreNix.PlatformPackage
 
         internal void CallbackLeftPlatformFound(SerialPort serialPort)
         {            
-            (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates).InitializeLeftPlatform(serialPort);
+            ForcePlateDevice_KFORCEPlates.Current.InitializeLeftPlatform(serialPort);
             StopResearchThread(serialPort.PortName, false);
         }
 
         internal void CallbackRightPlatformFound(SerialPort serialPort)
         {
-            (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates).InitializeRightPlatform(serialPort);
+            ForcePlateDevice_KFORCEPlates.Current.InitializeRightPlatform(serialPort);
             StopResearchThread(serialPort.PortName, false);
         }
 

@@ -37,12 +37,12 @@ namespace LorreNix.PlatformPackage
                     Console.LogError("[StaticVR] Connection Lost", "Error detected on enter state");
                     return new StaticVRState_ConnectionLost();
                 }
-                if (!(StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates).IsDataFlow())
+                if (!ForcePlateDevice_KFORCEPlates.Current.IsDataFlow())
                 {
                     Console.LogError("[StaticVR] Connection Lost", "Data flow was stopped");
                     return new StaticVRState_ConnectionLost();
                 }
-                (StaticVR_Manager.CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates).GetCoPFromKFORCEPlates();
+                ForcePlateDevice_KFORCEPlates.Current.GetCoPFromKFORCEPlates();
             }
             catch (Exception e)
             {
@@ -59,7 +59,7 @@ namespace LorreNix.PlatformPackage
         }
         public override int GetStateID()
         {
-            return 4;
+            return (int)State.Running;
         }
         #endregion
     }

@@ -63,8 +63,8 @@ namespace LorreNix.PlatformPackage
         /// Getter returning the current device or null.
         /// </summary>
         public static ForcePlateDevice_Base CurrentForcePlateDevice => Instance == null ? null : (
-            Instance.usage == Usage.Needed && LorreNix.GPv3Integration.Settings.DeviceSettings.GetForcePlateDevice() == LorreNix.GPv3Integration.Settings.ForcePlateDevice.NONE) ?
-            Instance.forcePlateDevices[0] : LorreNix.GPv3Integration.Settings.DeviceSettings.GetForcePlateDevice() == LorreNix.GPv3Integration.Settings.ForcePlateDevice.NONE ? null : Instance.forcePlateDevices[(int) LorreNix.GPv3Integration.Settings.DeviceSettings.GetForcePlateDevice()];
+            Instance.usage == Usage.Needed && DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.NONE) ?
+            Instance.forcePlateDevices[0] : DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.NONE ? null : Instance.forcePlateDevices[(int)DeviceSettings.GetForcePlateDevice()];
         // Return the indexed CurrentForcePlateDevice sould one ForcePlateDevice be indexed.
         // Return null otherwise.
 
@@ -208,7 +208,7 @@ namespace LorreNix.PlatformPackage
         /// <returns>Return the Weight of left KForcePlates</returns>
         public static float? GetLeftWeight()
         {
-            return (CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)?.GetLeftPlatformWeight(PlatformWeightFlag.Total);
+            return ForcePlateDevice_KFORCEPlates.Current?.GetLeftPlatformWeight(PlatformWeightFlag.Total);
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace LorreNix.PlatformPackage
         /// <returns>Return the Weight of right KForcePlates</returns>
         public static float? GetRightWeight()
         {
-            return (CurrentForcePlateDevice as ForcePlateDevice_KFORCEPlates)?.GetRightPlatformWeight(PlatformWeightFlag.Total);
+            return ForcePlateDevice_KFORCEPlates.Current?.GetRightPlatformWeight(PlatformWeightFlag.Total);
         }
 
         internal static void Activate()

@@ -182,12 +182,12 @@ namespace LorreNix.PlatformPackage
         /// <returns>Sum of intensity of the amplifiers.</returns>
         public float GetWeight(PlatformWeightFlag flag)
         {
-            float timeAmplitudeFactor = 0;
-            if (CheckFlag(flag, PlatformWeightFlag.FrontLeft)) timeAmplitudeFactor += frontLeft;
-            if (CheckFlag(flag, PlatformWeightFlag.FrontRight)) timeAmplitudeFactor += frontRight;
-            if (CheckFlag(flag, PlatformWeightFlag.RearLeft)) timeAmplitudeFactor += rearLeft;
-            if (CheckFlag(flag, PlatformWeightFlag.RearRight)) timeAmplitudeFactor += rearRight;
-            return timeAmplitudeFactor;
+            float weight = 0;
+            if (CheckFlag(flag, PlatformWeightFlag.FrontLeft)) weight += frontLeft;
+            if (CheckFlag(flag, PlatformWeightFlag.FrontRight)) weight += frontRight;
+            if (CheckFlag(flag, PlatformWeightFlag.RearLeft)) weight += rearLeft;
+            if (CheckFlag(flag, PlatformWeightFlag.RearRight)) weight += rearRight;
+            return weight;
         }
 
         /// <summary>

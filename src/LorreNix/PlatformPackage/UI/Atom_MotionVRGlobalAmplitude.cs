@@ -43,11 +43,11 @@ namespace LorreNix.PlatformPackage.UI
 
                 for (int i = 0; i < Presets.Length; i++)
                 {
-                    int toStr = i;
+                    int presetIndex = i;
                     Presets[i].onClick = new Button.ButtonClickedEvent();
                     Presets[i].onClick.AddListener(() => {
-                        Debug.Log($"Press button {toStr} : { toStr * 0.25f }");
-                        SetAmplitude(Mathf.Clamp01(toStr * 0.25f));
+                        Debug.Log($"Press button {presetIndex} : { presetIndex * 0.25f }");
+                        SetAmplitude(Mathf.Clamp01(presetIndex * 0.25f));
                     });
                 }
 

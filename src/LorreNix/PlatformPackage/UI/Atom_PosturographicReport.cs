@@ -89,10 +89,10 @@ namespace LorreNix.PlatformPackage.UI
                 textureToSave
                     .Select(x =>
                     {
-                        sharpPDF.pdfPage ret = document.addPage(2100, 2970);
+                        sharpPDF.pdfPage page = document.addPage(2100, 2970);
                         Debug.Log("[Analysis] Page added !");
-                        ret.addImage(x.EncodeToJPG(), 0, 0, ret.height, ret.width);
-                        return ret;
+                        page.addImage(x.EncodeToJPG(), 0, 0, page.height, page.width);
+                        return page;
                     })
                     .ToArray();
 
@@ -158,11 +158,11 @@ namespace LorreNix.PlatformPackage.UI
 
         Texture2D RenderTextureToTexture2D(RenderTexture rTex)
         {
-            var temp = new Texture2D(rTex.width, rTex.height, TextureFormat.RGB24, false);
+            var texture = new Texture2D(rTex.width, rTex.height, TextureFormat.RGB24, false);
             RenderTexture.active = rTex;
-            temp.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
-            temp.Apply();
-            return temp;
+            texture.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
+            texture.Apply();
+            return texture;
         }
         #endregion
     }

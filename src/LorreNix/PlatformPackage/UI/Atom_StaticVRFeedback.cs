@@ -28,8 +28,8 @@ namespace LorreNix.PlatformPackage.UI
                 TareButton.onClick.AddListener(() => Tare());
                 Update();
             }
-            WeightText.color = darkMode == true ? new Color(1.0f, 1.0f, 1.0f) : new Color(0.2509804f, 0.2509804f, 0.2588235f);
-            Background.color = darkMode == true ? new Color(0.2924528f, 0.2924528f, 0.2924528f) : new Color(1.0f, 1.0f, 1.0f);
+            WeightText.color = darkMode ? new Color(1.0f, 1.0f, 1.0f) : new Color(0.2509804f, 0.2509804f, 0.2588235f);
+            Background.color = darkMode ? new Color(0.2924528f, 0.2924528f, 0.2924528f) : new Color(1.0f, 1.0f, 1.0f);
         }
 
         // Update is called once per frame
@@ -47,8 +47,8 @@ namespace LorreNix.PlatformPackage.UI
                 {
                     cursorLeft.gameObject.SetActive(true);
                     cursorRight.gameObject.SetActive(true);
-                    cursorLeft.anchorMin = cursorLeft.anchorMax = (StaticVR_Manager.ClampCoP(((ForcePlateDevice_KFORCEPlates)StaticVR_Manager.CurrentForcePlateDevice).GetLeftPlatformCoP()) + Vector2.one) * 0.5f;
-                    cursorRight.anchorMin = cursorRight.anchorMax = (StaticVR_Manager.ClampCoP(((ForcePlateDevice_KFORCEPlates)StaticVR_Manager.CurrentForcePlateDevice).GetRightPlatformCoP()) + Vector2.one) * 0.5f;
+                    cursorLeft.anchorMin = cursorLeft.anchorMax = (StaticVR_Manager.ClampCoP(ForcePlateDevice_KFORCEPlates.Current.GetLeftPlatformCoP()) + Vector2.one) * 0.5f;
+                    cursorRight.anchorMin = cursorRight.anchorMax = (StaticVR_Manager.ClampCoP(ForcePlateDevice_KFORCEPlates.Current.GetRightPlatformCoP()) + Vector2.one) * 0.5f;
                 }
                 else
                 {
@@ -59,8 +59,8 @@ namespace LorreNix.PlatformPackage.UI
             }
             else
             {
-                WeightText.color = darkMode == true ? new Color(1.0f, 1.0f, 1.0f) : new Color(0.2509804f, 0.2509804f, 0.2588235f);
-                Background.color = darkMode == true ? new Color(0.2924528f, 0.2924528f, 0.2924528f) : new Color(1.0f, 1.0f, 1.0f, 0.5f);
+                WeightText.color = darkMode ? new Color(1.0f, 1.0f, 1.0f) : new Color(0.2509804f, 0.2509804f, 0.2588235f);
+                Background.color = darkMode ? new Color(0.2924528f, 0.2924528f, 0.2924528f) : new Color(1.0f, 1.0f, 1.0f, 0.5f);
             }
         }
 

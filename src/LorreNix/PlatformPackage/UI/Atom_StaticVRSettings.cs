@@ -19,14 +19,14 @@ namespace LorreNix.PlatformPackage.UI
         // Update is called once per frame
         void Update()
         {
-            SensitivityText.text = TranslateText.GetTranslation("Sensitivity: ", "Sensibilité : ") + (PersistentSingleton<StaticVR_Manager>.Instance.sensitivity * 100.0f).ToString("F2") + "%";
-            Sensitivity.value = PersistentSingleton<StaticVR_Manager>.Instance.sensitivity * 100.0f;
+            SensitivityText.text = TranslateText.GetTranslation("Sensitivity: ", "Sensibilité : ") + (StaticVR_Manager.Instance.sensitivity * 100.0f).ToString("F2") + "%";
+            Sensitivity.value = StaticVR_Manager.Instance.sensitivity * 100.0f;
         }
         public void SetSensitivityValue(float value)
         {
-            if(PersistentSingleton<StaticVR_Manager>.Instance.sensitivity != value)
+            if(StaticVR_Manager.Instance.sensitivity != value)
             {
-                PersistentSingleton<StaticVR_Manager>.Instance.sensitivity = value;
+                StaticVR_Manager.Instance.sensitivity = value;
             }
         }
 

@@ -27,7 +27,7 @@ namespace LorreNix.PlatformPackage.UI
             Initialization.SetActive(StaticVR_Manager.GetState() == State.Initialization);
 
             Disconnected.SetActive(!Connected.activeSelf && !Searching.activeSelf && !Initialization.activeSelf);
-            RetryButton.gameObject.SetActive(PersistentSingleton<StaticVR_Manager>.Instance.usage == Usage.Optionnal);
+            RetryButton.gameObject.SetActive(StaticVR_Manager.Instance.usage == Usage.Optionnal);
         }
 
         public void RestartResearch()

@@ -62,15 +62,15 @@ namespace LorreNix.PlatformPackage.UI
 
             if (ConnectionIssueStaticVR)
             {
-                ConnectionIssueStaticVR.SetActive(PersistentSingleton<StaticVR_Manager>.Instance.usage == Usage.Needed && StaticVR_Manager.IsFound() == false);
+                ConnectionIssueStaticVR.SetActive(StaticVR_Manager.Instance.usage == Usage.Needed && StaticVR_Manager.IsFound() == false);
             }
             if (ConnectionIssueMotionVR)
             {
-                ConnectionIssueMotionVR.SetActive(PersistentSingleton<MotionVR_Manager>.Instance.usage == Usage.Needed && MotionVR_Manager.IsFound() == false && !(ConnectionIssueStaticVR && ConnectionIssueStaticVR.activeSelf));
+                ConnectionIssueMotionVR.SetActive(MotionVR_Manager.Instance.usage == Usage.Needed && MotionVR_Manager.IsFound() == false && !(ConnectionIssueStaticVR && ConnectionIssueStaticVR.activeSelf));
             }
             if (ConnectionIssueMotionVRPlus)
             {
-                ConnectionIssueMotionVRPlus.SetActive(PersistentSingleton<MotionVRPlus_Manager>.Instance.usage == Usage.Needed && MotionVRPlus_Manager.IsFound() == false && !(ConnectionIssueStaticVR && ConnectionIssueStaticVR.activeSelf) && !(ConnectionIssueMotionVR && ConnectionIssueMotionVR.activeSelf));
+                ConnectionIssueMotionVRPlus.SetActive(MotionVRPlus_Manager.Instance.usage == Usage.Needed && MotionVRPlus_Manager.IsFound() == false && !(ConnectionIssueStaticVR && ConnectionIssueStaticVR.activeSelf) && !(ConnectionIssueMotionVR && ConnectionIssueMotionVR.activeSelf));
             }
 
             if (EmergencyStop)

@@ -85,14 +85,14 @@ namespace LorreNix.PlatformPackage.UI
 
             // => EN DESSOUS DES FORCEPLATES
             bool isKForce3DPresent = DeviceSettings.GetForcePlateDevice() != ForcePlateDevice.NONE;
-            bool isStaticVREnabled = PersistentSingleton<StaticVR_Manager>.Instance.usage != Usage.Disabled;
+            bool isStaticVREnabled = StaticVR_Manager.Instance.usage != Usage.Disabled;
             bool isStaticVRFound = StaticVR_Manager.IsFound();
 
             // => SUR UNE PLATEFORME
             bool isDynamicPlatformPresent = DeviceSettings.GetDynamicPlatformDevice() != DynamicPlatformDevice.NONE;
-            bool isMotionVREnabled = PersistentSingleton<MotionVR_Manager>.Instance.usage != Usage.Disabled;
+            bool isMotionVREnabled = MotionVR_Manager.Instance.usage != Usage.Disabled;
             bool isMotionVRFound = MotionVR_Manager.IsFound();
-            bool isMotionVRPlusEnabled = PersistentSingleton<MotionVRPlus_Manager>.Instance.usage != Usage.Disabled;
+            bool isMotionVRPlusEnabled = MotionVRPlus_Manager.Instance.usage != Usage.Disabled;
 
             bool showStaticVR = isStaticVREnabled;
             bool showStaticVRSubPanel = isKForce3DPresent && isStaticVREnabled && isStaticVRFound;
