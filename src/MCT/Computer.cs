@@ -55,14 +55,14 @@ namespace MCT
             var reactionTimeResampled = normalizedVelocitiesResampled[precedingMinimumIndex].Time;
 
             var velocities = ComputeVelocities(records);
-            var veloctiesRound = velocities.Where(record => reactionTimeResampled - (sampleTimeDelta / 2f) <= record.Time && record.Time <= reactionTimeResampled + (sampleTimeDelta / 2f));
+            var velocitiesAround = velocities.Where(record => reactionTimeResampled - (sampleTimeDelta / 2f) <= record.Time && record.Time <= reactionTimeResampled + (sampleTimeDelta / 2f));
 
-            if (veloctiesRound.Count() == 0)
+            if (velocitiesAround.Count() == 0)
                 return reactionTimeResampled;
 
             var lowestVelocityTime = 0f;
             var lowestVelocity = float.PositiveInfinity;
-            foreach (var record in veloctiesRound)
+            foreach (var record in velocitiesAround)
             {
                 if (record.Value < lowestVelocity)
                 {
@@ -83,16 +83,16 @@ namespace MCT
             var smoothedYs = AssembleDataToRecord(resampledRecordsY.Select(recordY => recordY.Time), GetSmooth(smoothedYs1));
             (var yMinimumIndices, var yMaximumIndices) = GetExtrema(smoothedYs.Select(record => record.Value));
 
-            var velocityMinRawIndex = float.MaxValue;
+            var smallestTimeDifference = float.MaxValue;
             var maximumIndex = 0;
-            foreach (var record in yMaximumIndices.Select(maximum => (maximum, time: smoothedYs[maximum].Time)).Where(maximumTimePair => maximumTimePair.time >= reactionTime).Select(maximumTimePair => maximumTimePair.maximum))
+            foreach (var candidateIndex in yMaximumIndices.Select(maximum => (maximum, time: smoothedYs[maximum].Time)).Where(maximumTimePair => maximumTimePair.time >= reactionTime).Select(maximumTimePair => maximumTimePair.maximum))
             {
-                var diff = Mathf.Abs(smoothedYs[record].Time - reactionTime);
+                var diff = Mathf.Abs(smoothedYs[candidateIndex].Time - reactionTime);
 
-                if (diff < velocityMinRawIndex)
+                if (diff < smallestTimeDifference)
                 {
-                    velocityMinRawIndex = diff;
-                    maximumIndex = record;
+                    smallestTimeDifference = diff;
+                    maximumIndex = candidateIndex;
                 }
             }
 
@@ -308,7 +308,7 @@ namespace MCT
                 Time = cogYRecord.Time,
                 Value = PlatformInputHandler.GetLeanAngleY(
                     PlatformInputHandler.GetDisplacementFromCOP(Vector2.one * cogYRecord.Value).y,
-                    LorreNix.PersistentSingleton<Variables>.Instance.PatientHeight
+                    Variables.Instance.PatientHeight
                 )
             });
         }
@@ -401,7 +401,7 @@ namespace MCT
             var shiftStackAmount = coefficients.Count() - 1;
             var beginStackValue = Enumerable.Repeat(values.First(), shiftStackAmount);
             var endStackValue = Enumerable.Repeat(values.Last(), shiftStackAmount);
-            var bigList = beginStackValue.Concat(values).Concat(endStackValue);
+            var paddedValues = beginStackValue.Concat(values).Concat(endStackValue);
 
             var smoothed = new List<float>();
 
@@ -413,13 +413,13 @@ namespace MCT
                 // foreach left coefficients
                 for (int j = shiftStackAmount; j > 0; j--)
                 {
-                    smoothedValue += bigList.ElementAt(i + shiftStackAmount - j) * coefficients[j];
+                    smoothedValue += paddedValues.ElementAt(i + shiftStackAmount - j) * coefficients[j];
                 }
 
                 // foreach right coefficients
                 for (int j = 0; j <= shiftStackAmount; j++)
                 {
-                    smoothedValue += bigList.ElementAt(i + shiftStackAmount + j) * coefficients[j];
+                    smoothedValue += paddedValues.ElementAt(i + shiftStackAmount + j) * coefficients[j];
                 }
 
                 smoothed.Add(smoothedValue / weightSum);

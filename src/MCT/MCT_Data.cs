@@ -193,7 +193,7 @@ namespace MCT
                     {
                         {
                             ResultSection.ReactionTime_Left
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 0.2f,
                                 0.15f,
@@ -204,7 +204,7 @@ namespace MCT
                             }
                         }, {
                             ResultSection.MeanVelocity_Top
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 6f,
                                 13f,
@@ -215,7 +215,7 @@ namespace MCT
                             }
                         }, {
                             ResultSection.MeanVelocity_Bottom
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 0f,
                                 1f,
@@ -226,7 +226,7 @@ namespace MCT
                             }
                         }, {
                             ResultSection.WeightSymmetry_Left
-                            , new float[6]{0.175f, 0.175f, 0.185f, 0.195f, 0.2f, 0.19f}
+                            , new float[ConditionNumber]{0.175f, 0.175f, 0.185f, 0.195f, 0.2f, 0.19f}
                         }
                     }
                 }
@@ -236,7 +236,7 @@ namespace MCT
                     {
                         {
                             ResultSection.ReactionTime_Left
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 0.2f,
                                 0.15f,
@@ -248,7 +248,7 @@ namespace MCT
                         },
                         {
                             ResultSection.MeanVelocity_Top
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 12f,
                                 14f,
@@ -259,7 +259,7 @@ namespace MCT
                             }
                         }, {
                             ResultSection.MeanVelocity_Bottom
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 0f,
                                 1f,
@@ -270,7 +270,7 @@ namespace MCT
                             }
                         }, {
                             ResultSection.WeightSymmetry_Left
-                            , new float[6]{0.155f, 0.16f, 0.17f, 0.19f, 0.195f, 0.19f}
+                            , new float[ConditionNumber]{0.155f, 0.16f, 0.17f, 0.19f, 0.195f, 0.19f}
                         }
                     }
                 }
@@ -280,7 +280,7 @@ namespace MCT
                     {
                         {
                             ResultSection.ReactionTime_Left
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 0.2f,
                                 0.16f,
@@ -291,7 +291,7 @@ namespace MCT
                             }
                         }, {
                             ResultSection.MeanVelocity_Top
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 9f,
                                 16f,
@@ -302,7 +302,7 @@ namespace MCT
                             }
                         }, {
                             ResultSection.MeanVelocity_Bottom
-                            , new float[6]
+                            , new float[ConditionNumber]
                             {
                                 0f,
                                 0f,
@@ -313,7 +313,7 @@ namespace MCT
                             }
                         }, {
                             ResultSection.WeightSymmetry_Left
-                            , new float[6]{0.21f, 0.205f, 0.205f, 0.255f, 0.205f, 0.235f}
+                            , new float[ConditionNumber]{0.21f, 0.205f, 0.205f, 0.255f, 0.205f, 0.235f}
                         }
                     }
                 }
@@ -333,14 +333,14 @@ namespace MCT
         private Variables()
         {
             Results = new Dictionary<int, Dictionary<int, Result>>();
-            for (int Condition = 0; Condition < ConditionNumber; Condition++)
+            for (int condition = 0; condition < ConditionNumber; condition++)
             {
                 Dictionary<int, Result> condResults = new Dictionary<int, Result>();
-                for (int Trial = 0; Trial < TrialNumber; Trial++)
+                for (int trial = 0; trial < TrialNumber; trial++)
                 {
-                    condResults.Add(Trial, null);
+                    condResults.Add(trial, null);
                 }
-                Results.Add(Condition, condResults);
+                Results.Add(condition, condResults);
             }
         }
         #region Norms
@@ -365,7 +365,7 @@ namespace MCT
                 case ResultSection.MeanVelocity_Bottom:
                     return _norms[ageRange][ResultSection.MeanVelocity_Bottom];
                 default:
-                    throw new System.Collections.Generic.KeyNotFoundException("Key is not handled, please use Variables.GetWeightSymmetryNormRanges instead.");
+                    throw new KeyNotFoundException("Key is not handled, please use Variables.GetWeightSymmetryNormRanges instead.");
             }
         }
 
@@ -408,7 +408,7 @@ namespace MCT
         /// <returns></returns>
         public Result GetMaxima()
         {
-            IEnumerable<Result> conditionResults = Results.Select((KeyValuePair<int, Dictionary<int, Result>> conditionToTrials) => ComputeConditionAveragedResult(conditionToTrials.Value.Values)).Where((Result res) => res != null);
+            IEnumerable<Result> conditionResults = Results.Select(conditionToTrials => ComputeConditionAveragedResult(conditionToTrials.Value.Values)).Where(res => res != null);
             if (conditionResults.Count() == 0) return null;
 
             return new Result()
@@ -423,12 +423,12 @@ namespace MCT
 
         public Result GetConditionAveragedResult(int conditionIndex)
         {
-            return ComputeConditionAveragedResult(Results[conditionIndex].Values.Where((Result potentialResult) => potentialResult != null));
+            return ComputeConditionAveragedResult(Results[conditionIndex].Values.Where(potentialResult => potentialResult != null));
         }
 
         public static Result ComputeConditionAveragedResult(IEnumerable<Result> results)
         {
-            IEnumerable<Result> availableResults = results.Where((Result res) => res != null);
+            IEnumerable<Result> availableResults = results.Where(res => res != null);
             if (availableResults.Count() == 0) return null;
 
             return availableResults.Aggregate(Result.Zero, (sum, newOne) => sum + newOne, (res) => res / availableResults.Count());

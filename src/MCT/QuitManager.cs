@@ -64,7 +64,7 @@ namespace MCT
             }
             else
             {
-                (SaveManager.Instance as SaveManager).SaveImageResults(GoToMenu);
+                SaveManager.Instance.SaveImageResults(GoToMenu);
             }
         }
 
@@ -74,7 +74,7 @@ namespace MCT
             SceneManager.LoadScene(0);
         }
 
-        private bool isExerciseScene()
+        private bool IsExerciseScene()
         {
             return SceneManager.GetActiveScene().buildIndex == SceneManager.sceneCountInBuildSettings - 1;
         }
@@ -82,7 +82,7 @@ namespace MCT
         #region Application quit overriding
         private bool WantsToQuit()
         {
-            if (!isExerciseScene())
+            if (!IsExerciseScene())
             {
                 return true;
             }
@@ -95,7 +95,7 @@ namespace MCT
 
             if (!_imagesAreSaved)
             {
-                (SaveManager.Instance as SaveManager).SaveImageResults(() =>
+                SaveManager.Instance.SaveImageResults(() =>
                 {
                     _imagesAreSaved = true;
                     if (_isGPLockFound)

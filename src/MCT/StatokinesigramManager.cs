@@ -125,7 +125,7 @@ namespace MCT
 
         private void PlaceLeft(bool coherent = true)
         {
-            IEnumerable<UI.PlateCOPPlacement> allLeft = GameObject.FindGameObjectsWithTag("COPLeft").Select((GameObject go) => go.GetComponent<UI.PlateCOPPlacement>());
+            IEnumerable<UI.PlateCOPPlacement> allLeft = GameObject.FindGameObjectsWithTag("COPLeft").Select(go => go.GetComponent<UI.PlateCOPPlacement>());
             if (!coherent)
             {
                 allLeft.ForEach(left => left.Set(Vector2.zero));
@@ -136,7 +136,7 @@ namespace MCT
 
         private void PlaceRight(bool coherent = true)
         {
-            IEnumerable<UI.PlateCOPPlacement> allRight = GameObject.FindGameObjectsWithTag("COPRight").Select((GameObject go) => go.GetComponent<UI.PlateCOPPlacement>());
+            IEnumerable<UI.PlateCOPPlacement> allRight = GameObject.FindGameObjectsWithTag("COPRight").Select(go => go.GetComponent<UI.PlateCOPPlacement>());
             if (!coherent)
             {
                 allRight.ForEach(right => right.Set(Vector2.zero));

@@ -51,7 +51,7 @@ namespace MCT.StateMachine
 
         public static bool PatientIsInPosition()
         {
-            return UnityEngine.Mathf.Abs(Variables.Instance.Symmetry) <= 0.1f && StaticVR.HasConsistentWeight() &&
+            return UnityEngine.Mathf.Abs(Variables.Instance.Symmetry) <= Variables.MaxSymmetryDifference && StaticVR.HasConsistentWeight() &&
                    StaticVR.GetWeight() > MinCoherentWeight;
         }
     }

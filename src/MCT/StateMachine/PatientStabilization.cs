@@ -135,7 +135,7 @@ namespace MCT.StateMachine
 
         private bool WasLastConditionAndTrial()
         {
-            return _sharedData.CurrentConditionIndex == 5 && _sharedData.CurrentTrialIndex == 2;
+            return _sharedData.CurrentConditionIndex == Variables.ConditionNumber - 1 && _sharedData.CurrentTrialIndex == Variables.TrialNumber - 1;
         }
 
         bool StabilizationTimeIsOver()

@@ -32,7 +32,7 @@ namespace MCT.StateMachine
         public override void Exit()
         {
             var condition = _sharedData.UIConditions[_sharedData.CurrentConditionIndex.Value];
-            condition.ProgressBar.TweenTo(condition.ProgressBar.Progress + 0.2f + ProgressPart);
+            condition.ProgressBar.TweenTo(condition.ProgressBar.Progress + RandomDelay.ProgressPart + ProgressPart);
             _sharedData.InterruptionButton.onClick.RemoveListener(OnInterruptionClicked);
         }
 

@@ -22,7 +22,7 @@ namespace MCT.StateMachine
             _sharedData.ValidationPopup.SetNextTranslationInfo
             (
                 _sharedData.GetNextTranslationInfo(),
-                _sharedData.CurrentTrialIndex == null ? null : (_sharedData.CurrentTrialIndex + 1) % 3
+                _sharedData.CurrentTrialIndex == null ? null : (_sharedData.CurrentTrialIndex + 1) % Variables.TrialNumber
             );
             _sharedData.ValidationPopup.Show();
             var condition = _sharedData.UIConditions[_sharedData.CurrentConditionIndex.Value];

@@ -31,15 +31,15 @@ namespace MCT.UI
 
             _rectTransform.anchoredPosition = new Vector2(margin, 0);
 
-            _rectTransform.DOAnchorPos(Vector2.zero, 1)
+            _rectTransform.DOAnchorPos(Vector2.zero, Constants.TransitionDuration.Continuous)
                 .SetLoops(-1);
 
             _image.color = new Color(_image.color.r, _image.color.g, _image.color.b, 0);
-            _image.DOFade(1, 1)
+            _image.DOFade(1, Constants.TransitionDuration.Continuous)
                 .SetLoops(-1);
 
             _rectTransform.sizeDelta = new Vector2(_width, 0);
-            _rectTransform.DOSizeDelta(new Vector2(0, 0), 1)
+            _rectTransform.DOSizeDelta(new Vector2(0, 0), Constants.TransitionDuration.Continuous)
                 .SetEase(Ease.InQuad)
                 .SetLoops(-1);
         }

@@ -59,14 +59,14 @@ namespace MCT.UI
         public void CompleteThenFade()
         {
             _doneIndicator.
-                DOFade(1, 0.2f).
+                DOFade(1, Constants.TransitionDuration.Short).
                 OnComplete(() => {
-                    _doneIndicator.DOFade(0, 0.5f).SetDelay(0.5f);
-                    _progressImage.DOFade(0, 0.5f).SetDelay(0.5f);
+                    _doneIndicator.DOFade(0, Constants.TransitionDuration.Medium).SetDelay(Constants.TransitionDuration.Medium);
+                    _progressImage.DOFade(0, Constants.TransitionDuration.Medium).SetDelay(Constants.TransitionDuration.Medium);
                 });
 
             _progressImage.rectTransform.
-                DOPunchScale(Vector2.one * 1.2f, 0.2f, 10);
+                DOPunchScale(Vector2.one * 1.2f, Constants.TransitionDuration.Short, 10);
         }
     }
 }

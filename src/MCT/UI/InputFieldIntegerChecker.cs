@@ -54,11 +54,11 @@ namespace MCT.UI
         {
             if(_correct)
             {
-                _image.DOColor(Constants.InputFieldStyle.NormalColor, 0.2f).SetEase(Ease.Linear);
+                _image.DOColor(Constants.InputFieldStyle.NormalColor, Constants.TransitionDuration.Short).SetEase(Ease.Linear);
             }
             else
             {
-                _image.DOColor(Constants.InputFieldStyle.ErroneousColor, 0.2f).SetEase(Ease.Linear);
+                _image.DOColor(Constants.InputFieldStyle.ErroneousColor, Constants.TransitionDuration.Short).SetEase(Ease.Linear);
             }
         }
     }

@@ -32,12 +32,12 @@ namespace MCT.UI
         private KalmanFilter _kalmanFilterY;
         public bool Recording;
 
-        public System.Collections.ObjectModel.ReadOnlyCollection<Record<Vector2>> Records { get { return _records.AsReadOnly(); } }
+        public ReadOnlyCollection<Record<Vector2>> Records { get { return _records.AsReadOnly(); } }
 
         private void Awake()
         {
-            _kalmanFilterX = new KalmanFilter(Vector4.zero, KalmanFilter.KalmanModel.CONSTANT_VELOCITY, 0.01f, 0.001f, (System.DateTime?)System.DateTime.Now, 0.02f);
-            _kalmanFilterY = new KalmanFilter(Vector4.zero, KalmanFilter.KalmanModel.CONSTANT_VELOCITY, 0.01f, 0.001f, (System.DateTime?)System.DateTime.Now, 0.02f);
+            _kalmanFilterX = new KalmanFilter(Vector4.zero, KalmanFilter.KalmanModel.CONSTANT_VELOCITY, 0.01f, 0.001f, System.DateTime.Now, 0.02f);
+            _kalmanFilterY = new KalmanFilter(Vector4.zero, KalmanFilter.KalmanModel.CONSTANT_VELOCITY, 0.01f, 0.001f, System.DateTime.Now, 0.02f);
 
             _lineRenderer = GetComponent<LineRenderer>();
         }
@@ -82,9 +82,9 @@ namespace MCT.UI
         {
             // Kalman smoothing
 
-            System.DateTime DT = System.DateTime.Now;
-            _kalmanFilterX.Predict(DT);
-            _kalmanFilterY.Predict(DT);
+            System.DateTime now = System.DateTime.Now;
+            _kalmanFilterX.Predict(now);
+            _kalmanFilterY.Predict(now);
 
             float smoothX = _kalmanFilterX.Correct(currentPos.x).x;
             float smoothY = _kalmanFilterY.Correct(currentPos.y).x;

@@ -28,8 +28,6 @@ namespace MCT.UI
 
         public Vector2 GetCurrentCOP()
         {
-            var anchor = _rectTransform.anchorMin;
-
             return _rectTransform.anchorMin.MapComponents(val => Mathf.Lerp(-1, 1, val));
         }
     }

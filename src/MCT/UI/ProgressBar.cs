@@ -62,7 +62,7 @@ namespace MCT.UI
 
             _progress = progress;
 
-            DOTween.To(() => _bar.anchorMax.x, SetProgress_Internal, _progress, continuous ? 1 : 0.5f).SetTarget(_bar);
+            DOTween.To(() => _bar.anchorMax.x, SetProgress_Internal, _progress, continuous ? Constants.TransitionDuration.Continuous : Constants.TransitionDuration.Medium).SetTarget(_bar);
         }
 
         /// <summary>

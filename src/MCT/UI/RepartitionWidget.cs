@@ -56,8 +56,8 @@ namespace MCT.UI
 
         protected virtual void TweenToRepartition(bool instantaneous = false)
         {
-            _movingElement.DOAnchorMin(new Vector2(_repartition, _movingElement.anchorMin.y), instantaneous ? 0 : 0.5f);
-            _movingElement.DOAnchorMax(new Vector2(_repartition, _movingElement.anchorMax.y), instantaneous ? 0 : 0.5f);
+            _movingElement.DOAnchorMin(new Vector2(_repartition, _movingElement.anchorMin.y), instantaneous ? 0 : Constants.TransitionDuration.Medium);
+            _movingElement.DOAnchorMax(new Vector2(_repartition, _movingElement.anchorMax.y), instantaneous ? 0 : Constants.TransitionDuration.Medium);
         }
     }
 }

@@ -63,13 +63,13 @@ namespace MCT.UI
 
         private List<Transform> GetRowsTransform()
         {
-            var unsortedResults = GetRowsTranformUnsorted();
+            var unsortedResults = GetRowsTransformUnsorted();
             unsortedResults.Sort((a, b) => a.GetSiblingIndex().CompareTo(b.GetSiblingIndex()));
 
             return unsortedResults;
         }
 
-        private List<Transform> GetRowsTranformUnsorted()
+        private List<Transform> GetRowsTransformUnsorted()
         {
             var result = new List<Transform>();
 

@@ -167,8 +167,8 @@ namespace MCT.UI
 		[Tooltip("The color of the background when the state is done.")]
 		[SerializeField] private Color _doneColor;
 
-		private const float _disappearDuration = 0.2f;
-		private const float _appearDuration = 0.5f;
+		private const float _disappearDuration = Constants.TransitionDuration.Short;
+		private const float _appearDuration = Constants.TransitionDuration.Medium;
 		private const float _totalTime = _disappearDuration + _appearDuration;
 
 		#endregion

@@ -77,7 +77,7 @@ namespace MCT.UI
 			_centerIndicatorVisible = true;
 
 			_centerIndicator.DOKill(true);
-			_centerIndicator.GetComponent<Image>().DOFade(1f, 0.2f);
+			_centerIndicator.GetComponent<Image>().DOFade(1f, Constants.TransitionDuration.Short);
 			_barMoves.ForEach(barMove => barMove.gameObject.SetActive(true));
 		}
 
@@ -86,7 +86,7 @@ namespace MCT.UI
 			_centerIndicatorVisible = false;
 
 			_centerIndicator.DOKill(true);
-			_centerIndicator.GetComponent<Image>().DOFade(0f, 0.2f);
+			_centerIndicator.GetComponent<Image>().DOFade(0f, Constants.TransitionDuration.Short);
 			_barMoves.ForEach(barMove => barMove.gameObject.SetActive(false));
 		}
 
@@ -105,14 +105,14 @@ namespace MCT.UI
 			{
 				if (_centerIndicatorVisible)
 				{
-					_centerIndicator.DOAnchorMin(new Vector2(centerLeftAnchor, 0f), 0.5f);
-					_centerIndicator.DOAnchorMax(new Vector2(centerRightAnchor, 1f), 0.5f);
+					_centerIndicator.DOAnchorMin(new Vector2(centerLeftAnchor, 0f), Constants.TransitionDuration.Medium);
+					_centerIndicator.DOAnchorMax(new Vector2(centerRightAnchor, 1f), Constants.TransitionDuration.Medium);
 
 					if (Mathf.Abs(_value) <= _centerMaxDiff)
 					{
 						if (!_wasIn)
 						{
-							_centerIndicator.GetComponent<Image>().DOColor(_inCenterColor, 0.2f);
+							_centerIndicator.GetComponent<Image>().DOColor(_inCenterColor, Constants.TransitionDuration.Short);
 							_barMoves.Select(barMove => barMove.GetComponent<Image>())
 								.ForEach(img => img.color = _inCenterColor);
 
@@ -121,7 +121,7 @@ namespace MCT.UI
 					}
 					else if (_wasIn)
 					{
-						_centerIndicator.GetComponent<Image>().DOColor(_baseCenterColor, 0.2f);
+						_centerIndicator.GetComponent<Image>().DOColor(_baseCenterColor, Constants.TransitionDuration.Short);
 						_barMoves.Select(barMove => barMove.GetComponent<Image>())
 							.ForEach(img => img.color = _baseCenterColor);
 
@@ -146,15 +146,15 @@ namespace MCT.UI
 
 		private (float left, float right) GetLeftAndRightValues()
 		{
-			var re = Mathf.InverseLerp(-1f, 1f, _value);
-			return (1f - re, re);
+			var right = Mathf.InverseLerp(-1f, 1f, _value);
+			return (1f - right, right);
 		}
 
 		private (float left, float right) GetLeftAndRightAnchorsX(float leftValue, float rightValue)
 		{
-			var le = (1f - Mathf.InverseLerp(.5f, 1f, leftValue)) * .5f;
-			var re = Mathf.InverseLerp(.5f, 1f, rightValue) * .5f + .5f;
-			return (le, re);
+			var left = (1f - Mathf.InverseLerp(.5f, 1f, leftValue)) * .5f;
+			var right = Mathf.InverseLerp(.5f, 1f, rightValue) * .5f + .5f;
+			return (left, right);
 		}
 
 		#endregion

@@ -58,7 +58,7 @@ namespace MCT.UI
 				default: throw new KeyNotFoundException();
 			}
 
-			_popupTitleText.text = LocalizationManager.GetTermTranslation(_nextTrialTranslationTerm) + string.Format(" ({0}/{1})", trialIndex + 1, 3);
+			_popupTitleText.text = LocalizationManager.GetTermTranslation(_nextTrialTranslationTerm) + string.Format(" ({0}/{1})", trialIndex + 1, Variables.TrialNumber);
 		}
 
 		public void Show()

@@ -56,7 +56,7 @@ namespace MCT.UI
 		{
 			var weight = LorreNix.PlatformPackage.StaticVR.GetWeight();
 
-			if (weight < 10f)
+			if (weight < StateMachine.PatientPositionning.MinCoherentWeight)
 			{
 				_leftPercentage = .5f;
 				_rightPercentage = .5f;
@@ -72,7 +72,7 @@ namespace MCT.UI
 				_leftPercentage = leftPercentage;
 				_rightPercentage = rightPercentage;
 
-				InCenter = Mathf.Abs(_leftPercentage - _rightPercentage) <= 0.1f;
+				InCenter = Mathf.Abs(_leftPercentage - _rightPercentage) <= Variables.MaxSymmetryDifference;
 			}
 
 			Repartition = _rightPercentage;
@@ -83,7 +83,7 @@ namespace MCT.UI
 			_correctDatas = !_correctDatas;
 
 			_movingElementImage.DOKill();
-			_movingElementImage.DOColor(_correctDatas ? Constants.AppColor.LightGrey : Constants.AppColor.Orange, .2f);
+			_movingElementImage.DOColor(_correctDatas ? Constants.AppColor.LightGrey : Constants.AppColor.Orange, Constants.TransitionDuration.Short);
 		}
 
 		protected virtual void ToggleInCenter()
@@ -94,7 +94,7 @@ namespace MCT.UI
 				return;
 
 			_movingElementImage.DOKill();
-			_movingElementImage.DOColor(_inCenter ? Constants.AppColor.Blue : Constants.AppColor.LightGrey, .2f);
+			_movingElementImage.DOColor(_inCenter ? Constants.AppColor.Blue : Constants.AppColor.LightGrey, Constants.TransitionDuration.Short);
 		}
 
 		#endregion

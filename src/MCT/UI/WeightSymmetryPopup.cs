@@ -23,12 +23,12 @@ namespace MCT.UI
 
 		public void Show()
 		{
-			_renderers.ForEach(renderer => DOTween.To(() => renderer.GetAlpha(), alpha => renderer.SetAlpha(alpha), 1f, 0.35f).SetEase(Ease.Linear));
+			_renderers.ForEach(renderer => DOTween.To(() => renderer.GetAlpha(), alpha => renderer.SetAlpha(alpha), 1f, Constants.TransitionDuration.ShortMedium).SetEase(Ease.Linear));
 		}
 
 		public void Hide()
 		{
-			_renderers.ForEach(renderer => DOTween.To(() => renderer.GetAlpha(), alpha => renderer.SetAlpha(alpha), 0f, 0.35f).SetEase(Ease.Linear));
+			_renderers.ForEach(renderer => DOTween.To(() => renderer.GetAlpha(), alpha => renderer.SetAlpha(alpha), 0f, Constants.TransitionDuration.ShortMedium).SetEase(Ease.Linear));
 		}
 
 		#endregion
