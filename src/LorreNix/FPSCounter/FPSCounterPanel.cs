@@ -21,13 +21,13 @@ namespace LorreNix.FPSCounter
             foreach (Transform child in transform) child.gameObject.SetActive(_currentState);
         }
 
-        Coroutine C_UpdateValue;
+        Coroutine _updateValueCoroutine;
         // Update is called once per frame
         void Update()
         {
-            if (C_UpdateValue == null)
+            if (_updateValueCoroutine == null)
             {
-                C_UpdateValue = StartCoroutine(_UpdateValue());
+                _updateValueCoroutine = StartCoroutine(UpdateValue());
             }
 
             if (Input.GetKeyDown(showHidePanel))
@@ -40,30 +40,30 @@ namespace LorreNix.FPSCounter
         // Unity stops the coroutine when the panel is deactivated: Update starts it again.
         void OnDisable()
         {
-            C_UpdateValue = null;
+            _updateValueCoroutine = null;
         }
 
         /// PRIVATE FUNCTION ///
 
-        IEnumerator _UpdateValue()
+        IEnumerator UpdateValue()
         {
             float fpsValue = 0;
-            float TargetFPS = 90f;
+            float targetFps = 90f;
             while (true)
             {
                 fpsValue = 1 / Time.smoothDeltaTime;
 
-                Color CurrentColor;
-                if (fpsValue >= TargetFPS / 2)
+                Color currentColor;
+                if (fpsValue >= targetFps / 2)
                 {
-                    CurrentColor = Color.Lerp(new Color(1, 0.5f, 0), Color.green, (2 * ((fpsValue) / TargetFPS - 0.5f)));
+                    currentColor = Color.Lerp(new Color(1, 0.5f, 0), Color.green, (2 * ((fpsValue) / targetFps - 0.5f)));
                 }
                 else
                 {
-                    CurrentColor = Color.Lerp(Color.red, new Color(1, 0.5f, 0), (2 * ((fpsValue) / TargetFPS)));
+                    currentColor = Color.Lerp(Color.red, new Color(1, 0.5f, 0), (2 * ((fpsValue) / targetFps)));
                 }
 
-                TextValue.text = "<color=#" + ColorUtility.ToHtmlStringRGB(CurrentColor) + ">" + fpsValue.ToString("F0") + "</color>";
+                TextValue.text = "<color=#" + ColorUtility.ToHtmlStringRGB(currentColor) + ">" + fpsValue.ToString("F0") + "</color>";
 
                 yield return new WaitForSecondsRealtime(0.5f);
             }

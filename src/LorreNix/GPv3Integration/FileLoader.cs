@@ -61,12 +61,12 @@ namespace LorreNix.GPv3Integration
         /// <returns>True if the import has succeded.</returns>
         public static bool ImportLocalSettings(bool createDefault = false)
         {
-            FileLoader.ImportationResult importationResult;
+            ImportationResult importationResult;
             LocalSettings importedSettings = ImportSerializable<LocalSettings>(SolviraLocalFolder + "/local.settings", out importationResult, false);
             if (importedSettings != null)
             {
                 LocalSettings.Singleton = importedSettings;
-                if (importationResult == FileLoader.ImportationResult.INCOMPLETE)
+                if (importationResult == ImportationResult.INCOMPLETE)
                 {
                     ExportSerializable(LocalSettings.Singleton, SolviraLocalFolder + "/local.settings", false);
                 }
@@ -87,12 +87,12 @@ namespace LorreNix.GPv3Integration
         /// <returns>True if the import has succeded.</returns>
         public static bool ImportDeviceSettings(bool createDefault = false)
         {
-            FileLoader.ImportationResult importationResult;
+            ImportationResult importationResult;
             DeviceSettings importedSettings = ImportSerializable<DeviceSettings>(SolviraLocalFolder + "/devices.settings", out importationResult, false);
             if (importedSettings != null)
             {
                 DeviceSettings.Singleton = importedSettings;
-                if (importationResult == FileLoader.ImportationResult.INCOMPLETE)
+                if (importationResult == ImportationResult.INCOMPLETE)
                 {
                     ExportSerializable(DeviceSettings.Singleton, SolviraLocalFolder + "/devices.settings", false);
                 }
@@ -121,12 +121,12 @@ namespace LorreNix.GPv3Integration
         /// <returns>True if the import has succeded.</returns>
         public static bool ImportCommonSettings(bool createDefault = false)
         {
-            FileLoader.ImportationResult importationResult;
+            ImportationResult importationResult;
             CommonSettings importedSettings = ImportSerializable<CommonSettings>(SolviraDataFolder + "/common.settings", out importationResult);
             if (importedSettings != null)
             {
                 CommonSettings.Singleton = importedSettings;
-                if (importationResult == FileLoader.ImportationResult.INCOMPLETE)
+                if (importationResult == ImportationResult.INCOMPLETE)
                 {
                     ExportSerializable(CommonSettings.Singleton, SolviraDataFolder + "/common.settings");
                 }
@@ -165,27 +165,27 @@ namespace LorreNix.GPv3Integration
 
         public static Dictionary<string, Parameter> ImportParametersFile()
         {
-            return ImportDictionnary<string, Parameter>(Application.dataPath + "/../SolviraData/params.json");
+            return ImportDictionary<string, Parameter>(Application.dataPath + "/../SolviraData/params.json");
         }
 
         public static Dictionary<string, Result> ImportResultsFile()
         {
-            return ImportDictionnary<string, Result>(Application.dataPath + "/../SolviraData/results.json");
+            return ImportDictionary<string, Result>(Application.dataPath + "/../SolviraData/results.json");
         }
 
-        private static T ImportSerializable<T>(string path, out FileLoader.ImportationResult resultCode, bool encryption = true)
+        private static T ImportSerializable<T>(string path, out ImportationResult resultCode, bool encryption = true)
         {
             try
             {
                 T importable;
                 resultCode = ImportFromFile(path, out importable, encryption);
-                if (resultCode != FileLoader.ImportationResult.ERROR)
+                if (resultCode != ImportationResult.ERROR)
                 {
                     return importable;
                 }
 
                 resultCode = ImportFromFile(path + ".tmp", out importable, encryption);
-                if (resultCode != FileLoader.ImportationResult.ERROR)
+                if (resultCode != ImportationResult.ERROR)
                 {
                     try
                     {
@@ -202,7 +202,7 @@ namespace LorreNix.GPv3Integration
                     return importable;
                 }
                 resultCode = ImportFromFile(path + ".old", out importable, encryption);
-                if (resultCode != FileLoader.ImportationResult.ERROR)
+                if (resultCode != ImportationResult.ERROR)
                 {
                     try
                     {
@@ -225,17 +225,17 @@ namespace LorreNix.GPv3Integration
 
             }
             Debug.LogWarning("Unabled to import file form " + path);
-            resultCode = FileLoader.ImportationResult.ERROR;
+            resultCode = ImportationResult.ERROR;
             return default(T);
         }
 
-        private static FileLoader.ImportationResult ImportFromFile<T>(string path, out T result, bool encryption = true)
+        private static ImportationResult ImportFromFile<T>(string path, out T result, bool encryption = true)
         {
             string jsonString = "";
             result = default(T);
             if (!File.Exists(path))
             {
-                return FileLoader.ImportationResult.ERROR;
+                return ImportationResult.ERROR;
             }
 
             // Backup import
@@ -250,14 +250,14 @@ namespace LorreNix.GPv3Integration
 
                 result = JsonConvert.DeserializeObject<T>(jsonString, settings);
 
-                return FileLoader.ImportationResult.SUCESS;
+                return ImportationResult.SUCESS;
             } catch (JsonSerializationException e)
             {
                 Debug.LogError("Malformed JSON found : " + e.Message);
                 try
                 {
                     result = JsonUtility.FromJson<T>(jsonString);
-                    return FileLoader.ImportationResult.INCOMPLETE;
+                    return ImportationResult.INCOMPLETE;
                 } catch (Exception)
                 {
                     Debug.LogError("Unable to load a partial JSON file.");
@@ -267,7 +267,7 @@ namespace LorreNix.GPv3Integration
                 Debug.LogException(ex);
             }
             result = default(T);
-            return FileLoader.ImportationResult.ERROR;
+            return ImportationResult.ERROR;
         }
 
         private static void ExportSerializable(System.Object serializable, string path, bool encryption = true)
@@ -323,7 +323,7 @@ namespace LorreNix.GPv3Integration
             return path;
         }
 
-        private static Dictionary<TKey, TValue> ImportDictionnary<TKey, TValue>(string path, bool encryption = true)
+        private static Dictionary<TKey, TValue> ImportDictionary<TKey, TValue>(string path, bool encryption = true)
         {
             if (!File.Exists(path))
             {
@@ -403,16 +403,16 @@ namespace LorreNix.GPv3Integration
 
         private static JObject IgnoreJObjectProperties(JObject jObject, string[] ignoredNames)
         {
-            foreach (string n in ignoredNames)
+            foreach (string ignoredName in ignoredNames)
             {
-                jObject.Remove(n);
+                jObject.Remove(ignoredName);
             }
-            foreach (KeyValuePair<string, JToken> c in jObject)
+            foreach (KeyValuePair<string, JToken> property in jObject)
             {
-                JObject v = c.Value as JObject;
-                if (v != null)
+                JObject child = property.Value as JObject;
+                if (child != null)
                 {
-                    v = IgnoreJObjectProperties(v, ignoredNames);
+                    child = IgnoreJObjectProperties(child, ignoredNames);
                 }
             }
             return jObject;

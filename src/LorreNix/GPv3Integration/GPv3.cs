@@ -350,7 +350,7 @@ namespace LorreNix.GPv3Integration
         /// <returns>Value converted.</returns>
         private static dynamic Convert<T>(dynamic value)
         {
-            if ((dynamic)value == null)
+            if (value == null)
             {
                 return default(T);
             }

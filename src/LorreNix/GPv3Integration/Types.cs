@@ -51,7 +51,7 @@ namespace LorreNix.GPv3Integration
             switch (this.type)
             {
                 case "int":
-                    return typeof(Int32);
+                    return typeof(int);
                 case "float":
                     return typeof(float);
                 case "bool":
@@ -89,7 +89,7 @@ namespace LorreNix.GPv3Integration
             switch (this.type)
             {
                 case "int":
-                    return typeof(Int32);
+                    return typeof(int);
                 case "float":
                     return typeof(float);
                 case "bool":

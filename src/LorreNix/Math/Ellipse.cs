@@ -59,25 +59,25 @@ namespace LorreNix.Math
 
         public static Ellipse GetConfidenceEllipse(List<Vector2> data)
         {
-            Vector2 ellispeCenter = Probability.Average(data);
+            Vector2 ellipseCenter = Probability.Average(data);
 
             Geometry.GetLinearRegression(data, out float mainLine_slope, out float mainLine_origin);
             float mainLine_tilt = Geometry.GetLineTilt(mainLine_slope);
-            Geometry.GetLinearRegression(data.Select(x => Geometry.RotateToward(x, ellispeCenter, 90f * Mathf.Deg2Rad)).ToList(), out float subLine_slope, out float subLine_origin);
+            Geometry.GetLinearRegression(data.Select(x => Geometry.RotateToward(x, ellipseCenter, 90f * Mathf.Deg2Rad)).ToList(), out float subLine_slope, out float subLine_origin);
 
             // Si la pente de la sous-ligne est proche de zero, alors on inverse la ligne principal
             if (Mathf.Abs(Geometry.GetLineTilt(subLine_slope)) < 30f * Mathf.Deg2Rad)
             {
                 mainLine_slope = -1f / subLine_slope;
-                mainLine_origin = ellispeCenter.y - mainLine_slope * ellispeCenter.x;
+                mainLine_origin = ellipseCenter.y - mainLine_slope * ellipseCenter.x;
                 mainLine_tilt = Geometry.GetLineTilt(mainLine_slope);
             }
 
             // width = dist(point, mainLine)
-            float ellipseLength = GetEllipseLength_ConfidenceRegion90(data, mainLine_slope, mainLine_origin, ellispeCenter);
+            float ellipseLength = GetEllipseLength_ConfidenceRegion90(data, mainLine_slope, mainLine_origin, ellipseCenter);
             float ellipseWidth = GetEllipseWidth_ConfidenceRegion90(data, mainLine_slope, mainLine_origin);
 
-            return new Ellipse(ellispeCenter, ellipseLength, ellipseWidth, mainLine_tilt);
+            return new Ellipse(ellipseCenter, ellipseLength, ellipseWidth, mainLine_tilt);
         }
     }
 }

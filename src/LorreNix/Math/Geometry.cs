@@ -70,9 +70,9 @@ namespace LorreNix.Math
             return v;
         }
 
-        public static Vector2 RotateToward(Vector2 x, Vector2 ellispeCenter, float rad)
+        public static Vector2 RotateToward(Vector2 point, Vector2 center, float rad)
         {
-            return Rotate(x - ellispeCenter, rad) + ellispeCenter;
+            return Rotate(point - center, rad) + center;
         }
     }
 }

@@ -107,14 +107,14 @@ namespace LorreNix.Menu
 
         public void RemoveMenu(string menu)
         {
-            int MenuID = menus.IndexOf(menu);
+            int menuIndex = menus.IndexOf(menu);
 
-            DestroyImmediate(menus_buttons[MenuID]);
-            DestroyImmediate(menus_panels[MenuID]);
+            DestroyImmediate(menus_buttons[menuIndex]);
+            DestroyImmediate(menus_panels[menuIndex]);
 
-            menus.RemoveAt(MenuID);
-            menus_buttons.RemoveAt(MenuID);
-            menus_panels.RemoveAt(MenuID);
+            menus.RemoveAt(menuIndex);
+            menus_buttons.RemoveAt(menuIndex);
+            menus_panels.RemoveAt(menuIndex);
         }
 
         // Fonctions pour les boutons du menu

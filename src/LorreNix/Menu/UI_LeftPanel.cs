@@ -16,9 +16,9 @@ namespace LorreNix.Menu
         // Start is called before the first frame update
         void Start()
         {
-            for (int B = 0; B < transform.childCount; B++)
+            for (int i = 0; i < transform.childCount; i++)
             {
-                _buttons.Add(transform.GetChild(B).GetComponent<UI_Button>());
+                _buttons.Add(transform.GetChild(i).GetComponent<UI_Button>());
             }
 
             if (content == null)
@@ -28,9 +28,9 @@ namespace LorreNix.Menu
 
             if (content != null)
             {
-                for (int P = 0; P < content.transform.childCount; P++)
+                for (int i = 0; i < content.transform.childCount; i++)
                 {
-                    _panels.Add(content.transform.GetChild(P).gameObject);
+                    _panels.Add(content.transform.GetChild(i).gameObject);
                 }
             }
 
@@ -40,12 +40,12 @@ namespace LorreNix.Menu
         // Update is called once per frame
         void Update()
         {
-            for (int B = 0; B < _buttons.Count; B++)
+            for (int i = 0; i < _buttons.Count; i++)
             {
-                if (_buttons[B].GetClick())
+                if (_buttons[i].GetClick())
                 {
-                    _buttons[B].ResetClick();
-                    PressButton(B);
+                    _buttons[i].ResetClick();
+                    PressButton(i);
                 }
             }
         }
@@ -54,13 +54,13 @@ namespace LorreNix.Menu
         {
             if (_panels != null && index < _panels.Count)
             {
-                foreach (GameObject G in _panels)
+                foreach (GameObject panel in _panels)
                 {
-                    G.SetActive(false);
+                    panel.SetActive(false);
                 }
-                foreach (UI_Button B in _buttons)
+                foreach (UI_Button button in _buttons)
                 {
-                    B.setActive(false);
+                    button.setActive(false);
                 }
                 _panels[index].SetActive(true);
                 _buttons[index].setActive(true);

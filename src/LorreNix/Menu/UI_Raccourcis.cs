@@ -18,19 +18,19 @@ namespace LorreNix.Menu
         {
             if (content != null)
             {
-                for (int P = 0; P < content.transform.childCount; P++)
+                for (int i = 0; i < content.transform.childCount; i++)
                 {
-                    _panels.Add(content.transform.GetChild(P).gameObject);
+                    _panels.Add(content.transform.GetChild(i).gameObject);
                 }
             }
 
             if (_panels != null && _panels.Count > 0)
             {
-                leftArrow.SetActive(currentIndex != 0 ? true : false);
-                rightArrow.SetActive(currentIndex != _panels.Count - 1 ? true : false);
-                foreach (GameObject G in _panels)
+                leftArrow.SetActive(currentIndex != 0);
+                rightArrow.SetActive(currentIndex != _panels.Count - 1);
+                foreach (GameObject panel in _panels)
                 {
-                    G.SetActive(false);
+                    panel.SetActive(false);
                 }
                 _panels[currentIndex].SetActive(true);
             }
@@ -41,11 +41,11 @@ namespace LorreNix.Menu
         {
             if (_panels != null && _panels.Count > 0)
             {
-                leftArrow.SetActive(currentIndex != 0 ? true : false);
-                rightArrow.SetActive(currentIndex != _panels.Count - 1 ? true : false);
-                foreach (GameObject G in _panels)
+                leftArrow.SetActive(currentIndex != 0);
+                rightArrow.SetActive(currentIndex != _panels.Count - 1);
+                foreach (GameObject panel in _panels)
                 {
-                    G.SetActive(false);
+                    panel.SetActive(false);
                 }
                 _panels[currentIndex].SetActive(true);
             }

@@ -30,15 +30,15 @@ namespace LorreNix.GPv3Integration.Settings
                 switch (unit)
                 {
                     case Units.Length_mm:
-                        return DistanceConvertion_FromMetric(value / 1000);
+                        return DistanceConversion_FromMetric(value / 1000);
                     case Units.Length_cm:
-                        return DistanceConvertion_FromMetric(value / 100);
+                        return DistanceConversion_FromMetric(value / 100);
                     case Units.Length_m:
-                        return DistanceConvertion_FromMetric(value);
+                        return DistanceConversion_FromMetric(value);
                     case Units.Length_km:
                         return value / 1.60934f;
                     case Units.Speed_ms:
-                        return value * 3.28084f;
+                        return value * footConversion;
                     case Units.Speed_kmh:
                         return value / 1.60934f;
                     case Units.Mass_g:
@@ -60,15 +60,15 @@ namespace LorreNix.GPv3Integration.Settings
                 {
                     case Units.Length_mm:
                         // Input is decimal feet: 8.33 ft / 3.28084 = 2.54 m, times 1000 = 2540 mm.
-                        return DistanceConvertion_FromImperial(value) * 1000;
+                        return DistanceConversion_FromImperial(value) * 1000;
                     case Units.Length_cm:
-                        return DistanceConvertion_FromImperial(value) * 100;
+                        return DistanceConversion_FromImperial(value) * 100;
                     case Units.Length_m:
-                        return DistanceConvertion_FromImperial(value);
+                        return DistanceConversion_FromImperial(value);
                     case Units.Length_km:
                         return value * 1.60934f;
                     case Units.Speed_ms:
-                        return value / 3.28084f;
+                        return value / footConversion;
                     case Units.Speed_kmh:
                         return value * 1.60934f;
                     case Units.Mass_g:
@@ -96,8 +96,8 @@ namespace LorreNix.GPv3Integration.Settings
                     if (!isMetric)
                     {
                         // Imperial lengths from mm to m are shown as whole feet plus inches by
-                        // DistanceConvertionToString, so decimalCount only affects the inch part.
-                        return DistanceConvertionToString(value / 1000, decimalCount);
+                        // DistanceConversionToString, so decimalCount only affects the inch part.
+                        return DistanceConversionToString(value / 1000, decimalCount);
                     }
                     else
                     {
@@ -106,7 +106,7 @@ namespace LorreNix.GPv3Integration.Settings
                 case Units.Length_cm:
                     if (!isMetric)
                     {
-                        return DistanceConvertionToString(value / 100, decimalCount);
+                        return DistanceConversionToString(value / 100, decimalCount);
                     }
                     else
                     {
@@ -115,7 +115,7 @@ namespace LorreNix.GPv3Integration.Settings
                 case Units.Length_m:
                     if (!isMetric)
                     {
-                        return DistanceConvertionToString(value, decimalCount);
+                        return DistanceConversionToString(value, decimalCount);
                     }
                     else
                     {
@@ -145,7 +145,7 @@ namespace LorreNix.GPv3Integration.Settings
                 case Units.Speed_ms:
                     if (!isMetric)
                     {
-                        return (value * 3.28084f).ToString("F" + decimalCount) + " ft/s";
+                        return (value * footConversion).ToString("F" + decimalCount) + " ft/s";
                     }
                     else
                     {
@@ -264,7 +264,7 @@ namespace LorreNix.GPv3Integration.Settings
             return foot / footConversion + inch / inchConversion;
         }
 
-        private static float DistanceConvertion_FromMetric(float meters)
+        private static float DistanceConversion_FromMetric(float meters)
         {
             // For non-negative metres this returns the length in decimal feet, and the floored
             // foot value only decides the branch. Example: 1.5 m gives 1.5 * 3.28084 = 4.92 ft.
@@ -274,7 +274,7 @@ namespace LorreNix.GPv3Integration.Settings
             if (foot < 0) return inch;
             else return (meters * footConversion);
         }
-        private static float DistanceConvertion_FromImperial(float foot)
+        private static float DistanceConversion_FromImperial(float foot)
         {
             return foot / footConversion;
         }
@@ -286,7 +286,7 @@ namespace LorreNix.GPv3Integration.Settings
             return Mathf.Floor(value * Mathf.Pow(10, decimalCount)) / Mathf.Pow(10, decimalCount);
         }
 
-        private static string DistanceConvertionToString(float meters, int decimalCount)
+        private static string DistanceConversionToString(float meters, int decimalCount)
         {
             // Splits metres into whole feet and the remaining inches. Example: 1.7 m ->
             // floor(5.577) = 5 ft, and 1.7 - 5/3.28084 = 0.176 m = 6.93 inch, which prints as "5

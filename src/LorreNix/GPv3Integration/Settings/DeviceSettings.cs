@@ -152,17 +152,17 @@ namespace LorreNix.GPv3Integration.Settings
         public static void SetLeftBaseLine(TickInformation baseLine)
         {
             if (baseLine == null) return;
-            if (DeviceSettings.Singleton.KFORCE == null) DeviceSettings.Singleton.KFORCE = new KFORCESettings();
-            DeviceSettings.Singleton.KFORCE.leftBaseline = baseLine;
+            if (Singleton.KFORCE == null) Singleton.KFORCE = new KFORCESettings();
+            Singleton.KFORCE.leftBaseline = baseLine;
             FileLoader.SaveDeviceSettings();
         }
 
         public static void SetRightBaseLine(TickInformation baseLine)
         {
             if (baseLine == null) return;
-            if (DeviceSettings.Singleton.KFORCE == null) DeviceSettings.Singleton.KFORCE = new KFORCESettings();
+            if (Singleton.KFORCE == null) Singleton.KFORCE = new KFORCESettings();
 
-            DeviceSettings.Singleton.KFORCE.rightBaseline = baseLine;
+            Singleton.KFORCE.rightBaseline = baseLine;
             FileLoader.SaveDeviceSettings();
         }
 
@@ -170,8 +170,8 @@ namespace LorreNix.GPv3Integration.Settings
         {
             // Sets the plates only when none are configured and keeps any existing choice; the
             // save runs either way.
-            if (DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.NONE)
-                DeviceSettings.Singleton.devices.forcePlate = ForcePlateDevice.KFORCE_PLATES.ToString().ToLowerInvariant();
+            if (GetForcePlateDevice() == ForcePlateDevice.NONE)
+                Singleton.devices.forcePlate = ForcePlateDevice.KFORCE_PLATES.ToString().ToLowerInvariant();
 
             FileLoader.SaveDeviceSettings();
         }
@@ -181,16 +181,16 @@ namespace LorreNix.GPv3Integration.Settings
             // NONE or the value StaticVRDetected writes. Calling StaticVRDetected first and this
             // method second ends with this method's plates, while the reverse order gives the same
             // result because StaticVRDetected then finds the plates already set.
-            if (DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE ||
-                DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONSYSTEM)
+            if (GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE ||
+                GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONSYSTEM)
             {
-                DeviceSettings.Singleton.devices.dynamicPlatform = DynamicPlatformDevice.MOTIONVR.ToString().ToLowerInvariant();
+                Singleton.devices.dynamicPlatform = DynamicPlatformDevice.MOTIONVR.ToString().ToLowerInvariant();
             }
 
-            if (DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.NONE ||
-                DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.KFORCE_PLATES)
+            if (GetForcePlateDevice() == ForcePlateDevice.NONE ||
+                GetForcePlateDevice() == ForcePlateDevice.KFORCE_PLATES)
             {
-                DeviceSettings.Singleton.devices.forcePlate = ForcePlateDevice.MOTIONVR_PLATES.ToString().ToLowerInvariant();
+                Singleton.devices.forcePlate = ForcePlateDevice.MOTIONVR_PLATES.ToString().ToLowerInvariant();
             }
 
             FileLoader.SaveDeviceSettings();
@@ -200,17 +200,17 @@ namespace LorreNix.GPv3Integration.Settings
             // This method also replaces the platform that MotionVRDetected writes, while
             // MotionVRDetected never replaces this one, so calling both in either order ends on
             // this method's platform.
-            if (DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE ||
-                DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONSYSTEM ||
-                DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONVR)
+            if (GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE ||
+                GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONSYSTEM ||
+                GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONVR)
             {
-                DeviceSettings.Singleton.devices.dynamicPlatform = DynamicPlatformDevice.MOTIONVRPLUS.ToString().ToLowerInvariant();
+                Singleton.devices.dynamicPlatform = DynamicPlatformDevice.MOTIONVRPLUS.ToString().ToLowerInvariant();
             }
 
-            if (DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.NONE ||
-                DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.KFORCE_PLATES)
+            if (GetForcePlateDevice() == ForcePlateDevice.NONE ||
+                GetForcePlateDevice() == ForcePlateDevice.KFORCE_PLATES)
             {
-                DeviceSettings.Singleton.devices.forcePlate = ForcePlateDevice.MOTIONVR_PLATES.ToString().ToLowerInvariant();
+                Singleton.devices.forcePlate = ForcePlateDevice.MOTIONVR_PLATES.ToString().ToLowerInvariant();
             }
 
             FileLoader.SaveDeviceSettings();
@@ -220,17 +220,17 @@ namespace LorreNix.GPv3Integration.Settings
         {
             // Between this method and the two above, each replaces the others' platform values, so
             // the platform ends as set by whichever ran last.
-            if (DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE ||
-                DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONVR ||
-                DeviceSettings.GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONVRPLUS)
+            if (GetDynamicPlatformDevice() == DynamicPlatformDevice.NONE ||
+                GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONVR ||
+                GetDynamicPlatformDevice() == DynamicPlatformDevice.MOTIONVRPLUS)
             {
-                DeviceSettings.Singleton.devices.dynamicPlatform = DynamicPlatformDevice.MOTIONSYSTEM.ToString().ToLowerInvariant();
+                Singleton.devices.dynamicPlatform = DynamicPlatformDevice.MOTIONSYSTEM.ToString().ToLowerInvariant();
             }
 
-            if (DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.NONE ||
-                DeviceSettings.GetForcePlateDevice() == ForcePlateDevice.KFORCE_PLATES)
+            if (GetForcePlateDevice() == ForcePlateDevice.NONE ||
+                GetForcePlateDevice() == ForcePlateDevice.KFORCE_PLATES)
             {
-                DeviceSettings.Singleton.devices.forcePlate = ForcePlateDevice.MOTIONVR_PLATES.ToString().ToLowerInvariant();
+                Singleton.devices.forcePlate = ForcePlateDevice.MOTIONVR_PLATES.ToString().ToLowerInvariant();
             }
 
             FileLoader.SaveDeviceSettings();
