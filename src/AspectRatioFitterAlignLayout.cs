@@ -41,12 +41,12 @@ public class AspectRatioFitterAlignLayout : MonoBehaviour
     {
         var actualSize = this._rectTransform.rect.size;
 
-        var minORHEIGHT = Mathf.Min(actualSize.x, actualSize.y);
+        var minSide = Mathf.Min(actualSize.x, actualSize.y);
         this._leftRect.anchoredPosition = Vector2.zero;
-        this._leftRect.sizeDelta = Vector2.one * minORHEIGHT;
+        this._leftRect.sizeDelta = Vector2.one * minSide;
 
-        this._rightRect.anchoredPosition = new Vector2(minORHEIGHT, 0);
-        this._rightRect.sizeDelta = new Vector2(actualSize.x - minORHEIGHT, actualSize.y);
+        this._rightRect.anchoredPosition = new Vector2(minSide, 0);
+        this._rightRect.sizeDelta = new Vector2(actualSize.x - minSide, actualSize.y);
     }
 
     private void Update()

@@ -43,7 +43,7 @@ public class Average<T> {
 	/// </summary>
 	public virtual T GetLinearSmoothAvg(int maxCount = -1) {
 		return GetParametricSmoothAvg(delegate(int index, int count) {
-			return (float)(count - index);
+			return count - index;
 		}, maxCount);
 	}
 	
@@ -69,7 +69,7 @@ public class Average<T> {
 			}
 		}
         
-        return (T)((T)(total)/(dynamic)(totalFactor));
+        return (T)(total/(dynamic)(totalFactor));
     }
 
 }

@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using C = UnityEngine.SerializeField;
-
 public class BarChart : MonoBehaviour
 {
     public interface ICondition { bool CheckCondition ( ); };
@@ -25,73 +23,73 @@ public class BarChart : MonoBehaviour
     }
 
     /// <summary> The format of the value in the bar value text. </summary>
-    [C, Tooltip ( "The format of the value in the bar value text." )]
+    [SerializeField, Tooltip ( "The format of the value in the bar value text." )]
     private string _valueFormat = "F2";
 
     /// <summary> The format of the graduation (y-axis). </summary>
-    [C, Tooltip ( "The format of the graduation (y-axis)." )]
+    [SerializeField, Tooltip ( "The format of the graduation (y-axis)." )]
     private string _graduationFormat = "F1";
 
     [Header ( "Necessary parts" )]
     /// <summary> The left part of the chart containing the y-axis graduations. </summary>
-    [C, Tooltip ( "The left part of the chart containing the y-axis graduations." )]
+    [SerializeField, Tooltip ( "The left part of the chart containing the y-axis graduations." )]
     private GameObject _leftArea;
 
     /// <summary> The bottom part of the chart containing the x-axis graduations. </summary>
-    [C, Tooltip ( "The bottom part of the chart containing the x-axis graduations." )]
+    [SerializeField, Tooltip ( "The bottom part of the chart containing the x-axis graduations." )]
     private GameObject _bottomArea;
 
     /// <summary> The center area containing the bars. </summary>
-    [C, Tooltip ( "The center area containing the bars." )]
+    [SerializeField, Tooltip ( "The center area containing the bars." )]
     private GameObject _centerArea;
 
     [Header ( "Necessary customizable elements" )]
     /// <summary> The prefab of the graduation (y-axis). </summary>
-    [C, Tooltip ( "The prefab of the graduation (y-axis)." )]
+    [SerializeField, Tooltip ( "The prefab of the graduation (y-axis)." )]
     private Graduation _graduationPrefab;
 
     /// <summary> The text prefab of the legend (x-axis). </summary>
-    [C, Tooltip ( "The text prefab of the legend (x-axis)." )]
+    [SerializeField, Tooltip ( "The text prefab of the legend (x-axis)." )]
     private Legend _legendPrefab;
 
     /// <summary> The bar prefab. </summary>
-    [C, Tooltip ( "The bar prefab." )]
+    [SerializeField, Tooltip ( "The bar prefab." )]
     private Bar _barPrefab;
 
     /// <summary> The line prefab to help visualize the values of the bar along the y-axis. </summary>
-    [C, Tooltip ( "The line prefab to help visualize the values of the bar along the y-axis." )]
+    [SerializeField, Tooltip ( "The line prefab to help visualize the values of the bar along the y-axis." )]
     private GameObject _linePrefab;
 
     /// <summary> Should the entered value for legend list be interpreted as i2 terms? </summary>
-    [C, Tooltip ( "Should the entered value for legend list be interpreted as i2 terms?" )]
+    [SerializeField, Tooltip ( "Should the entered value for legend list be interpreted as i2 terms?" )]
     private bool _useI2TermsForLegend;
 
     [Header ( "Minimum and maximum settings" )]
-    [C, Tooltip ( "Should the maximum be set to a fixed value no matter the data?" )]
+    [SerializeField, Tooltip ( "Should the maximum be set to a fixed value no matter the data?" )]
     private bool _maximumOverride;
 
-    [C, Tooltip ( "The value of the maximum override." )]
+    [SerializeField, Tooltip ( "The value of the maximum override." )]
     private float _maximumOverrideVal;
 
-    [C, Tooltip ( "Should the minimum be set to a fixed value no matter the data?" )]
+    [SerializeField, Tooltip ( "Should the minimum be set to a fixed value no matter the data?" )]
     private bool _minimumOverride;
 
-    [C, Tooltip ( "The value of the minimum override." )]
+    [SerializeField, Tooltip ( "The value of the minimum override." )]
     private float _minimumOverrideVal;
 
     [Header ( "Callbacks to react to changes" )]
-    [C] public ValueChangeEvent OnValueChange;
+    [SerializeField] public ValueChangeEvent OnValueChange;
     [Serializable] public class ValueChangeEvent : UnityEvent<BarChart> { };
 
     [Header ( "How value should be filtered (useful to ignore some of them)" )]
-    [C] private Visibility _acceptIf = Visibility.Always;
-    [C] private float _acceptIf_value = 0.0f;
+    [SerializeField] private Visibility _acceptIf = Visibility.Always;
+    [SerializeField] private float _acceptIf_value = 0.0f;
     private delegate bool Filter ( float value );
     private Filter _filter;
 
     [Header ( "Value parameters" )]
     /// <summary> Default values for the graph. </summary>
-    [C] [Tooltip ( "Default values for the graph." )]
+    [SerializeField] [Tooltip ( "Default values for the graph." )]
     private List<float> _values = new List<float> ();
     public List<float> values
     {
@@ -102,7 +100,7 @@ public class BarChart : MonoBehaviour
         } 
     }
     /// <summary> The text legend for each bar. </summary>
-    [C] [Tooltip ( "The text legend for each bar." )]
+    [SerializeField] [Tooltip ( "The text legend for each bar." )]
     private List<string> _legend = new List<string> ();
 
     private List<Graduation> _graduations = new List<Graduation> ();

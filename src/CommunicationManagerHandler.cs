@@ -19,7 +19,7 @@ public class CommunicationManagerHandler : MonoBehaviour
     /// <summary>
     /// Rafraîchie les paramètres donnés avec les valeurs actuelles de l'application
     /// </summary>
-    void _RefreshDataFromLocalSettings(CommunicationSettings settings, bool refreshSelectedModuleName = true)
+    void RefreshDataFromLocalSettings(CommunicationSettings settings, bool refreshSelectedModuleName = true)
     {
         if(CommunicationModules == null || settings == null)
         {
@@ -135,10 +135,10 @@ public class CommunicationManagerHandler : MonoBehaviour
                             }
                             break;
                         case ParameterUIComponentType.SWITCH:
-                            Switch switch2 = cp.UIComponents[(int)ParameterUIComponentType.SWITCH] as Switch;
-                            if (switch2 != null && target.ParameterManager.Parameters.ContainsKey(p.Value.Name["French"]))
+                            Switch switchComponent = cp.UIComponents[(int)ParameterUIComponentType.SWITCH] as Switch;
+                            if (switchComponent != null && target.ParameterManager.Parameters.ContainsKey(p.Value.Name["French"]))
                             {
-                                target.ParameterManager.Parameters[p.Value.Name["French"]].Content = switch2.isOn;
+                                target.ParameterManager.Parameters[p.Value.Name["French"]].Content = switchComponent.isOn;
                             }
                             break;
                         case ParameterUIComponentType.SLIDER:
@@ -149,28 +149,28 @@ public class CommunicationManagerHandler : MonoBehaviour
                             }
                             break;
                         case ParameterUIComponentType.SLIDERBLOCK_Value:
-                            SliderBlock slider_2 = cp.SliderBlock;
-                            if (slider_2 != null && target.ParameterManager.Parameters.ContainsKey(p.Value.Name["French"]))
+                            SliderBlock sliderBlock = cp.SliderBlock;
+                            if (sliderBlock != null && target.ParameterManager.Parameters.ContainsKey(p.Value.Name["French"]))
                             {
-                                target.ParameterManager.Parameters[p.Value.Name["French"]].Content = new SliderInfo(slider_2.GetMinValue(), slider_2.GetMaxValue(), slider_2.GetValue(), slider_2.Slider_AttachedSlider.wholeNumbers);
+                                target.ParameterManager.Parameters[p.Value.Name["French"]].Content = new SliderInfo(sliderBlock.GetMinValue(), sliderBlock.GetMaxValue(), sliderBlock.GetValue(), sliderBlock.Slider_AttachedSlider.wholeNumbers);
                             }
                             break;
                         case ParameterUIComponentType.SLIDERBLOCK_Percentage:
-                            SliderBlock sliderB_2 = cp.SliderBlock;
-                            if (sliderB_2 != null && target.ParameterManager.Parameters.ContainsKey(p.Value.Name["French"]))
+                            SliderBlock percentageSliderBlock = cp.SliderBlock;
+                            if (percentageSliderBlock != null && target.ParameterManager.Parameters.ContainsKey(p.Value.Name["French"]))
                             {
-                                target.ParameterManager.Parameters[p.Value.Name["French"]].Content = new SliderInfo(sliderB_2.GetMinPercentageValue(), sliderB_2.GetMaxPercentageValue(), sliderB_2.GetPercentage(), sliderB_2.Slider_AttachedSlider.wholeNumbers);
+                                target.ParameterManager.Parameters[p.Value.Name["French"]].Content = new SliderInfo(percentageSliderBlock.GetMinPercentageValue(), percentageSliderBlock.GetMaxPercentageValue(), percentageSliderBlock.GetPercentage(), percentageSliderBlock.Slider_AttachedSlider.wholeNumbers);
                             }
                             else
                             {
-                                Debug.LogError("Can't create " + p.Value.Name["French"] + " : null = " + (sliderB_2 == null).ToString());
+                                Debug.LogError("Can't create " + p.Value.Name["French"] + " : null = " + (percentageSliderBlock == null).ToString());
                             }
                             break;
                         case ParameterUIComponentType.SLIDERBLOCK_V2:
-                            SliderBlockV2 sliderbv2 = cp.SliderBlockV2;
-                            if (sliderbv2 != null && target.ParameterManager.Parameters.ContainsKey(p.Value.Name["French"]))
+                            SliderBlockV2 sliderBlockV2 = cp.SliderBlockV2;
+                            if (sliderBlockV2 != null && target.ParameterManager.Parameters.ContainsKey(p.Value.Name["French"]))
                             {
-                                target.ParameterManager.Parameters[p.Value.Name["French"]].Content = new SliderInfo(sliderbv2.Min, sliderbv2.Max, sliderbv2.Value, sliderbv2.UseDiscreteSteps);
+                                target.ParameterManager.Parameters[p.Value.Name["French"]].Content = new SliderInfo(sliderBlockV2.Min, sliderBlockV2.Max, sliderBlockV2.Value, sliderBlockV2.UseDiscreteSteps);
                             }
                             break;
                         default:
@@ -181,12 +181,12 @@ public class CommunicationManagerHandler : MonoBehaviour
                     {
                         if (cp.ScriptReference)
                         {
-                            MethodInfo minfo = GetMethodInfoFromName(cp.ScriptReference, cp.ExportMethodName, typeof(object), null, BindingFlags.Instance | BindingFlags.Public);
+                            MethodInfo methodInfo = GetMethodInfoFromName(cp.ScriptReference, cp.ExportMethodName, typeof(object), null, BindingFlags.Instance | BindingFlags.Public);
 
-                            if (minfo != null)
+                            if (methodInfo != null)
                             {
 
-                                object returnVal = minfo.Invoke(cp.ScriptReference, new object[] { });
+                                object returnVal = methodInfo.Invoke(cp.ScriptReference, new object[] { });
                                 target.ParameterManager.Parameters[p.Value.Name["French"]].Content = returnVal;
                             }
 
@@ -203,7 +203,7 @@ public class CommunicationManagerHandler : MonoBehaviour
     {
         if (File.Exists(Application.dataPath + "/../gp.lock"))
         {
-            _RefreshDataFromLocalSettings(CommunicationManagerInstance.InputSettings);
+            RefreshDataFromLocalSettings(CommunicationManagerInstance.InputSettings);
             CommunicationManagerInstance.SerializeInputSettings(Application.dataPath + "/../Input.json");
         }
     }
@@ -216,7 +216,7 @@ public class CommunicationManagerHandler : MonoBehaviour
             CommunicationManagerInstance.OutputSettings = new CommunicationSettings();
             CommunicationManagerInstance.OutputSettings.SelectedModule = CommunicationManagerInstance.InputSettings.SelectedModule != null ? CommunicationManagerInstance.InputSettings.SelectedModule.Clone() as string : "";
             CommunicationManagerInstance.OutputSettings.SelectedPatient = CommunicationManagerInstance.InputSettings.SelectedPatient != null ? CommunicationManagerInstance.InputSettings.SelectedPatient.Clone() as string : "";
-            _RefreshDataFromLocalSettings(CommunicationManagerInstance.OutputSettings, false);
+            RefreshDataFromLocalSettings(CommunicationManagerInstance.OutputSettings, false);
             CommunicationManagerInstance.SerializeOutputSettings(Application.dataPath + "/../Output.json");
         }
     }
@@ -303,17 +303,17 @@ public class CommunicationManagerHandler : MonoBehaviour
                                 }
                                 break;
                             case ParameterUIComponentType.SWITCH:
-                                Switch switch2 = dst.UIComponents[(int)ParameterUIComponentType.SWITCH] as Switch;
-                                if (switch2 != null)
+                                Switch switchComponent = dst.UIComponents[(int)ParameterUIComponentType.SWITCH] as Switch;
+                                if (switchComponent != null)
                                 {
-                                    switch2.isOn = p.Value.Content is bool ? (bool)p.Value.Content : switch2.isOn;
+                                    switchComponent.isOn = p.Value.Content is bool ? (bool)p.Value.Content : switchComponent.isOn;
                                 }
                                 break;
                             case ParameterUIComponentType.SLIDER:
                                 Slider slider = dst.UIComponents[(int)ParameterUIComponentType.SLIDER] as Slider;
                                 if ((p.Value.Content as JObject) != null)
                                 {
-                                    SliderInfo sliderInfo = ((JObject)p.Value.Content).ToObject<SliderInfo>() as SliderInfo;
+                                    SliderInfo sliderInfo = ((JObject)p.Value.Content).ToObject<SliderInfo>();
                                     if (sliderInfo != null && slider != null)
                                     {
                                         slider.normalizedValue = (sliderInfo.DefaultValue - sliderInfo.BeginValue) / (sliderInfo.EndValue - sliderInfo.BeginValue);
@@ -333,36 +333,36 @@ public class CommunicationManagerHandler : MonoBehaviour
                                 }
                                 break;
                             case ParameterUIComponentType.SLIDERBLOCK_Value:
-                                SliderBlock sliderB = dst.SliderBlock;
+                                SliderBlock sliderBlock = dst.SliderBlock;
                                 if ((p.Value.Content as JObject) != null)
                                 {
-                                    SliderInfo sliderInfo = ((JObject)p.Value.Content).ToObject<SliderInfo>() as SliderInfo;
-                                    if (sliderInfo != null && sliderB != null)
+                                    SliderInfo sliderInfo = ((JObject)p.Value.Content).ToObject<SliderInfo>();
+                                    if (sliderInfo != null && sliderBlock != null)
                                     {
-                                        sliderB.Slider_AttachedSlider.minValue = sliderB.GetMinValue();
-                                        sliderB.Slider_AttachedSlider.maxValue = sliderB.GetMaxValue();
-                                        Debug.Log(sliderB.name + " :" + sliderB.Slider_AttachedSlider.minValue + "--/" + sliderB.Slider_AttachedSlider.maxValue);
+                                        sliderBlock.Slider_AttachedSlider.minValue = sliderBlock.GetMinValue();
+                                        sliderBlock.Slider_AttachedSlider.maxValue = sliderBlock.GetMaxValue();
+                                        Debug.Log(sliderBlock.name + " :" + sliderBlock.Slider_AttachedSlider.minValue + "--/" + sliderBlock.Slider_AttachedSlider.maxValue);
                                         Debug.Log(p.Key);
                                         if (!p.Value.Content.ToString().Contains("IndexSelected"))
                                         {
-                                            sliderB.SetValue(sliderInfo.DefaultValue);
+                                            sliderBlock.SetValue(sliderInfo.DefaultValue);
                                         }
                                         else
                                         {
-                                            sliderB.SetValue(float.Parse((((JObject)p.Value.Content).ToObject<DropdownInfo>().Options[((JObject)p.Value.Content).ToObject<DropdownInfo>().IndexSelected]).Replace("°", "")));
+                                            sliderBlock.SetValue(float.Parse((((JObject)p.Value.Content).ToObject<DropdownInfo>().Options[((JObject)p.Value.Content).ToObject<DropdownInfo>().IndexSelected]).Replace("°", "")));
                                         }
-                                        sliderB.Slider_AttachedSlider.wholeNumbers = sliderInfo.MovePlain;
+                                        sliderBlock.Slider_AttachedSlider.wholeNumbers = sliderInfo.MovePlain;
                                     }
                                 }
                                 else
                                 {
                                     try
                                     {
-                                        sliderB.Slider_AttachedSlider.minValue = sliderB.GetMinValue();
-                                        sliderB.Slider_AttachedSlider.maxValue = sliderB.GetMaxValue();
-                                        Debug.Log(sliderB.name + " :" + sliderB.Slider_AttachedSlider.minValue + "--/" + sliderB.Slider_AttachedSlider.maxValue);
-                                        sliderB.SetValue(p.Value.Content is string ? float.Parse(p.Value.Content as string) : 0f);
-                                        Debug.Log("Value of slider block" + sliderB.name + " :" + float.Parse(p.Value.Content as string) + " -> " + sliderB.GetValue());
+                                        sliderBlock.Slider_AttachedSlider.minValue = sliderBlock.GetMinValue();
+                                        sliderBlock.Slider_AttachedSlider.maxValue = sliderBlock.GetMaxValue();
+                                        Debug.Log(sliderBlock.name + " :" + sliderBlock.Slider_AttachedSlider.minValue + "--/" + sliderBlock.Slider_AttachedSlider.maxValue);
+                                        sliderBlock.SetValue(p.Value.Content is string ? float.Parse(p.Value.Content as string) : 0f);
+                                        Debug.Log("Value of slider block" + sliderBlock.name + " :" + float.Parse(p.Value.Content as string) + " -> " + sliderBlock.GetValue());
 
                                     }
                                     catch
@@ -372,30 +372,30 @@ public class CommunicationManagerHandler : MonoBehaviour
                                 }
                                 break;
                             case ParameterUIComponentType.SLIDERBLOCK_Percentage:
-                                SliderBlock sliderB2 = dst.SliderBlock;
+                                SliderBlock percentageSliderBlock = dst.SliderBlock;
                                 if ((p.Value.Content as JObject) != null)
                                 {
-                                    SliderInfo sliderInfo = ((JObject)p.Value.Content).ToObject<SliderInfo>() as SliderInfo;
-                                    if (sliderInfo != null && sliderB2 != null)
+                                    SliderInfo sliderInfo = ((JObject)p.Value.Content).ToObject<SliderInfo>();
+                                    if (sliderInfo != null && percentageSliderBlock != null)
                                     {
-                                        sliderB2.SetMinPercentageValue(sliderInfo.BeginValue);
-                                        sliderB2.SetMaxPercentageValue(sliderInfo.EndValue);
-                                        sliderB2.SetPercentage(sliderInfo.DefaultValue);
-                                        sliderB2.Slider_AttachedSlider.wholeNumbers = sliderInfo.MovePlain;
+                                        percentageSliderBlock.SetMinPercentageValue(sliderInfo.BeginValue);
+                                        percentageSliderBlock.SetMaxPercentageValue(sliderInfo.EndValue);
+                                        percentageSliderBlock.SetPercentage(sliderInfo.DefaultValue);
+                                        percentageSliderBlock.Slider_AttachedSlider.wholeNumbers = sliderInfo.MovePlain;
                                     }
                                 }
                                 break;
                             case ParameterUIComponentType.SLIDERBLOCK_V2:
-                                SliderBlockV2 sliderB3 = dst.SliderBlockV2;
+                                SliderBlockV2 sliderBlockV2 = dst.SliderBlockV2;
                                 if ((p.Value.Content as JObject) != null)
                                 {
-                                    SliderInfo sliderInfo = ((JObject)p.Value.Content).ToObject<SliderInfo>() as SliderInfo;
-                                    if (sliderInfo != null && sliderB3 != null)
+                                    SliderInfo sliderInfo = ((JObject)p.Value.Content).ToObject<SliderInfo>();
+                                    if (sliderInfo != null && sliderBlockV2 != null)
                                     {
-                                        sliderB3.Min = sliderInfo.BeginValue;
-                                        sliderB3.Max = sliderInfo.EndValue;
-                                        sliderB3.RawValue = sliderInfo.DefaultValue;
-                                        sliderB3.UseDiscreteSteps = sliderInfo.MovePlain;
+                                        sliderBlockV2.Min = sliderInfo.BeginValue;
+                                        sliderBlockV2.Max = sliderInfo.EndValue;
+                                        sliderBlockV2.RawValue = sliderInfo.DefaultValue;
+                                        sliderBlockV2.UseDiscreteSteps = sliderInfo.MovePlain;
                                     }
                                 }
                                 break;
@@ -407,12 +407,12 @@ public class CommunicationManagerHandler : MonoBehaviour
                         {
                             if (dst.ScriptReference != null)
                             {
-                                MethodInfo minfo = GetMethodInfoFromName(dst.ScriptReference, dst.ImportMethodName, typeof(void), new Type[] { typeof(object) }, BindingFlags.Instance | BindingFlags.Public);
+                                MethodInfo methodInfo = GetMethodInfoFromName(dst.ScriptReference, dst.ImportMethodName, typeof(void), new Type[] { typeof(object) }, BindingFlags.Instance | BindingFlags.Public);
 
-                                if (minfo != null)
+                                if (methodInfo != null)
                                 {
 
-                                    object returnVal = minfo.Invoke(dst.ScriptReference, new object[] { p.Value.Content });
+                                    object returnVal = methodInfo.Invoke(dst.ScriptReference, new object[] { p.Value.Content });
                                 }
 
                             }

@@ -63,7 +63,7 @@ public class CommunicationParameter
         ExportMethodName = null;
 
         UIComponents = new List<UnityEngine.Object>();
-        for (int counter = 0; counter <= (int)Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max(); counter++)
+        for (int counter = 0; counter <= Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max(); counter++)
         {
             UIComponents.Add(null);
         }
@@ -127,7 +127,7 @@ public class CommunicationParameter
 
         Order = order;
 
-        for (int counter = UIComponents.Count; counter <= (int)Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max(); counter++)
+        for (int counter = UIComponents.Count; counter <= Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max(); counter++)
         {
             UIComponents.Add(null);
         }
@@ -169,7 +169,7 @@ public class CommunicationParameter
 
         Order = other.Order;
 
-        for (int counter = UIComponents.Count; counter <= (int)Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max(); counter++)
+        for (int counter = UIComponents.Count; counter <= Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max(); counter++)
         {
             UIComponents.Add(null);
         }
@@ -180,15 +180,15 @@ public class CommunicationParameter
         return new CommunicationParameter(this);
     }
 
-    public static bool operator ==(CommunicationParameter _this, CommunicationParameter other)
+    public static bool operator ==(CommunicationParameter parameter, CommunicationParameter other)
     {
-        if ((object)_this == null)
+        if ((object)parameter == null)
             return ((object)other == null);
-        return _this.Equals(other);
+        return parameter.Equals(other);
     }
-    public static bool operator !=(CommunicationParameter _this, CommunicationParameter other)
+    public static bool operator !=(CommunicationParameter parameter, CommunicationParameter other)
     {
-        return !(_this == other);
+        return !(parameter == other);
     }
 
     public override bool Equals(object obj)

@@ -1,17 +1,15 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using C = UnityEngine.SerializeField;
-
 [RequireComponent(typeof(RectTransform))]
 public class Draggable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
     /// <summary> If true, the user cannot drag a part of the dragged object out of the screen. </summary>
-    [C, Tooltip ( "If true, the user cannot drag a part of the dragged object out of the screen." )]
+    [SerializeField, Tooltip ( "If true, the user cannot drag a part of the dragged object out of the screen." )]
     private bool _preventGoingOutScreen = true;
 
     /// <summary> The dragged object rectTransform to move. null means self. </summary>
-    [C, Tooltip ( "The dragged object rectTransform to move. null means self." )]
+    [SerializeField, Tooltip ( "The dragged object rectTransform to move. null means self." )]
     private RectTransform _draggedObject;
 
     private bool _dragging;

@@ -1,14 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using C = UnityEngine.SerializeField;
-
 public class DualBarChart: BarChart
 {
     [Header ( "Dual Bar Chart specific settings" )]
-    [C] private BarChart _referenceChart;
-    [C] private Bar _aboveRefererenceBar;
-    [C] private Bar _belowRefererenceBar;
+    [SerializeField] private BarChart _referenceChart;
+    [SerializeField] private Bar _aboveRefererenceBar;
+    [SerializeField] private Bar _belowRefererenceBar;
 
     private int _barIdx;
 

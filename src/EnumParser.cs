@@ -29,14 +29,14 @@ public class EnumParser : MonoBehaviour {
         {
             for (int i = 0; i < System.Enum.GetValues(typeof(T)).Length; i++)
             {
-                T test = (T)System.Enum.GetValues(typeof(T)).GetValue(i);
+                T member = (T)System.Enum.GetValues(typeof(T)).GetValue(i);
 
                 // The first member whose lowercase name contains the input, or is contained in it,
                 // wins. With members Red and DarkRed, the input dark returns DarkRed.
-                if (NamesFilterMatch(test.ToString(), name))
+                if (NamesFilterMatch(member.ToString(), name))
                 {
-                    Debug.LogWarning("[EnumParser] Incorrect name detected \"" + name + "\". Use " + test + " instead.");
-                    return test;
+                    Debug.LogWarning("[EnumParser] Incorrect name detected \"" + name + "\". Use " + member + " instead.");
+                    return member;
                 }
             }
 

@@ -13,43 +13,43 @@ using UnityEngine;
 /// </summary>
 public class Complex
 {
-    private double rel, img;
+    private double real, imaginary;
 
-    public Complex(double rel, double img)
+    public Complex(double real, double imaginary)
     {
-        this.rel = rel;
-        this.img = img;
+        this.real = real;
+        this.imaginary = imaginary;
     }
 
     public static Complex operator +(Complex c1, Complex c2)
     {
-        return new Complex(c1.rel + c2.rel, c1.img + c2.img);
+        return new Complex(c1.real + c2.real, c1.imaginary + c2.imaginary);
     }
 
     public static Complex operator -(Complex c1, Complex c2)
     {
-        return new Complex(c1.rel - c2.rel, c1.img - c2.img);
+        return new Complex(c1.real - c2.real, c1.imaginary - c2.imaginary);
     }
 
     public static Complex operator *(Complex c1, double n)
     {
-        return new Complex(c1.rel * n, c1.img * n);
+        return new Complex(c1.real * n, c1.imaginary * n);
     }
 
     public static Complex operator /(Complex c1, double n)
     {
-        return new Complex(c1.rel / n, c1.img / n);
+        return new Complex(c1.real / n, c1.imaginary / n);
     }
 
     public static Complex operator *(Complex c1, Complex c2)
     {
         // (a+bi)(c+di) = (ac−bd) + (ad+bc)i.
-        return new Complex(c1.rel * c2.rel - c1.img * c2.img, c1.rel * c2.img + c1.img * c2.rel);
+        return new Complex(c1.real * c2.real - c1.imaginary * c2.imaginary, c1.real * c2.imaginary + c1.imaginary * c2.real);
     }
 
     public double Magnitude()
     {
-        return Math.Sqrt(rel * rel + img * img);
+        return Math.Sqrt(real * real + imaginary * imaginary);
     }
 }
 
@@ -96,7 +96,7 @@ public class FourierTransform
                         
                         // The twiddle factor e^(−2πik/N) is applied to the odd half before the
                         // butterfly.
-                        double term = -2 * Math.PI * k / (double)N;
+                        double term = -2 * Math.PI * k / N;
                         Complex exp = new Complex(Math.Cos(term), Math.Sin(term)) * odd;
                         
                         output[evenIndex] = even + exp;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using C = UnityEngine.SerializeField;
-
 [RequireComponent(typeof(RectTransform))]
 public class GraduationDispenser : MonoBehaviour
 {
@@ -22,10 +20,10 @@ public class GraduationDispenser : MonoBehaviour
         UpToDown
     }
 
-    [C]
+    [SerializeField]
     private Graduation _graduationPrefab;
 
-    [C]
+    [SerializeField]
     private float _min;
 
     public float Min
@@ -39,7 +37,7 @@ public class GraduationDispenser : MonoBehaviour
         }
     }
 
-    [C]
+    [SerializeField]
     private float _max;
 
     public float Max
@@ -56,7 +54,7 @@ public class GraduationDispenser : MonoBehaviour
         }
     }
 
-    [C]
+    [SerializeField]
     private int _maxGraduationCount = 8;
     public int MaxGraduationCount
     {
@@ -72,7 +70,7 @@ public class GraduationDispenser : MonoBehaviour
         }
     }
 
-    [C]
+    [SerializeField]
     private StepStartingPoint _stepStartingPoint;
 
     public StepStartingPoint StepStartingPointValue
@@ -85,7 +83,7 @@ public class GraduationDispenser : MonoBehaviour
         }
     }
 
-    [C]
+    [SerializeField]
     private Direction _direction;
 
     public Direction DirectionValue
@@ -98,16 +96,16 @@ public class GraduationDispenser : MonoBehaviour
         }
     }
 
-    [C]
+    [SerializeField]
     private string _format = "F1";
 
-    [C]
+    [SerializeField]
     private string _suffix = "";
 
-    [C]
+    [SerializeField]
     private bool _skipValue;
 
-    [C]
+    [SerializeField]
     private float _valueToSkip;
 
     private readonly List<Graduation> _graduations = new List<Graduation> ( );

@@ -9,10 +9,10 @@ public static class PlatformDimensions
     {
         get
         {
-            var vrsize = StaticVR.GetSize() / 10f;
-            var platformPace     = StaticVR_Manager.CurrentForcePlateDevice?._platformModelSettings.platformSpace 
+            var vrSize = StaticVR.GetSize() / 10f;
+            var platformSpace    = StaticVR_Manager.CurrentForcePlateDevice?._platformModelSettings.platformSpace 
                                  ?? Vector2.zero;
-            return new Vector2(vrsize.x - platformPace.x, vrsize.y);
+            return new Vector2(vrSize.x - platformSpace.x, vrSize.y);
         }
     }
 

@@ -75,15 +75,15 @@ public class SaveManager : Singleton<SaveManager>
 
         if(this._usingGP)
         {
-            return this._SaveTextureAsPNGForGP(textureBytes, imagePrefix, nameEnglish, nameFrench);
+            return this.SaveTextureAsPNGForGP(textureBytes, imagePrefix, nameEnglish, nameFrench);
         }
         else
         {
-            return this._SaveTextureAsPNGForClient(textureBytes, imagePrefix, nameEnglish, nameFrench, dateString);
+            return this.SaveTextureAsPNGForClient(textureBytes, imagePrefix, nameEnglish, nameFrench, dateString);
         }
     }
 
-    private string _SaveTextureAsPNGForGP(byte[] textureBytes, string imagePrefix, string nameEnglish, string nameFrench)
+    private string SaveTextureAsPNGForGP(byte[] textureBytes, string imagePrefix, string nameEnglish, string nameFrench)
     {
         // Directory checks
         try
@@ -110,7 +110,7 @@ public class SaveManager : Singleton<SaveManager>
         return filename;
     }
 
-    private string _SaveTextureAsPNGForClient(byte[] textureBytes, string imagePrefix, string nameEnglish, string nameFrench, string dateString)
+    private string SaveTextureAsPNGForClient(byte[] textureBytes, string imagePrefix, string nameEnglish, string nameFrench, string dateString)
     {
         // Directory checks
         try
@@ -164,15 +164,12 @@ public class SaveManager : Singleton<SaveManager>
         text.text = result;
 
         DictionaryStringString availableValues = new DictionaryStringString();
-        int modeSortie = (int) ParameterStatusType.UI_COMPONENT;
 
-        int newParameterUIElementType = (int) ParameterUIComponentType.TEXT;
+        string fsmStringName = "none";
 
-        string componentName = "none";
-
-        string unit = "";
-        string defaultValue = "";
-        List<UnityEngine.Object> liste_de_listes_types_UIElementAvecDesDefitions = new List<UnityEngine.Object>()
+        string importMethodName = "";
+        string exportMethodName = "";
+        List<UnityEngine.Object> uiComponents = new List<UnityEngine.Object>()
             {
                 null,
                 text,
@@ -184,9 +181,9 @@ public class SaveManager : Singleton<SaveManager>
             };
 
 
-        CommunicationParameter communication = new CommunicationParameter(availableValues, (ParameterStatusType)modeSortie,
-            (ParameterUIComponentType)newParameterUIElementType,
-            componentName, null, unit, defaultValue, liste_de_listes_types_UIElementAvecDesDefitions, null, visible,
+        CommunicationParameter communication = new CommunicationParameter(availableValues, ParameterStatusType.UI_COMPONENT,
+            ParameterUIComponentType.TEXT,
+            fsmStringName, null, importMethodName, exportMethodName, uiComponents, null, visible,
             AParameter.Type.RESULTPARAMETER, "", suffix, false, 100
         );
 

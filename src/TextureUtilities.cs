@@ -99,18 +99,18 @@ public static class TextureUtilities
     public static Texture2D DeleteExternalColor(this Texture2D that,
                                                 Color externalColor)
     {
-        var edited_Flat_Pixel_rows = FlattenPixelsRows(SpiralTraversal(that, (x, y, color, spiralDirection, pixelsRows) =>
+        var editedPixels = FlattenPixelsRows(SpiralTraversal(that, (x, y, color, spiralDirection, pixelsRows) =>
                 {
                     if (color != externalColor)
                         return color;
 
-                    var prevMainAxisNeighbhor = SpiralPrevMainAxisNeighbor(x, y, spiralDirection, pixelsRows);
-                    var prevCrossAxisNeighbhor = SpiralPrevCrossAxisNeighbor(x, y, spiralDirection, pixelsRows);
+                    var prevMainAxisNeighbor = SpiralPrevMainAxisNeighbor(x, y, spiralDirection, pixelsRows);
+                    var prevCrossAxisNeighbor = SpiralPrevCrossAxisNeighbor(x, y, spiralDirection, pixelsRows);
 
-                    var hasMainAxisNeighbhor = prevMainAxisNeighbhor.HasValue && prevMainAxisNeighbhor.Value.a != 0;
-                    var hasCrossAxisNeighbhor = prevCrossAxisNeighbhor.HasValue && prevCrossAxisNeighbhor.Value.a != 0;
+                    var hasMainAxisNeighbor = prevMainAxisNeighbor.HasValue && prevMainAxisNeighbor.Value.a != 0;
+                    var hasCrossAxisNeighbor = prevCrossAxisNeighbor.HasValue && prevCrossAxisNeighbor.Value.a != 0;
 
-                    if (!hasMainAxisNeighbhor || !hasCrossAxisNeighbhor)
+                    if (!hasMainAxisNeighbor || !hasCrossAxisNeighbor)
                     {
                         return new Color(0, 0, 0, 0);
                     }
@@ -118,7 +118,7 @@ public static class TextureUtilities
                 }
             ));
 
-        that.SetPixels(0, 0, that.width, that.height, edited_Flat_Pixel_rows);
+        that.SetPixels(0, 0, that.width, that.height, editedPixels);
 
         return that;
     }

@@ -72,6 +72,6 @@ public class TimeScaledAverage<T> : Average<T> {
             totalFactor += factor;
             total = (T)((dynamic)total + (dynamic)(factor)*(dynamic)(_values[i]));
 		}
-		return (T)((T)(total)/(dynamic)(totalFactor));
+		return (T)(total/(dynamic)(totalFactor));
 	}
 }

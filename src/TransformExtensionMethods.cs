@@ -13,10 +13,10 @@ public static class TransformExtensionMethods {
                 return child;
             }
 
-            Transform ca = child.FindDeepChild(name);
-            if (ca != null)
+            Transform found = child.FindDeepChild(name);
+            if (found != null)
             {
-                return ca;
+                return found;
             }
 		}
 		return null;
